@@ -1,0 +1,7 @@
+#nullable enable
+namespace App.Xml
+{
+	internal abstract class PatternNode
+	{
+	}
+}

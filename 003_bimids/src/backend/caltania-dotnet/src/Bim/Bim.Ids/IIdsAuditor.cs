@@ -1,0 +1,6 @@
+namespace Caltania.Bim.Ids;
+
+public interface IIdsAuditor
+{
+    IdsAuditReport Audit(byte[] file);
+}

@@ -1,0 +1,8 @@
+namespace Caltania.Bim.Ids;
+
+public enum IdsCardinality
+{
+    Required,
+    Optional,
+    Prohibited,
+}

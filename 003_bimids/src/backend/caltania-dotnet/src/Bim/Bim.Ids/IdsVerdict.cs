@@ -1,0 +1,9 @@
+namespace Caltania.Bim.Ids;
+
+public enum IdsVerdict
+{
+    Pass,
+    Fail,
+    Invalid,
+    Unsupported,
+}

@@ -1,0 +1,6 @@
+namespace App.Validation
+{
+    internal abstract class PatternNode
+    {
+    }
+}
