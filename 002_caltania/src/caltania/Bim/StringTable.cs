@@ -1,0 +1,189 @@
+using System.Text;
+
+namespace Resources
+{
+    /// <summary>
+    /// The string table's core: the literals that the obfuscator moved out of the code. Indices 4068..4224 are read
+    /// through <see cref="DecodeString"/> (lcu.cs); every other literal is a one-line accessor in the partial files
+    /// beside this one, by area.
+    /// </summary>
+    internal static partial class StringTable
+    {
+        private const int Count = 4225;
+        private const int TailFirst = 4068;
+
+        private static readonly string?[] Cache = new string?[Count];
+
+        /// <summary>Returns literal <paramref name="index"/>; <paramref name="length"/> is its UTF-8 byte count.</summary>
+        private static string DecodeString(int index, int offset, int length)
+        {
+            var value = Tail[index - TailFirst]
+                ?? throw new InvalidOperationException("StringTable: literal " + index + " is not in the table");
+            if (Encoding.UTF8.GetByteCount(value) != length)
+                throw new InvalidOperationException("StringTable: literal " + index + " is not " + length + " bytes long");
+            return Cache[index] = value;
+        }
+
+        /// <summary>Literals 4068..4224 in index order; null where no code of the build calls the accessor.</summary>
+        private static readonly string?[] Tail =
+        {
+            null, // 4068
+            null, // 4069
+            null, // 4070
+            null, // 4071
+            null, // 4072
+            null, // 4073
+            null, // 4074
+            null, // 4075
+            null, // 4076
+            null, // 4077
+            null, // 4078
+            null, // 4079
+            null, // 4080
+            null, // 4081
+            null, // 4082
+            null, // 4083
+            null, // 4084
+            null, // 4085
+            null, // 4086
+            null, // 4087
+            null, // 4088
+            null, // 4089
+            null, // 4090
+            null, // 4091
+            null, // 4092
+            null, // 4093
+            null, // 4094
+            null, // 4095
+            null, // 4096
+            null, // 4097
+            null, // 4098
+            null, // 4099
+            null, // 4100
+            null, // 4101
+            null, // 4102
+            null, // 4103
+            null, // 4104
+            null, // 4105
+            null, // 4106
+            null, // 4107
+            null, // 4108
+            null, // 4109
+            null, // 4110
+            null, // 4111
+            null, // 4112
+            null, // 4113
+            null, // 4114
+            null, // 4115
+            null, // 4116
+            null, // 4117
+            null, // 4118
+            null, // 4119
+            null, // 4120
+            null, // 4121
+            null, // 4122
+            null, // 4123
+            null, // 4124
+            null, // 4125
+            null, // 4126
+            null, // 4127
+            null, // 4128
+            null, // 4129
+            null, // 4130
+            null, // 4131
+            null, // 4132
+            null, // 4133
+            null, // 4134
+            null, // 4135
+            null, // 4136
+            null, // 4137
+            null, // 4138
+            null, // 4139
+            null, // 4140
+            null, // 4141
+            null, // 4142
+            null, // 4143
+            null, // 4144
+            null, // 4145
+            null, // 4146
+            null, // 4147
+            null, // 4148
+            null, // 4149
+            null, // 4150
+            null, // 4151
+            null, // 4152
+            null, // 4153
+            null, // 4154
+            null, // 4155
+            null, // 4156
+            null, // 4157
+            null, // 4158
+            null, // 4159
+            null, // 4160
+            null, // 4161
+            null, // 4162
+            null, // 4163
+            null, // 4164
+            null, // 4165
+            null, // 4166
+            null, // 4167
+            null, // 4168
+            null, // 4169
+            null, // 4170
+            null, // 4171
+            null, // 4172
+            null, // 4173
+            null, // 4174
+            null, // 4175
+            null, // 4176
+            null, // 4177
+            null, // 4178
+            null, // 4179
+            null, // 4180
+            null, // 4181
+            null, // 4182
+            null, // 4183
+            null, // 4184
+            null, // 4185
+            null, // 4186
+            null, // 4187
+            null, // 4188
+            null, // 4189
+            null, // 4190
+            null, // 4191
+            null, // 4192
+            null, // 4193
+            null, // 4194
+            null, // 4195
+            null, // 4196
+            null, // 4197
+            null, // 4198
+            null, // 4199
+            null, // 4200
+            null, // 4201
+            null, // 4202
+            null, // 4203
+            null, // 4204
+            null, // 4205
+            null, // 4206
+            null, // 4207
+            null, // 4208
+            null, // 4209
+            null, // 4210
+            null, // 4211
+            null, // 4212
+            null, // 4213
+            null, // 4214
+            null, // 4215
+            null, // 4216
+            null, // 4217
+            null, // 4218
+            null, // 4219
+            null, // 4220
+            null, // 4221
+            null, // 4222
+            null, // 4223
+            null, // 4224
+        };
+    }
+}
