@@ -15,7 +15,6 @@ public class Document
     internal Document(Application application, string path)
     {
         Application = application;
-        PathName = path;
         model = XDocument.Load(path).Root!;
         Title = model.Attribute("title")?.Value ?? System.IO.Path.GetFileNameWithoutExtension(path);
         Episode = model.Attribute("episode")?.Value ?? EpisodeOf(Title);
@@ -40,9 +39,6 @@ public class Document
     }
 
     public Application Application { get; }
-
-    /// <summary>The model file this document was read from.</summary>
-    public string PathName { get; }
 
     public string Title { get; }
 
