@@ -7,7 +7,7 @@ using scg = global::System.Collections.Generic;
 namespace Buf.Validate {
 
   [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
-  public sealed partial class DoubleRules : pb::IExtendableMessage<DoubleRules> {
+  public sealed partial class DoubleRules : pb::IExtendableMessage<DoubleRules>, pb::IBufferMessage {
     private static readonly pb::MessageParser<DoubleRules> _parser = new pb::MessageParser<DoubleRules>(() => new DoubleRules());
     private pb::UnknownFieldSet _unknownFields;
     private pb::ExtensionSet<global::Buf.Validate.DoubleRules> _extensions;
