@@ -257,7 +257,14 @@ namespace Autodesk.Revit.UI
 
     public class DockablePaneProviderData
     {
-        public System.Windows.FrameworkElement? FrameworkElement { get; set; }
+        // Kept as object so that the class loads where WPF can't (Mono): only the view itself needs it.
+        private object? frameworkElement;
+
+        public System.Windows.FrameworkElement? FrameworkElement
+        {
+            get => (System.Windows.FrameworkElement?)frameworkElement;
+            set => frameworkElement = value;
+        }
 
         public DockablePaneState? InitialState { get; set; }
     }
