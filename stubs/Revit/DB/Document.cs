@@ -10,7 +10,7 @@ public class Document
 {
     private readonly XElement model;
     private readonly Dictionary<long, Element> byId = new();
-    private readonly Dictionary<string, Category> categories = new();
+    private readonly Dictionary<BuiltInCategory, Category> categories = new();
 
     internal Document(Application application, string path)
     {
@@ -80,14 +80,14 @@ public class Document
     /// <summary>A category given by name (OST_Walls) or number, as the model file's &lt;category&gt; entries describe it.</summary>
     internal Category Category(string id)
     {
-        if (!categories.TryGetValue(id, out var category))
+        var value = (BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), id);
+        if (!categories.TryGetValue(value, out var category))
         {
-            XElement? data = model.Elements("category").FirstOrDefault(c => c.Attribute("id")?.Value == id);
-            BuiltInCategory value = (BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), id);
-            category = new Category(new ElementId(value), data?.Attribute("name")?.Value ?? (Enum.IsDefined(typeof(BuiltInCategory), value) ? id.Replace("OST_", string.Empty) : id),
+            XElement? data = model.Elements("category").FirstOrDefault(c => (BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), c.Attribute("id")!.Value) == value);
+            category = new Category(new ElementId(value), data?.Attribute("name")?.Value ?? value.ToString().Replace("OST_", string.Empty),
                 data?.Attribute("type") is { } type ? (CategoryType)Enum.Parse(typeof(CategoryType), type.Value) : CategoryType.Model,
                 data?.Attribute("parent") is { } parent ? Category(parent.Value) : null);
-            categories[id] = category;
+            categories[value] = category;
         }
         return category;
     }
