@@ -1,5 +1,5 @@
 // Revit's plain stand-in, not Revit: only what the add-in calls. An element is one <element> of the model file; its
-// members read that entry's attributes and children (see ModelFile.cs and README.md).
+// members read that entry's attributes and children (see Document.cs and README.md).
 using System.Collections;
 using System.Globalization;
 using System.Xml.Linq;
