@@ -34,6 +34,9 @@ public static class ContractCodec
     /// <summary>The media type of our messages. The contract rides in a parameter.</summary>
     public const String BinaryMediaType="application/x-protobuf";
 
+    /// <summary>The media type a binary contract is asked for with.</summary>
+    public const String MediaType=BinaryMediaType;
+
     /// <summary>The media type of JSON messages.</summary>
     public const String JsonMediaType="application/json";
 
@@ -158,6 +161,44 @@ public static class ContractCodec
             return Fail<T>(failureCode,StringTable.MalformedMessage());
         }
         catch(InvalidJsonException)
+        {
+            return Fail<T>(failureCode,StringTable.MalformedMessage());
+        }
+
+        return Validated<T>(message,failureCode);
+    }
+
+    /// <summary>Builds the from binary.</summary>
+    /// <typeparam name="T">Published contract message being validated.</typeparam>
+    /// <param name="data">Value for data.</param>
+    /// <param name="limits">Value for limits.</param>
+    /// <param name="failureCode">Value for failure code.</param>
+    /// <returns>A result of the outcome.</returns>
+    public static Result<T> FromBinary<T>(Byte[] data,ReadLimits limits,
+        String failureCode)
+        where T:IMessage<T>,new()
+    {
+        if(data.Length>limits.MaxBytes)
+        {
+            return Fail<T>(failureCode,StringTable.TooLargeMessage());
+        }
+
+        T message=new();
+
+        // Measured before anything is built from it.
+        String? excess=Wire.FieldScanner.FirstExcess(message.Descriptor,data,
+            limits.MaxFields,limits.MaxDepth);
+
+        if(excess is not null)
+        {
+            return Fail<T>(failureCode,excess);
+        }
+
+        try
+        {
+            message.MergeFrom(data);
+        }
+        catch(InvalidProtocolBufferException)
         {
             return Fail<T>(failureCode,StringTable.MalformedMessage());
         }

@@ -87,7 +87,7 @@ namespace Caltania.Bim.Findings
             if (value is null || outcome == Outcome.Unspecified)
                 return CodeOf(Outcome.NotChecked);
 
-            return value.Name.Substring("LTWO_OUTCOME_".Length).ToLower(CultureInfo.InvariantCulture);
+            return value.Name.Substring("OUTCOME_".Length).ToLower(CultureInfo.InvariantCulture);
         }
     }
 }
