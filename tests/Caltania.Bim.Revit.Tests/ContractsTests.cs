@@ -68,10 +68,10 @@ public class ContractsTests
             ContractCodec.FromBinary<FindingsReport>(bytes, limits, "bad").TryGetValue(out _, out var f) ? null : f!.Detail;
 
         Assert.Null(Detail(data, ReadLimits.Small));
-        Assert.Equal(Resources.StringTable.TooLargeMessage(), Detail(data, new ReadLimits(data.Length - 1, 100, 8)));
-        Assert.Equal(Resources.StringTable.TooManyFieldsMessage(), Detail(data, new ReadLimits(1000, 3, 8)));
-        Assert.Equal(Resources.StringTable.TooDeepMessage(), Detail(data, new ReadLimits(1000, 100, 1)));
-        Assert.Equal(Resources.StringTable.MalformedMessage(), Detail(data.Take(data.Length - 1).ToArray(), ReadLimits.Small));
+        Assert.Equal(global::Resources.StringTable.TooLargeMessage(), Detail(data, new ReadLimits(data.Length - 1, 100, 8)));
+        Assert.Equal(global::Resources.StringTable.TooManyFieldsMessage(), Detail(data, new ReadLimits(1000, 3, 8)));
+        Assert.Equal(global::Resources.StringTable.TooDeepMessage(), Detail(data, new ReadLimits(1000, 100, 1)));
+        Assert.Equal(global::Resources.StringTable.MalformedMessage(), Detail(data.Take(data.Length - 1).ToArray(), ReadLimits.Small));
     }
 
     [Fact]

@@ -577,6 +577,51 @@ public static class UiKeys
     /// <summary>The caption of the audit-ids reason.</summary>
     public const string IdsReasonAuditIds = "IdsReason_audit_ids";
 
+    // -- Status, findings and the local report -------------------------------------
+
+    public const string FindingsNavNone = "FindingsNavNone";
+    public const string FindingsProgress = "FindingsProgress";
+    public const string FindingsSaved = "FindingsSaved";
+    public const string FindingsSaveFailed = "FindingsSaveFailed";
+    public const string FindingsSingleView = "FindingsSingleView";
+    public const string IdsChecking = "IdsChecking";
+    public const string IdsMappingSet = "IdsMappingSet";
+    public const string IdsTepFilled = "IdsTepFilled";
+    public const string IdsTepFillFailed = "IdsTepFillFailed";
+    public const string IdsTepFilling = "IdsTepFilling";
+    public const string IdsTepFillSkipped = "IdsTepFillSkipped";
+    public const string IdsTepNoProduct = "IdsTepNoProduct";
+    public const string LocalReportAll = "LocalReportAll";
+    public const string LocalReportChecksByCriterion = "LocalReportChecksByCriterion";
+    public const string LocalReportCountNoData = "LocalReportCountNoData";
+    public const string LocalReportCountNormed = "LocalReportCountNormed";
+    public const string LocalReportCountOk = "LocalReportCountOk";
+    public const string LocalReportCountOtherRules = "LocalReportCountOtherRules";
+    public const string LocalReportCountReview = "LocalReportCountReview";
+    public const string LocalReportCountViolated = "LocalReportCountViolated";
+    public const string LocalReportEmpty = "LocalReportEmpty";
+    public const string LocalReportNotChecked = "LocalReportNotChecked";
+    public const string LocalReportRuleNotChecked = "LocalReportRuleNotChecked";
+    public const string LocalReportRulesVerified = "LocalReportRulesVerified";
+    public const string LocalReportRulesVerifiedIds = "LocalReportRulesVerifiedIds";
+    public const string LocalReportSaveReport = "LocalReportSaveReport";
+    public const string LocalReportTitle = "LocalReportTitle";
+    public const string LocalReportUnavailableHeader = "LocalReportUnavailableHeader";
+    public const string LocalReportValidationTitle = "LocalReportValidationTitle";
+    public const string LocalReportViewAll = "LocalReportViewAll";
+    public const string LocalReportViewDisabled = "LocalReportViewDisabled";
+    public const string LocalReportWarningShort = "LocalReportWarningShort";
+    public const string NormsTestNotice = "NormsTestNotice";
+    public const string PluginGenerating = "PluginGenerating";
+    public const string PluginSignInBrowser = "PluginSignInBrowser";
+    public const string PluginUploading = "PluginUploading";
+    public const string SaveChecklist = "SaveChecklist";
+    public const string StatusCollecting = "StatusCollecting";
+    public const string StatusExtracted = "StatusExtracted";
+    public const string StatusModelChanged = "StatusModelChanged";
+    public const string StatusModelUnchanged = "StatusModelUnchanged";
+    public const string StatusProjectCodeWithheld = "StatusProjectCodeWithheld";
+
     /// <summary>The keys of a standard's own error codes.</summary>
     public static IReadOnlyList<string> NormsErrorCodes { get; } =
     [
