@@ -1,0 +1,124 @@
+using System.Reflection;
+using Caltania.Bim.Consent;
+using Caltania.Bim.Markets;
+using Caltania.Bim.Presentation;
+using Caltania.Diagnostics;
+using Caltania.Foundation;
+using Caltania.Localization;
+
+namespace Caltania.Bim.Revit.Tests;
+
+public sealed class StartupTests : IDisposable
+{
+    private readonly SettingsStore settings = new(Path.Combine(Path.GetTempPath(), "caltania-startup-" + Guid.NewGuid().ToString("N")));
+
+    public void Dispose()
+    {
+        if (Directory.Exists(settings.Folder)) Directory.Delete(settings.Folder, true);
+    }
+
+    // What HostContext.Create does for the pane's language: the saved preference, else Revit's language, else the default.
+    private UiStrings StringsFor(BimMarket market, string? revit)
+    {
+        var platform = market.Platform;
+        var language = CaltaniaLocalization.Resolve(platform.Languages, platform.DefaultLanguageEntry,
+            new LanguagePreference(settings).Read(), revit is null ? null : LanguageCode.Parse(revit));
+        return new UiStrings(language.Code);
+    }
+
+    [Fact]
+    public void TheAssemblyRunsForItsMarketAndNoOtherAssemblyNamesOne()
+    {
+        Assert.Same(BimMarkets.Russia, BimMarkets.Current);
+        Assert.Equal("RU", BimMarkets.Current.Platform.Country);
+        Assert.Throws<KeyNotFoundException>(() => BimMarkets.ForAssembly(typeof(StartupTests).Assembly));
+        Assert.Equal(["se", "fi", "pl", "ee", "is", "lv", "gb", "de", "nl", "fr", "nb", "dk", "us"], NormsMarkets.For(BimMarkets.Sweden.Platform));
+        Assert.Equal(["kz", "ru"], NormsMarkets.For(BimMarkets.Kazakhstan.Platform));
+    }
+
+    [Fact]
+    public void TextsComeInTheResolvedLanguageAndTheSavedPreferenceOverridesRevit()
+    {
+        var sweden = StringsFor(BimMarkets.Sweden, "de");
+        Assert.Equal("de", sweden.Language.Value);
+        Assert.Equal("Agree", sweden[UiKeys.ConsentAgree]);   // no German column: the English one
+
+        Assert.Equal("Jag godkänner", StringsFor(BimMarkets.Sweden, "ru")[UiKeys.ConsentAgree]);   // Revit's language not offered: the default
+        Assert.Equal("Agree", StringsFor(BimMarkets.Russia, "en")[UiKeys.ConsentAgree]);
+
+        Assert.True(new LanguagePreference(settings).Save(LanguageCode.Parse("ru")));
+        var russia = StringsFor(BimMarkets.Russia, "en");
+        Assert.Equal("ru", russia.Language.Value);
+        Assert.StartsWith("Caltania BIM считывает", russia.Format(UiKeys.ConsentText, BimMarkets.Russia.Platform.ProductName));
+        Assert.Equal("Jag godkänner", StringsFor(BimMarkets.Sweden, "sv")[UiKeys.ConsentAgree]);   // "ru" is not a Swedish language
+
+        Assert.Equal("NoSuchKey", russia["NoSuchKey"]);
+        Assert.False(russia.Has("NoSuchKey"));
+    }
+
+    [Fact]
+    public void EveryKeyTheCodeUsesHasAWorkingTextInEachShippedLanguage()
+    {
+        var keys = typeof(UiKeys).GetFields(BindingFlags.Public | BindingFlags.Static)
+            .Concat(typeof(UiStrings).GetFields(BindingFlags.Public | BindingFlags.Static))
+            .Where(field => field.IsLiteral).Select(field => (string)field.GetRawConstantValue()!)
+            .Concat(UiKeys.Countries.Select(UiKeys.ForCountry)).Concat(UiKeys.Sections.Select(UiKeys.ForSection))
+            .Concat(UiKeys.IdsReasonCodes.Select(UiKeys.ForIdsReason)).Concat(UiKeys.NormsErrorCodes.Select(UiKeys.ForError))
+            .ToList();
+        foreach (var language in new[] { "en", "ru", "sv" })
+        {
+            var strings = new UiStrings(LanguageCode.Parse(language));
+            Assert.Empty(keys.Where(key => !strings.Has(key)));
+            foreach (var key in keys) strings.Format(key, 1, 2, 3, 4, 5);
+        }
+    }
+
+    [Fact]
+    public void ConsentIsGivenWithdrawnAndAskedAgainAfterTheWordingChanges()
+    {
+        IConsent consent = new ConsentStore(settings);
+        Assert.False(consent.IsGiven);
+        Assert.True(consent.Give());
+        Assert.True(new ConsentStore(settings).IsGiven);
+
+        consent.Withdraw();
+        Assert.False(new ConsentStore(settings).IsGiven);
+        Assert.Equal("withdrawn", settings.Read("consent"));
+
+        settings.Write("consent", "given-v" + (ConsentStore.CurrentVersion - 1));
+        Assert.False(new ConsentStore(settings).IsGiven);
+    }
+
+    [Fact]
+    public void TheLogIsWrittenAsJsonLinesAndRolledByDayAndSize()
+    {
+        var path = Path.Combine(settings.Folder, "caltania.log");
+        var log = new Log("caltania-ru", new RollingFileSink(path, 7, 1000));
+        log.Info(new LogEvent(1000, "runtime.started"), "started", ("language", "ru"));
+        var first = Assert.Single(File.ReadAllLines(path));
+        Assert.Contains("\"event_name\":\"runtime.started\"", first);
+        Assert.Contains("\"language\":\"ru\"", first);
+
+        File.SetLastWriteTimeUtc(path, DateTime.UtcNow.AddDays(-1));
+        log.Info(new LogEvent(1001, "export.done"), "today");
+        Assert.Contains("today", Assert.Single(File.ReadAllLines(path)));
+        var yesterday = Assert.Single(Directory.GetFiles(settings.Folder, "caltania-*.log"));
+        Assert.Equal(first, Assert.Single(File.ReadAllLines(yesterday)));
+
+        File.SetLastWriteTimeUtc(yesterday, DateTime.UtcNow.AddDays(-8));
+        log.Info(new LogEvent(1002, "export.sectionFailed"), new string('x', 900));
+        Assert.Contains("export.sectionFailed", Assert.Single(File.ReadAllLines(path)));
+        Assert.Contains("today", File.ReadAllText(Assert.Single(Directory.GetFiles(settings.Folder, "caltania-*.log"))));
+    }
+
+    [Fact]
+    public void TheNormsMarketDefaultsToOneWithASetByRegionThenLanguage()
+    {
+        var markets = NormsMarkets.For(BimMarkets.Sweden.Platform);
+        Assert.Equal("de", NormsMarkets.Default(markets, _ => true, "DE", "sv"));
+        Assert.Equal("nb", NormsMarkets.Default(markets, market => market == "nb", "DE", "nn"));
+        Assert.Equal("gb", NormsMarkets.Default(markets, _ => true, "UK", null));
+        Assert.Equal("se", NormsMarkets.Default(markets, market => market == "nb", "CH", "de"));
+        Assert.Equal("kz", NormsMarkets.Default(NormsMarkets.For(BimMarkets.Russia.Platform), _ => true, null, "kk"));
+    }
+}
