@@ -54,4 +54,45 @@ internal readonly struct ScalarValue
     {
         return new ScalarValue(ScalarKind.Boolean, string.Empty, 0d, 0L, flag);
     }
+
+    /// <summary>An array seen as a read-only list.</summary>
+    internal sealed class ArraySequence<T> : IReadOnlyList<T>
+    {
+        private readonly T[] items;
+
+        public ArraySequence(T[] items)
+        {
+            this.items = items;
+        }
+
+        public int Count => items.Length;
+
+        public T this[int index] => items[index];
+
+        public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)items).GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>One item seen as a read-only list.</summary>
+    internal sealed class ReadOnlyListWrapper<T> : IReadOnlyList<T>
+    {
+        private readonly T item;
+
+        public ReadOnlyListWrapper(T item)
+        {
+            this.item = item;
+        }
+
+        public int Count => 1;
+
+        public T this[int index] => index == 0 ? item : throw new ArgumentOutOfRangeException(nameof(index));
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            yield return item;
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
 }

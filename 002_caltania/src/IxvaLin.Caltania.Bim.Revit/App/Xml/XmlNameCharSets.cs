@@ -71,9 +71,9 @@ internal static class XmlNameCharSets {
         (int)0xFDF0, (int)0xFFFD
     }));
 
-    public static RangeSet FromCurrentNames => ForName(StringTable.CurrentNameKey())!;
+    public static RangeSet FromCurrentNames() => ForName(StringTable.CurrentNameKey())!;
 
-    public static RangeSet FromCurrentNameCache =>
+    public static RangeSet FromCurrentNameCache() =>
         s_categoryCache.GetOrAdd(StringTable.CombinedNameKey(), static _ =>
             ForName(StringTable.ComponentName1())!.Union(ForName(StringTable.ComponentName2())!)
                                                   .Union(ForName(StringTable.ComponentName3())!)
