@@ -32,16 +32,16 @@ namespace App.Xml
 
         private static bool MatchesSimple(string expected, [In] ref ScalarValue value)
         {
-            switch (value.Kind())
+            switch (value.Kind)
             {
                 case ScalarKind.Text:
-                    return string.Equals(expected, value.Text(), StringComparison.Ordinal);
+                    return string.Equals(expected, value.Text, StringComparison.Ordinal);
                 case ScalarKind.Number:
-                    return DecimalNumber.TryParse(expected, out var number) && ApproximatelyEqual(number, DecimalNumber.FromDouble(value.Number()));
+                    return DecimalNumber.TryParse(expected, out var number) && ApproximatelyEqual(number, DecimalNumber.FromDouble(value.Number));
                 case ScalarKind.Integer:
-                    return ValueParser.TryParseInteger(expected, out var integer) && integer == value.Integer();
+                    return ValueParser.TryParseInteger(expected, out var integer) && integer == value.Integer;
                 case ScalarKind.Boolean:
-                    return ValueParser.TryParseBoolean(expected, out var flag) && flag == value.Flag();
+                    return ValueParser.TryParseBoolean(expected, out var flag) && flag == value.Flag;
                 default:
                     return false;
             }
@@ -49,7 +49,7 @@ namespace App.Xml
 
         internal static bool ApproximatelyEqual(DecimalNumber left, DecimalNumber right)
         {
-            if (left.IsFinite() && right.IsFinite())
+            if (left.IsFinite && right.IsFinite)
             {
                 DecimalNumber tolerance = left.Abs().ShiftExponent(-6) + AbsoluteTolerance;
                 return DecimalNumber.Compare(left - tolerance, right) <= 0 && DecimalNumber.Compare(right, left + tolerance) <= 0;
@@ -77,11 +77,11 @@ namespace App.Xml
             }
             if (restriction.Patterns.Count > 0)
             {
-                if (value.Kind() != ScalarKind.Text)
+                if (value.Kind != ScalarKind.Text)
                 {
                     return false;
                 }
-                string text = value.Text();
+                string text = value.Text;
                 if (!restriction.A().Any((CharDfa pattern) => pattern.Matches(text)))
                 {
                     return false;
@@ -132,11 +132,11 @@ namespace App.Xml
             }
             if (restriction.e())
             {
-                if (value.Kind() != ScalarKind.Text)
+                if (value.Kind != ScalarKind.Text)
                 {
                     return false;
                 }
-                int length = ValueParser.CountCodePoints(value.Text());
+                int length = ValueParser.CountCodePoints(value.Text);
                 if (restriction.c() >= 0 && length != restriction.c())
                 {
                     return false;
@@ -155,16 +155,16 @@ namespace App.Xml
 
         private static bool TryGetNumber([In] ref ScalarValue value, out DecimalNumber number)
         {
-            switch (value.Kind())
+            switch (value.Kind)
             {
                 case ScalarKind.Number:
-                    number = DecimalNumber.FromDouble(value.Number());
-                    return !number.IsNaN();
+                    number = DecimalNumber.FromDouble(value.Number);
+                    return !number.IsNaN;
                 case ScalarKind.Integer:
-                    number = DecimalNumber.FromLong(value.Integer());
+                    number = DecimalNumber.FromLong(value.Integer);
                     return true;
                 case ScalarKind.Text:
-                    return DecimalNumber.TryParse(value.Text(), out number) && !number.IsNaN();
+                    return DecimalNumber.TryParse(value.Text, out number) && !number.IsNaN;
                 default:
                     number = default(DecimalNumber);
                     return false;

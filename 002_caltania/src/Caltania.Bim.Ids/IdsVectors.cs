@@ -21,7 +21,7 @@ namespace Caltania.Bim.Ids
             {
                 case "pattern":
                     try { return CharDfa.Compile(condition).Matches(value) ? "match" : "fail"; }
-                    catch (PatternSyntaxException ex) { return "invalid " + ex.ErrorText(); }
+                    catch (PatternSyntaxException ex) { return "invalid " + ex.ErrorText; }
                 case "value":
                     {
                         (var bounds, string conditionSyntax) = IdsDocumentParser.ParseValue(condition, IdsLimits.Default);

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Caltania.Bim;
-using Annotations;
+using BigDecimal = App.Xml.DecimalNumber;
+using DfaMatcher = App.Xml.CharDfa;
 
 namespace Caltania.Bim.Ids;
 
@@ -144,6 +145,30 @@ public sealed class IdsRestriction : IdsValue {
     internal void SetSignificantDigits(int value) {
         significantDigits = value;
     }
+
+    private int lengthBound = -1;
+    private int minLengthBound = -1;
+    private int maxLengthBound = -1;
+
+    // The names the App.Xml parser and matcher use for the parsed facets.
+    internal void SetParsedMinInclusive(BigDecimal? value) => SetMinInclusiveBound(value);
+    internal void SetParsedMinExclusive(BigDecimal? value) => SetMinExclusiveBound(value);
+    internal void SetParsedMaxInclusive(BigDecimal? value) => SetMaxInclusiveBound(value);
+    internal void SetParsedMaxExclusive(BigDecimal? value) => SetMaxExclusiveBound(value);
+    internal void SetParsedLength(int value) => lengthBound = value;
+    internal void SetParsedMinLength(int value) => minLengthBound = value;
+    internal void SetParsedMaxLength(int value) => maxLengthBound = value;
+    internal void SetCompiledPatterns(List<DfaMatcher> value) => SetRules(value);
+    internal IReadOnlyList<DfaMatcher> A() => GetRules();
+    internal BigDecimal? a() => GetMinInclusiveBound();
+    internal BigDecimal? B() => GetMinExclusiveBound();
+    internal BigDecimal? b() => GetMaxInclusiveBound();
+    internal BigDecimal? C() => GetMaxExclusiveBound();
+    internal int c() => lengthBound;
+    internal int D() => minLengthBound;
+    internal int d() => maxLengthBound;
+    internal bool E() => HasNumericFacets();
+    internal bool e() => HasLengthFacets();
 
     /// <summary>Whether any numeric bound is declared.</summary>
     internal bool HasNumericFacets() {

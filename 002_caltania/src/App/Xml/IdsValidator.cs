@@ -54,7 +54,7 @@ internal sealed class IdsValidator {
     }
     private bool MatchesEntity(Caltania.Bim.Ids.IdsEntityFacet facet, Caltania.Bim.Ids.V1.ElementView element) {
         bool matches = IdsMatcher.MatchesText(facet.Name, element.IfcClass);
-        if (!matches && this.modelIndex.IsDefaultSchema()) {
+        if (!matches && this.modelIndex.IsDefaultSchema) {
             Caltania.Bim.Ids.V1.ElementView? typeElement = this.modelIndex.FindTypeElement(element);
             if (typeElement != null) {
                 matches = IdsMatcher.MatchesText(facet.Name, StripTypeSuffix(typeElement.IfcClass));
@@ -120,10 +120,10 @@ internal sealed class IdsValidator {
                 scalar = ScalarValue.FromText(value.Text);
                 return true;
             case Caltania.Bim.Ids.V1.ValueView.KindOneofCase.Real:
-                scalar = ScalarValue.FromNumber(this.modelIndex.Units().ToSi(value.Real, value.DataType, value.Unit));
+                scalar = ScalarValue.FromNumber(this.modelIndex.Units.ToSi(value.Real, value.DataType, value.Unit));
                 return true;
             case Caltania.Bim.Ids.V1.ValueView.KindOneofCase.Integer:
-                scalar = Caltania.Bim.Ids.Checking.UnitResolver.HasUnit(value.DataType) ? ScalarValue.FromNumber(this.modelIndex.Units().ToSi(value.Integer, value.DataType, value.Unit)) : ScalarValue.FromInteger(value.Integer);
+                scalar = Caltania.Bim.Ids.Checking.UnitResolver.HasUnit(value.DataType) ? ScalarValue.FromNumber(this.modelIndex.Units.ToSi(value.Integer, value.DataType, value.Unit)) : ScalarValue.FromInteger(value.Integer);
                 return true;
             case Caltania.Bim.Ids.V1.ValueView.KindOneofCase.Boolean:
                 scalar = ScalarValue.FromBoolean(value.Boolean);
@@ -396,7 +396,7 @@ internal sealed class IdsValidator {
     }
     private Caltania.Bim.Ids.V1.FoundValue DescribeEntity(Caltania.Bim.Ids.IdsEntityFacet facet, Caltania.Bim.Ids.V1.ElementView element) {
         bool matches = IdsMatcher.MatchesText(facet.Name, element.IfcClass);
-        if (!matches && this.modelIndex.IsDefaultSchema()) {
+        if (!matches && this.modelIndex.IsDefaultSchema) {
             Caltania.Bim.Ids.V1.ElementView? typeElement = this.modelIndex.FindTypeElement(element);
             if (typeElement != null) {
                 matches = IdsMatcher.MatchesText(facet.Name, StripTypeSuffix(typeElement.IfcClass));
@@ -621,8 +621,8 @@ internal sealed class IdsValidator {
     }
     private string FormatValue(Caltania.Bim.Ids.V1.ValueView value) => value.KindCase switch {
         Caltania.Bim.Ids.V1.ValueView.KindOneofCase.Text => value.Text,
-        Caltania.Bim.Ids.V1.ValueView.KindOneofCase.Real => DecimalNumber.FromDouble(this.modelIndex.Units().ToSi(value.Real, value.DataType, value.Unit)).ToPlainString(),
-        Caltania.Bim.Ids.V1.ValueView.KindOneofCase.Integer => Caltania.Bim.Ids.Checking.UnitResolver.HasUnit(value.DataType) ? DecimalNumber.FromDouble(this.modelIndex.Units().ToSi(value.Integer, value.DataType, value.Unit)).ToPlainString() : value.Integer.ToString(System.Globalization.CultureInfo.InvariantCulture),
+        Caltania.Bim.Ids.V1.ValueView.KindOneofCase.Real => DecimalNumber.FromDouble(this.modelIndex.Units.ToSi(value.Real, value.DataType, value.Unit)).ToPlainString(),
+        Caltania.Bim.Ids.V1.ValueView.KindOneofCase.Integer => Caltania.Bim.Ids.Checking.UnitResolver.HasUnit(value.DataType) ? DecimalNumber.FromDouble(this.modelIndex.Units.ToSi(value.Integer, value.DataType, value.Unit)).ToPlainString() : value.Integer.ToString(System.Globalization.CultureInfo.InvariantCulture),
         Caltania.Bim.Ids.V1.ValueView.KindOneofCase.Boolean => value.Boolean ? StringTable.ResourceString968() : StringTable.ResourceString967(),
         Caltania.Bim.Ids.V1.ValueView.KindOneofCase.Unknown => StringTable.ResourceString1859(),
         Caltania.Bim.Ids.V1.ValueView.KindOneofCase.Items => JoinDistinct(value.Items.Items.Select(this.FormatValue), false),

@@ -83,11 +83,11 @@ public sealed class IdsSpecification
     public int EndLine => _endLine;
     public Bim.Ids.V1.ConditionStatus ApplicabilityStatus =>
         _applicability.FirstOrDefault(static facet
-            => facet.Status != Bim.Ids.V1.ConditionStatus.Matched)?.Status
-        ?? Bim.Ids.V1.ConditionStatus.Matched;
+            => facet.Status != Bim.Ids.V1.ConditionStatus.Checked)?.Status
+        ?? Bim.Ids.V1.ConditionStatus.Checked;
     public string ApplicabilityReason =>
         _applicability.FirstOrDefault(static facet
-            => facet.Status != Bim.Ids.V1.ConditionStatus.Matched)?.Reason
+            => facet.Status != Bim.Ids.V1.ConditionStatus.Checked)?.Reason
         ?? string.Empty;
 }
 
@@ -99,7 +99,7 @@ public abstract class IdsFacet
     private readonly int _line;
     private readonly int _endLine;
     private Bim.Ids.V1.ConditionStatus _status =
-        Bim.Ids.V1.ConditionStatus.Matched;
+        Bim.Ids.V1.ConditionStatus.Checked;
     private string _reason = string.Empty;
 
     private protected IdsFacet(
@@ -135,7 +135,7 @@ public abstract class IdsFacet
     internal void SetStatus(Bim.Ids.V1.ConditionStatus status, string reason)
     {
         if (Status == Bim.Ids.V1.ConditionStatus.Invalid
-            || (Status == status && Status != Bim.Ids.V1.ConditionStatus.Matched))
+            || (Status == status && Status != Bim.Ids.V1.ConditionStatus.Checked))
         {
             return;
         }

@@ -200,13 +200,3 @@ public sealed class IdsLimits
 
     public int MaxElementsPerSpecification { get; set; } = 100000;
 }
-
-/// <summary>The options a check runs with.</summary>
-public sealed class IdsCheckOptions
-{
-    public IdsSource Source { get; set; } = IdsSource.File;
-
-    public string IdsVersion { get; set; } = string.Empty;
-
-    public IdsLimits Limits { get; set; } = IdsLimits.Default;
-}

@@ -186,7 +186,7 @@ internal static class IdsDocumentParser
         if (invalidOccurrences)
         {
             var unknownOccurrences = new IdsEntityFacet(new IdsSimpleValue(string.Empty), null, string.Empty, LineOf(element), LineOf(element));
-            unknownOccurrences.AddCondition(ConditionStatus.Invalid, "ids_grammar");
+            unknownOccurrences.SetStatus(ConditionStatus.Invalid, "ids_grammar");
             applicability.Insert(0, unknownOccurrences);
         }
 
@@ -335,8 +335,8 @@ internal static class IdsDocumentParser
 
         if (errorCode.Length > 0)
         {
-            facet.AddCondition(
-                errorCode.StartsWith("ids_limit", StringComparison.Ordinal) ? ConditionStatus.ExceedsLimit : ConditionStatus.Invalid,
+            facet.SetStatus(
+                errorCode.StartsWith("ids_limit", StringComparison.Ordinal) ? ConditionStatus.Unsupported : ConditionStatus.Invalid,
                 errorCode);
         }
 
@@ -512,7 +512,7 @@ internal static class IdsDocumentParser
         }
         catch (PatternSyntaxException syntaxError)
         {
-            return (null, syntaxError.ErrorText());
+            return (null, syntaxError.ErrorText);
         }
     }
 
@@ -523,7 +523,7 @@ internal static class IdsDocumentParser
             return null;
         }
 
-        if (DecimalNumber.TryParse(text, out var parsed) && !parsed.IsNaN())
+        if (DecimalNumber.TryParse(text, out var parsed) && !parsed.IsNaN)
         {
             return parsed;
         }
