@@ -105,6 +105,23 @@ public class IdsTests
         Assert.NotEqual(IdsVerdict.Fail, IdsVerdicts.Of(load.Document.Specifications[0], results.Specifications[0]));
     }
 
+    [Fact]
+    public void APartOfFacetFollowsTheSpatialContainmentOfTheElement()
+    {
+        var ids = "<ids xmlns=\"http://standards.buildingsmart.org/IDS\"><info><title>Storeys</title></info><specifications>"
+            + "<specification name=\"Walls stand on a storey\" ifcVersion=\"IFC4\"><applicability><entity><name><simpleValue>IFCWALL</simpleValue></name></entity></applicability>"
+            + "<requirements><partOf relation=\"IFCRELCONTAINEDINSPATIALSTRUCTURE\"><entity><name><simpleValue>IFCBUILDINGSTOREY</simpleValue></name></entity></partOf></requirements>"
+            + "</specification></specifications></ids>";
+        var model = Model();
+        model.Elements.Add(new ElementView { Key = "storey-1", IfcClass = "IFCBUILDINGSTOREY" });
+        model.Elements[1].Relations.Add(new RelationView { Kind = RelationKind.ContainedIn, TargetKey = "storey-1" });
+
+        var load = IdsEngine.Load(Encoding.UTF8.GetBytes(ids), new IdsAuditorProxy());
+        var results = IdsEngine.Check(load.Document, model);
+        var walls = results.Specifications[0].Elements.ToDictionary(e => e.Key, e => e.Outcomes.Single());
+        Assert.Equal((RequirementOutcome.Match, RequirementOutcome.Empty), (walls["wall-1"], walls["wall-2"]));
+    }
+
     [Theory]
     [InlineData("[A-Z]{2}-\\d+", "AB-12", "match")]
     [InlineData("[A-Z]{2}-\\d+", "Ab-12", "fail")]

@@ -317,7 +317,7 @@ internal static class IdsDocumentParser
                     }
 
                     var relation = Attribute(element, "relation");
-                    if (relation.Length > 0 && relation is not ("IFCSPATIALCONTAINER" or "IFCFILLSELEMENT" or "IFCVOIDSELEMENT" or "IFCASSEMBLEDINTO" or "IFCASSEMBLESINTO"))
+                    if (relation.Length > 0 && relation is not (IdsPartOfFacet.Aggregates or IdsPartOfFacet.AssignsToGroup or IdsPartOfFacet.ContainedInSpatialStructure or IdsPartOfFacet.Nests or IdsPartOfFacet.VoidsOrFills))
                     {
                         errorCode = "ids_grammar";
                     }
