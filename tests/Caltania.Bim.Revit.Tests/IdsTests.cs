@@ -75,6 +75,26 @@ public class IdsTests
     }
 
     [Fact]
+    public void WithClassNameCaseCompatibilityMixedCaseClassNamesAreUppercasedAndCounted()
+    {
+        var text = Encoding.UTF8.GetString(File("walls-and-doors.ids")).Replace("IFCDOOR", "IfcDoor").Replace("IFCWALL", "IfcWall");
+        var strict = IdsEngine.Load(Encoding.UTF8.GetBytes(text));
+        Assert.Empty(IdsEngine.Check(strict.Document, Model()).Specifications[0].Elements);
+
+        var load = IdsEngine.Load(Encoding.UTF8.GetBytes(text), null, null, IdsCompatibility.ClassNameCase);
+        Assert.Equal(("ClassNameCaseFixed", 2), (load.Warnings.Single().Code, load.Warnings.Single().Count));
+        Assert.Equal(1, IdsEngine.Check(load.Document, Model()).Specifications[0].ApplicableCount);
+    }
+
+    [Fact]
+    public void ThePropertyScopeHoldsForThePropertiesThatTheFileNames()
+    {
+        var scope = IdsEngine.PropertyScope(IdsEngine.Load(File("walls-and-doors.ids")).Document);
+        Assert.True(scope("Pset_WallCommon", "FireRating"));
+        Assert.False(scope("Pset_WallCommon", "Width"));
+    }
+
+    [Fact]
     public void AMalformedOrStructurallyBrokenFileIsRefusedWithItsReason()
     {
         var broken = IdsEngine.Load(Encoding.UTF8.GetBytes("<ids xmlns=\"http://standards.buildingsmart.org/IDS\"><specifications>"));
