@@ -111,6 +111,15 @@ public class IdsTests
     }
 
     [Fact]
+    public void AnAuditFindingMarksTheRequirementsOfItsSpecificationInvalid()
+    {
+        var text = Encoding.UTF8.GetString(File("walls-and-doors.ids")).Replace("name=\"Walls are fire rated and thick enough\" ifcVersion=\"IFC4\"", "name=\"Walls\" ifcVersion=\"IFC5\"");
+        var load = IdsEngine.Load(Encoding.UTF8.GetBytes(text), new IdsAuditorProxy());
+        Assert.All(load.Document.Specifications[1].Requirements, facet => Assert.Equal(ConditionStatus.Invalid, facet.Status));
+        Assert.Equal(ConditionStatus.Checked, load.Document.Specifications[0].Requirements[0].Status);
+    }
+
+    [Fact]
     public void GrammarFaultsMarkTheirFacetInvalidAndTheSpecificationIsNotFailed()
     {
         var text = Encoding.UTF8.GetString(File("walls-and-doors.ids"))
