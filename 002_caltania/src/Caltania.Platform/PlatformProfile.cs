@@ -18,9 +18,7 @@ public sealed class PlatformProfile
     public LanguageCode DefaultLanguage { get; init; }
 
     /// <summary>The language entry of <see cref="DefaultLanguage"/>.</summary>
-    public CaltaniaLanguage DefaultLanguageEntry =>
-        Languages.FirstOrDefault(language => language.Code == DefaultLanguage)
-        ?? CaltaniaLanguage.Of(DefaultLanguage.Value);
+    public CaltaniaLanguage DefaultLanguageEntry => Languages.First(language => language.Code == DefaultLanguage);
 
     /// <summary>The product's web application; the backend's routes are relative to it.</summary>
     public Uri AppUrl { get; init; } = null!;
