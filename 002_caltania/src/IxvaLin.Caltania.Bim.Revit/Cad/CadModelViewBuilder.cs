@@ -108,7 +108,7 @@ public static class CadModelViewBuilder
             {
                 view.Relations.Add(new RelationView          // the assembly-part chain from the spatial tree
                 {
-                    Kind = schemaKind.IfcClass() == "IFCSPACE" ? RelationKind.ContainedInSpace : RelationKind.ContainedInStorey,
+                    Kind = RelationKind.ContainedIn,
                     TargetKey = element.LevelKey,
                 });
             }

@@ -15,7 +15,7 @@ namespace Resources
         public static string lg() => "name";
         public static string lJ() => "#";
         public static string lZ() => "PredefinedType";
-        public static string ResourceString1253() => "Type";
+        public static string ResourceString1253() => "TYPE";
         public static string Mm() => "NOTDEFINED";
         public static string Mx() => "IFC2X3";
         public static string mD() => "' is missing.";
@@ -44,7 +44,7 @@ namespace Resources
         public static string rq() => "ids_pattern_block";
         public static string ResourceString1854() => "USERDEFINED";
         public static string rR() => ResourceString1854();
-        public static string ResourceString1855() => "Style";
+        public static string ResourceString1855() => "STYLE";
         public static string ResourceString1856() => "IfcPropertyReferenceValue";
         public static string ResourceString1857() => "IfcComplexProperty";
         public static string ResourceString1858() => "IfcPhysicalComplexQuantity";

@@ -200,12 +200,12 @@ public sealed class CadMapping
         else if (kind == Resources.StringTable.lk())
         {
             Properties.Add(new CadPropertyRule(
-                Block(1), Block(2), StandardClass(Block(3)), Scope(Block(4)), Names(Block(5)), Sources(Block(6)), false));
+                Block(1), Block(2), StandardClass(Block(3)), Scope(Block(4)), Names(Block(5)), ParseSources(Block(6)), false));
         }
         else if (kind == Resources.StringTable.lL())
         {
             var corpus = cells.Length > 5 ? Names(cells[5]) : null;
-            Attributes.Add(new CadAttributeRule(Block(1), StandardClass(Block(2)), Scope(Block(3)), Sources(Block(4)), corpus));
+            Attributes.Add(new CadAttributeRule(Block(1), StandardClass(Block(2)), Scope(Block(3)), ParseSources(Block(4)), corpus));
         }
         else if (kind == Resources.StringTable.ll())
         {
@@ -213,11 +213,11 @@ public sealed class CadMapping
         }
         else if (kind == Resources.StringTable.lM())
         {
-            Classifications.Add(new CadClassificationRule(Block(1), Sources(Block(2))));
+            Classifications.Add(new CadClassificationRule(Block(1), ParseSources(Block(2))));
         }
         else if (kind == Resources.StringTable.lm())
         {
-            var list = Sources(Block(2));
+            var list = ParseSources(Block(2));
             var target = Block(1);
             List<CadSource> overrides;
             if (target == Resources.StringTable.lK())
@@ -287,7 +287,7 @@ public sealed class CadMapping
         ? new HashSet<string>(StringComparer.Ordinal)
         : new HashSet<string>(s.Split(',').Select(part => part.Trim().ToUpperInvariant()).Where(part => part.Length > 0), StringComparer.Ordinal);
 
-    private static List<CadSource> Sources(string s)
+    private static List<CadSource> ParseSources(string s)
     {
         var result = new List<CadSource>();
         foreach (var item in s.Split('|'))

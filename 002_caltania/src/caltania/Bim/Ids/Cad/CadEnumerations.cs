@@ -37,7 +37,11 @@ public enum CadSourceKind
 	/// <summary>
 	///   <para>按 GUID 找。</para>
 	/// </summary>
-	Guid
+	Guid,
+	/// <summary>
+	///   <para>A status the adapter works out rather than reads.</para>
+	/// </summary>
+	Status
 }
 
 /// <summary>

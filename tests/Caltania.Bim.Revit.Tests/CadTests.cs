@@ -1,0 +1,98 @@
+using Caltania.Bim.Ids;
+using Caltania.Bim.Ids.Cad;
+using Caltania.Bim.Ids.V1;
+using IdsAuditSupport;
+
+namespace Caltania.Bim.Revit.Tests;
+
+public class CadTests
+{
+    private const string UserPropertySets = """
+        <PropertySets>
+          <PropertySet Name="Acme_WallData" Type="I" Classes="IfcWall">
+            <Property Name="Finish" DataType="Label" Parameter="Acme Finish" />
+          </PropertySet>
+          <PropertySet Name="Acme_SpaceData" Type="I" Classes="IfcSpace">
+            <Property Name="Occupancy" DataType="Count" Parameter="builtin:SPACE_PEOPLE" />
+          </PropertySet>
+        </PropertySets>
+        """;
+
+    // The default Revit mapping that ships with the add-in, with the user's property sets added, as the add-in joins them.
+    private static CadMapping Mapping()
+    {
+        using var stream = typeof(CadMapping).Assembly.GetManifestResourceStream("Caltania.Bim.Revit.Ids.ids-revit-map.txt")!;
+        return CadMapping.Parse(new StreamReader(stream).ReadToEnd()).With(UserDefinedPropertySets.Parse(UserPropertySets));
+    }
+
+    private static CadElement Element(string key, string category, bool isType = false, string typeKey = "", string host = "",
+        params (string BuiltIn, string Name, CadValue Value)[] parameters)
+    {
+        var element = new CadElement(key, key.GetHashCode().ToString(), category) { IsType = isType, TypeKey = typeKey, HostKey = host, LevelKey = isType ? "" : "level-1" };
+        foreach (var (builtIn, name, value) in parameters) element.Parameters.Add(new CadParameter(builtIn, name, "", value));
+        return element;
+    }
+
+    // What the element exporter does for each Revit element: the category's class rule is the template, the export
+    // parameters give the PredefinedType, and the class found is set on the occurrence and on its type.
+    private static void Classify(CadMapping mapping, IfcExportVersion version, CadElement occurrence, CadElement? type,
+        string? predefined = null, string? typePredefined = null)
+    {
+        var rule = mapping.ClassOf(occurrence.Category)!;
+        var facts = new ExportClassFacts
+        {
+            Category = occurrence.Category,
+            Template = new ExportCategoryInfo(true, rule.IfcClass, rule.PredefinedType),
+            PredefinedType = predefined,
+            TypePredefinedType = typePredefined,
+        };
+        occurrence.Export = IfcExportClassifier.Classify(facts, version, c => mapping.ExportDefaults.TryGetValue(c, out var d) ? d : null);
+        if (type != null) type.Export = occurrence.Export;
+    }
+
+    private static string Attribute(ElementView element, string name) => element.Attributes.Single(a => a.Name == name).Value.Text;
+
+    [Fact]
+    public void ACadModelBecomesAModelViewWhoseClassesTypesAndValuesTheIdsEngineChecks()
+    {
+        var mapping = Mapping();
+        var version = IfcExportVersion.Find("IFC4RV")!;
+        var wallType = Element("wall-type", "OST_Walls", isType: true, parameters:
+            [("$TypeName", "", CadValue.OfText("Generic 200")), ("HEAT_TRANSFER_COEFFICIENT", "", CadValue.OfReal(0.35))]);
+        var wall = Element("wall", "OST_Walls", typeKey: "wall-type", parameters:
+            [("$Name", "", CadValue.OfText("Basic Wall:Generic 200:1001")), ("FIRE_RATING", "", CadValue.OfText("REI60")),
+             ("", "Acme Finish", CadValue.OfText("Plaster")), ("WALL_STRUCTURAL", "", CadValue.OfBoolean(true))]);
+        var doorType = Element("door-type", "OST_Doors", isType: true);
+        var door = Element("door", "OST_Doors", typeKey: "door-type", host: "wall-type", parameters:
+            [("WIDTH", "", CadValue.OfReal(0.8, "IFCLENGTHMEASURE")), ("FIRE_RATING", "", CadValue.OfText("EI30"))]);
+        var space = Element("space", "OST_Rooms", parameters:
+            [("ROOM_NUMBER", "", CadValue.OfText("101")), ("ROOM_NAME", "", CadValue.OfText("Office")),
+             ("SPACE_PEOPLE", "", CadValue.OfInteger(12))]);
+        Classify(mapping, version, wall, wallType, predefined: "solidwall");
+        Classify(mapping, version, door, doorType, typePredefined: "gate");
+        Classify(mapping, version, space, null, predefined: "Internal");
+        var spatial = new CadSpatial("project", "Demo") { Levels = { new CadLevel("level-1", "311", "Level 1", 0) } };
+
+        var model = CadModelViewBuilder.Build([wallType, wall, doorType, door, space], mapping, spatial, schema: version.Schema);
+
+        var byKey = model.Elements.ToDictionary(e => e.Key);
+        Assert.Equal(("IFCWALL", "SOLIDWALL", "wall-type"), (byKey["wall"].IfcClass, Attribute(byKey["wall"], "PredefinedType"), byKey["wall"].TypeKey));
+        Assert.Equal(("IFCWALLTYPE", "SOLIDWALL"), (byKey["wall-type"].IfcClass, Attribute(byKey["wall-type"], "PredefinedType")));
+        Assert.Equal(("IFCDOOR", "GATE"), (byKey["door"].IfcClass, Attribute(byKey["door"], "PredefinedType")));
+        Assert.Equal(("IFCDOORTYPE", "GATE"), (byKey["door-type"].IfcClass, Attribute(byKey["door-type"], "PredefinedType")));
+        Assert.Equal(("IFCSPACE", "INTERNAL", "101"), (byKey["space"].IfcClass, Attribute(byKey["space"], "PredefinedType"), Attribute(byKey["space"], "Name")));
+        Assert.Equal(0.35, byKey["wall-type"].PropertySets.Single(s => s.Name == "Pset_WallCommon").Properties.Single().Values[0].Real);
+        Assert.True(byKey["wall"].PropertySets.Single(s => s.Name == "Pset_WallCommon").Properties.Single(p => p.Name == "LoadBearing").Values[0].Boolean);
+        Assert.Equal(RelationKind.Fills, byKey["door"].Relations.Single(r => r.TargetKey == "door-opening").Kind);
+
+        var load = IdsEngine.Load(System.IO.File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Data", "Cad", "cad-model.ids")), new IdsAuditorProxy());
+        var found = new IdsFoundValues();
+        var results = IdsEngine.Check(load.Document, model, found: found);
+
+        Assert.Equal(IdsVerdict.Pass, IdsVerdicts.Of(load.Document.Specifications[0], results.Specifications[0]));
+        Assert.Equal(IdsVerdict.Fail, IdsVerdicts.Of(load.Document.Specifications[1], results.Specifications[1]));
+        Assert.Equal(IdsVerdict.Pass, IdsVerdicts.Of(load.Document.Specifications[2], results.Specifications[2]));
+        var width = found.Elements.Single(e => e.Key == "door").Found.Single();
+        Assert.Equal((FoundKind.Value, "0.8"), (width.Kind, width.Value));
+    }
+}
