@@ -95,4 +95,80 @@ public class CadTests
         var width = found.Elements.Single(e => e.Key == "door").Found.Single();
         Assert.Equal((FoundKind.Value, "0.8"), (width.Kind, width.Value));
     }
+
+    private static string Describe(ExportClass? c) =>
+        c is null ? "none" : string.Join(" ", c.IfcClass, c.TypeClass, c.PredefinedType, c.TypePredefinedType, c.FromParameters);
+
+    [Fact]
+    public void TheClassifierFollowsTheExportersRulesPerVersion()
+    {
+        var ifc4 = IfcExportVersion.Find("ifc4rv")!;
+        var ifc2x3 = IfcExportVersion.Default;
+        ExportCategoryInfo Template(string ifcClass, string predefined = "") => new(true, ifcClass, predefined);
+
+        // An export-as parameter names the type and its PredefinedType; the class comes from the parameters.
+        Assert.Equal("IFCDOOR IFCDOORTYPE GATE GATE True",
+            Describe(IfcExportClassifier.Classify(new ExportClassFacts { Template = Template("IfcWall"), ExportAs = "IfcDoorType.gate" }, ifc4)));
+        // A PredefinedType the class does not list falls back to NOTDEFINED.
+        Assert.Equal("IFCSLAB IFCSLABTYPE NOTDEFINED NOTDEFINED False",
+            Describe(IfcExportClassifier.Classify(new ExportClassFacts { Template = Template("IFCSLAB", "CEILING") }, ifc4)));
+        // A structural beam left as a proxy becomes a beam.
+        Assert.Equal("IFCBEAM IFCBEAMTYPE BEAM BEAM False",
+            Describe(IfcExportClassifier.Classify(new ExportClassFacts { Template = Template("IfcBuildingElementProxy"), StructuralType = "Beam" }, ifc4)));
+        // IFC4 has no StandardCase classes; IFC2x3 re-classes an axis-extruded wall and has no wall PredefinedType.
+        Assert.Equal("IFCWALL IFCWALLTYPE NOTDEFINED NOTDEFINED False",
+            Describe(IfcExportClassifier.Classify(new ExportClassFacts { Template = Template("IfcWallStandardCase") }, ifc4)));
+        Assert.Equal("IFCWALLSTANDARDCASE IFCWALLTYPE  NOTDEFINED False",
+            Describe(IfcExportClassifier.Classify(new ExportClassFacts { Template = Template("IfcWall"), AxisExtrusionWall = true }, ifc2x3)));
+        // IFC2x3 writes doors with door styles, and a space heater as a flow terminal.
+        Assert.Equal("IFCDOOR IFCDOORSTYLE   False",
+            Describe(IfcExportClassifier.Classify(new ExportClassFacts { Template = Template("IfcDoor") }, ifc2x3)));
+        Assert.Equal("IFCFLOWTERMINAL IFCSPACEHEATERTYPE  CONVECTOR False",
+            Describe(IfcExportClassifier.Classify(new ExportClassFacts { Template = Template("IfcSpaceHeater", "convector") }, ifc2x3)));
+        // Not exported, by the element or by its category; no class at all without a default.
+        Assert.Null(IfcExportClassifier.Classify(new ExportClassFacts { Template = Template("IfcWall"), Exported = false }, ifc4));
+        Assert.Null(IfcExportClassifier.Classify(new ExportClassFacts { Template = new ExportCategoryInfo(false, "IfcWall", "") }, ifc4));
+        Assert.Equal("IFCFURNITURE IFCFURNITURETYPE NOTDEFINED NOTDEFINED False",
+            Describe(IfcExportClassifier.Classify(new ExportClassFacts { Category = "OST_Furniture" }, ifc4, c => Mapping().ExportDefaults.TryGetValue(c, out var d) ? d : null)));
+    }
+
+    [Fact]
+    public void TheProvenanceNamesTheParameterEachValueCameFromAndWhatIsMissing()
+    {
+        var mapping = Mapping();
+        var type = Element("wall-type", "OST_Walls", isType: true, parameters: [("FIRE_RATING", "", CadValue.OfText("REI90"))]);
+        var wall = Element("wall", "OST_Walls", typeKey: "wall-type", parameters: [("", "Acme Finish", CadValue.OfText("Plaster"))]);
+        Classify(mapping, IfcExportVersion.Find("IFC4RV")!, wall, type);
+        var provenance = new CadProvenance("model", mapping, name => name == "FIRE_RATING" ? "Fire Rating" : "");
+
+        CadModelViewBuilder.Build([type, wall], mapping, new CadSpatial("project", "Demo"), provenance);
+
+        string Text(CadParameterSource? s) => s is null ? "none" : string.Join(" ", s.Status, s.Parameter, s.OnType);
+        Assert.Equal("Written Acme Finish False", Text(provenance.Describe("wall", "Acme_WallData", "Finish")));
+        Assert.Equal("Written Fire Rating True", Text(provenance.Describe("wall", "Pset_WallCommon", "FireRating")));
+        Assert.Equal("Empty WALL_STRUCTURAL False", Text(provenance.Describe("wall", "Pset_WallCommon", "LoadBearing")));
+        Assert.Equal("NoMapping  False", Text(provenance.Describe("wall", "Pset_WallCommon", "Colour")));
+        Assert.Equal("none", Text(provenance.Describe("nothing", "Pset_WallCommon", "FireRating")));
+    }
+
+    [Fact]
+    public void MappingAndLayerFilesAreReadRowByRowAndABadRowIsNamedByItsLine()
+    {
+        var error = Assert.Throws<FormatException>(() => CadMapping.Parse("# rules\nclass\tOST_Walls\tIfcWall\tIfcWallType\t-\tstrong\nproperty\tPset\tP\t-\teverywhere\t*\tname:P\n"));
+        Assert.Equal("Line 3: A scope is instance, type or any.", error.Message);
+        Assert.Throws<FormatException>(() => CadMapping.Parse("override\tclass\tparameter:X\n"));
+
+        var layers = ExportLayers.Parse("\uFEFF# layers\nWalls\t\tIfcWall\tSOLIDWALL\t-2000011\nWalls/Common\t\tIfcWall\nDoors\tPanel\tIfcDoor\nFloors\t\tIfcSlab\t-2000032\n");
+        Assert.Equal(["Walls IFCWALL SOLIDWALL -2000011", "Floors IFCSLAB  -2000032"],
+            layers.Select(l => string.Join(" ", l.Category, l.IfcClass, l.PredefinedType, l.CategoryId)));
+        var rules = ExportLayers.Rules(layers, Mapping(), l => "OST_" + l.Category);
+        Assert.Equal(["OST_Walls IFCWALL IFCWALLTYPE SOLIDWALL", "OST_Floors IFCSLAB IFCSLABTYPE FLOOR"],
+            rules.Select(r => string.Join(" ", r.Category, r.IfcClass, r.TypeClass, r.PredefinedType)));
+    }
+
+    [Fact]
+    public void AGuidIsCompressedToTheIfcGlobalIdForm()
+    {
+        Assert.Equal("0$9GJWJuaHqveC0mNeB3C1", IfcGuid.Compress(new Guid("3f2504e0-4f89-11d3-9a0c-0305e82c3301")));
+    }
 }

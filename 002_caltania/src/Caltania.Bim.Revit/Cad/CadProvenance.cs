@@ -14,6 +14,12 @@ namespace Caltania.Bim.Ids.Cad
     /// </summary>
     public sealed class CadProvenance
     {
+        /// <summary>The computed source names that stand for a whole set rather than one parameter.</summary>
+        public const string ElementPropertiesParameter = "$Properties";
+        public const string TypePropertiesParameter = "$TypeProperties";
+        public const string SchemeParameter = "$Scheme";
+        public const string GuidParameter = "$IfcGuid";
+
         private readonly CadMapping _mapping;
         private readonly Func<string, string> _builtInLabel;
         private readonly string _systemParameter;
