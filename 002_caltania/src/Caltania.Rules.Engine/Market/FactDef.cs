@@ -18,7 +18,7 @@ public sealed class FactDef
     internal static IReadOnlyList<FactDef> ParseFactDefs(PyValue v, string origin)
     {
         var p = RecordReader.Open(v, origin);
-        if (p.GetString("reading_schema", null, null, 0, int.MaxValue) != Resources.StringTable.ahm())
+        if (p.GetString("schema", null, null, 0, int.MaxValue) != Resources.StringTable.ahm())
         {
             throw p.CreateError("reading_schema", "reading.py::reading_schema=1:schema v1 of reading.py::reading");
         }

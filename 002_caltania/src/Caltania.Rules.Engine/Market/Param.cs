@@ -72,7 +72,7 @@ public sealed class Param
     internal static IReadOnlyList<Param> ParseParams(PyValue v, string origin)
     {
         var p = RecordReader.Open(v, origin);
-        if (p.GetString("reading_schema", null, null, 0, int.MaxValue) != Resources.StringTable.ahL())
+        if (p.GetString("schema", null, null, 0, int.MaxValue) != Resources.StringTable.ahL())
         {
             throw p.CreateError("reading_schema", "reading.py::reading_schema=1:schema v1 of reading.py::reading");
         }

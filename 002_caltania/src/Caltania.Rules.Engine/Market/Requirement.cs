@@ -23,7 +23,7 @@ public sealed class Requirement
     internal static IReadOnlyList< Requirement> ParseRequirements(PyValue v, string origin)
     {
         var m = RecordReader.Open(v, origin);
-        if (m.GetString("reading_schema", null, null, 0, int.MaxValue) != Resources.StringTable.ahQ())
+        if (m.GetString("schema", null, null, 0, int.MaxValue) != Resources.StringTable.ahQ())
         {
             throw m.CreateError("reading_schema", "requirements-v1/requirements.json");
         }

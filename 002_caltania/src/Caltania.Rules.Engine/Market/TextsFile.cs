@@ -25,7 +25,7 @@ public sealed class TextsFile
     internal static TextsFile Parse(PyValue v, string origin)
     {
         var p = RecordReader.Open(v, origin);
-        if (p.GetString("reading_schema", null, null, 0, int.MaxValue) != Resources.StringTable.ahO())
+        if (p.GetString("schema", null, null, 0, int.MaxValue) != Resources.StringTable.ahO())
         {
             throw p.CreateError("reading_schema", "texts.py::texts_schema=1:schema v1 of texts.py::texts");
         }

@@ -13,7 +13,7 @@ public sealed class PackHeader
     public DateTimeOffset ExpiresAt { get; set; }
     public string PayloadSha256 { get; set; } = "";  // digest of the payload bytes (encrypted when a cipher is in use)
     public long PayloadBytes { get; set; }
-    public string Encryption { get; set; } = IPackCipher.SchemeNone; // "none" = plaintext payload
+    public string Encryption { get; set; } = PackCipher.SchemeNone; // "none" = plaintext payload
     public string KeyRef { get; set; } = "";                         // provider lookup reference (scheme-specific)
     public byte[] Nonce { get; set; } = [];                          // content-nonce input for the payload cipher
     public string LicenseFingerprint { get; set; } = "";             // optional buyer binding checked before open

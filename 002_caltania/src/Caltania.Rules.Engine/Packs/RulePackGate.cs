@@ -52,7 +52,7 @@ public static class RulePackGate
             throw new RulePackException(RulePackException.PayloadMismatch, "");
 
         byte[] plaintext = payload;
-        if (header.Encryption != IPackCipher.SchemeNone)
+        if (header.Encryption != PackCipher.SchemeNone)
         {
             var key = (keys ?? NoPackKeys.Instance).GetPackKey(
                 new PackKeyRequest(header.Market, header.KeyRef, header.LicenseFingerprint, header.Encryption))

@@ -81,34 +81,34 @@ namespace Resources
             null, // 4119
             null, // 4120
             null, // 4121
-            null, // 4122
-            null, // 4123
-            null, // 4124
-            null, // 4125
+            "rules.json/rules/", // 4122
+            "/gates/", // 4123
+            "/audits/", // 4124
+            " is not a string", // 4125
             null, // 4126
-            null, // 4127
+            "^[a-z][a-z0-9_]{0,63}$", // 4127
             null, // 4128
             null, // 4129
             null, // 4130
             null, // 4131
             null, // 4132
             null, // 4133
-            null, // 4134
-            null, // 4135
-            null, // 4136
-            null, // 4137
-            null, // 4138
-            null, // 4139
-            null, // 4140
-            null, // 4141
-            null, // 4142
-            null, // 4143
-            null, // 4144
-            null, // 4145
-            null, // 4146
-            null, // 4147
-            null, // 4148
-            null, // 4149
+            "^[a-z0-9_.-]{1,96}$", // 4134
+            "^[0-9A-Za-z]+(\\.[0-9a-z]+)*( ?\\([0-9a-z]+\\))?$", // 4135
+            "/documents/", // 4136
+            "repealed_on", // 4137
+            "replaced_by", // 4138
+            "requisites_only", // 4139
+            "advisory", // 4140
+            "editions", // 4141
+            "amendments_checked", // 4142
+            "on", // 4143
+            "source", // 4144
+            "/editions/", // 4145
+            "/clauses/", // 4146
+            "page", // 4147
+            "char_position", // 4148
+            "clause_chars", // 4149
             null, // 4150
             null, // 4151
             null, // 4152
