@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Caltania.Rules.Engine.Py;
-using Caltania.Bim.Presentation.Norms.Local;
+using Caltania.Rules.Engine.Py;
 using Resources;
 namespace Caltania.Bim.Host.Norms;
 public static class PackTrust

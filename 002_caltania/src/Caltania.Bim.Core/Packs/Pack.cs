@@ -302,7 +302,7 @@ namespace Caltania.Rules.V1
             if (expiresAt_ != null) hash ^= ExpiresAt.GetHashCode();
             if (PayloadSha256.Length != 0) hash ^= PayloadSha256.GetHashCode();
             if (PayloadBytes != 0) hash ^= PayloadBytes.GetHashCode();
-            if (Encryption != PackEncryption.Plain) hash ^= Encryption.GetHashCode();
+            if (Encryption != PackEncryption.Unspecified) hash ^= Encryption.GetHashCode();
             if (KeyRef.Length != 0) hash ^= KeyRef.GetHashCode();
             if (Nonce.Length != 0) hash ^= Nonce.GetHashCode();
             if (LicenseFingerprint.Length != 0) hash ^= LicenseFingerprint.GetHashCode();
@@ -378,7 +378,7 @@ namespace Caltania.Rules.V1
                 output.WriteRawTag(72);
                 output.WriteInt32(PayloadBytes);
             }
-            if (Encryption != PackEncryption.Plain)
+            if (Encryption != PackEncryption.Unspecified)
             {
                 output.WriteRawTag(80);
                 output.WriteEnum((int)Encryption);
@@ -443,7 +443,7 @@ namespace Caltania.Rules.V1
             if (expiresAt_ != null) size += 1 + CodedOutputStream.ComputeMessageSize(ExpiresAt);
             if (PayloadSha256.Length != 0) size += 1 + CodedOutputStream.ComputeStringSize(PayloadSha256);
             if (PayloadBytes != 0) size += 1 + CodedOutputStream.ComputeInt32Size(PayloadBytes);
-            if (Encryption != PackEncryption.Plain) size += 1 + CodedOutputStream.ComputeEnumSize((int)Encryption);
+            if (Encryption != PackEncryption.Unspecified) size += 1 + CodedOutputStream.ComputeEnumSize((int)Encryption);
             if (KeyRef.Length != 0) size += 1 + CodedOutputStream.ComputeStringSize(KeyRef);
             if (Nonce.Length != 0) size += 1 + CodedOutputStream.ComputeBytesSize(Nonce);
             if (LicenseFingerprint.Length != 0) size += 1 + CodedOutputStream.ComputeStringSize(LicenseFingerprint);
@@ -482,7 +482,7 @@ namespace Caltania.Rules.V1
             }
             if (other.PayloadSha256.Length != 0) PayloadSha256 = other.PayloadSha256;
             if (other.PayloadBytes != 0) PayloadBytes = other.PayloadBytes;
-            if (other.Encryption != PackEncryption.Plain) Encryption = other.Encryption;
+            if (other.Encryption != PackEncryption.Unspecified) Encryption = other.Encryption;
             if (other.KeyRef.Length != 0) KeyRef = other.KeyRef;
             if (other.Nonce.Length != 0) Nonce = other.Nonce;
             if (other.LicenseFingerprint.Length != 0) LicenseFingerprint = other.LicenseFingerprint;

@@ -55,7 +55,7 @@ public sealed class InventorySchema
         var versions = AsList(doc, "versions").Select(v => v.AsStr).ToList();
 
         var header = AsDict(Get(doc, "header"), "header");
-        var headerDef = new HeaderDef(Str(header, "versionKey"), Str(header, "sectionKey"), Str(header, "modelField"), Str(header, "platformField"), Str(header, "statusField"), Str(header, "collected"));
+        var headerDef = new HeaderDef(Str(header, "version_key"), Str(header, "section_key"), Str(header, "model"), Str(header, "platform"), Str(header, "status"), Str(header, "collected"));
 
         // Fields accumulate across the extends chain (record-level, deepest parent first);
         // derived lists are this type's own.
@@ -65,7 +65,7 @@ public sealed class InventorySchema
         {
             var decl = AsDict(declTypes[typeKey], typeKey);
             var fields = new List<FieldDef>();
-            if (decl.TryGet("extends", out var ext) && ext.Kind == PyKind.Str)
+            if (decl.TryGet("base", out var ext) && ext.Kind == PyKind.Str)
             {
                 if (!types.TryGetValue(ext.AsStr, out var parent))
                     throw new InventorySchemaException($"inventory schema — {typeKey} extends an unknown record type");
@@ -75,7 +75,7 @@ public sealed class InventorySchema
             {
                 var entry = AsDict(fv, typeKey);
                 string name = Str(entry, "name");
-                var fieldDef = new FieldDef(name, entry.TryGet("key", out var ek) && ek.Kind == PyKind.Str ? ek.AsStr : null, ParseType(entry), entry.TryGet("docs", out var fdocs) ? fdocs : null);
+                var fieldDef = new FieldDef(name, entry.TryGet("alias", out var ek) && ek.Kind == PyKind.Str ? ek.AsStr : null, ParseType(entry), entry.TryGet("default", out var fdocs) ? fdocs : null);
                 int at = fields.FindIndex(f => f.Name == name);
                 if (at >= 0) fields[at] = fieldDef; else fields.Add(fieldDef);   // re-declaration overrides (extends)
             }
@@ -83,7 +83,7 @@ public sealed class InventorySchema
             foreach (var dv in decl.TryGet("derived", out var dvs) ? dvs.AsList : (IReadOnlyList<PyValue>)System.Array.Empty<PyValue>())
             {
                 var d = AsDict(dv, typeKey);
-                derived.Add(new DerivedList(Str(d, "name"), AsList(d, "of").Select(v => v.AsStr).ToList(), Str(d, "record")));
+                derived.Add(new DerivedList(Str(d, "name"), AsList(d, "of").Select(v => v.AsStr).ToList(), Str(d, "record_type")));
             }
             types[typeKey] = new RecordType(typeKey, fields, derived);
         }
@@ -92,14 +92,14 @@ public sealed class InventorySchema
         foreach (var sv in AsList(doc, "sections"))
         {
             var entry = AsDict(sv, "sections");
-            var section = new SectionDef(Str(entry, "key"), Str(entry, "label"), Str(entry, "type"));
+            var section = new SectionDef(Str(entry, "key"), Str(entry, "file"), Str(entry, "type"));
             if (!types.ContainsKey(section.Type)) throw new InventorySchemaException($"inventory schema — section {section.Key} references an unknown record type");
             sections.Add(section);
         }
 
         // Named measures: name -> { code, label, section, requires, base[lists, where], recurrence }.
         var namedMeasures = new Dictionary<string, NamedMeasure>(StringComparer.Ordinal);
-        if (doc.TryGet("roomMeasures", out var nmv))
+        if (doc.TryGet("named_measures", out var nmv))
         {
             var nms = AsDict(nmv, "roomMeasures");
             foreach (string nk in nms.Keys)
@@ -114,7 +114,7 @@ public sealed class InventorySchema
                         if (lists.Count == 0) throw new InventorySchemaException($"inventory schema — named measure {nk} base has no lists");
                         files.Add(new MeasureBase(lists, f.TryGet("where", out var fw) && fw.Kind == PyKind.Str ? fw.AsStr : null));
                     }
-                namedMeasures[nk] = new NamedMeasure(nk, Str(entry, "code"), Str(entry, "label"), Str(entry, "section"), Str(entry, "requires"), Str(entry, "recurrence"), files);
+                namedMeasures[nk] = new NamedMeasure(nk, Str(entry, "section"), Str(entry, "list"), Str(entry, "key"), Str(entry, "value"), Str(entry, "link"), files);
             }
         }
         // Validate resolution now that every record type is known -- a quiet schema would
@@ -149,21 +149,21 @@ public sealed class InventorySchema
 
     private static FieldType ParseType(PyDict field)
     {
-        string kind = Str(field, "kind");
-        bool optional = field.TryGet("optional", out var optV) && optV.Truthy;
+        string kind = Str(field, "type");
+        bool optional = field.TryGet("nullable", out var optV) && optV.Truthy;
         return kind switch
         {
             InventoryFieldKind.String or InventoryFieldKind.Word or InventoryFieldKind.Measure =>
                 new FieldType(kind, optional, null, null, null),
             InventoryFieldKind.Enum =>
                 new FieldType(kind, optional, null, null,
-                    field.TryGet("values", out var vals) && vals.Kind == PyKind.List && vals.AsList.Count > 0
+                    field.TryGet("choices", out var vals) && vals.Kind == PyKind.List && vals.AsList.Count > 0
                         ? vals.AsList.Select(v => v.AsStr).ToList() : null),
             InventoryFieldKind.Ref =>
-                new FieldType(kind, optional, null, Str(field, "target"), null),
+                new FieldType(kind, optional, null, Str(field, "record"), null),
             InventoryFieldKind.List =>
                 new FieldType(kind, optional,
-                    ParseType(AsDict(Get(field, "element"), "list element")), null, null),
+                    ParseType(AsDict(Get(field, "item"), "list element")), null, null),
             _ => throw new InventorySchemaException($"inventory schema — unknown field kind {kind}"),
         };
     }

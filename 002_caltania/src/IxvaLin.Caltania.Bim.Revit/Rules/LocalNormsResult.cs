@@ -6,6 +6,12 @@ namespace Caltania.Bim.Rules
     /// <summary>The outcome of a local norms check: a report, or the reason it was refused.</summary>
     public sealed class LocalNormsResult
     {
+        /// <summary>No pack was given to check against.</summary>
+        public const string PackAbsent = "local/pack-absent";
+
+        /// <summary>The pack could not be read into market data.</summary>
+        public const string PackRefused = "local/pack-refused";
+
         private readonly FindingsReport report;
         private readonly PackInfo pack;
         private readonly string refusal;

@@ -10,6 +10,8 @@ using Caltania.Rules.Engine.Market;
 using Caltania.Rules.Engine.Packs;
 using Caltania.Rules.Engine.Py;
 using Caltania.Rules.V1;
+using Finding = Caltania.Bim.Findings.V2.Finding;
+using Outcome = Caltania.Bim.Findings.V2.Outcome;
 namespace Caltania.Bim.Rules
 {
     public static class LocalNorms
@@ -85,7 +87,7 @@ namespace Caltania.Bim.Rules
                 ModelId = d["model_id"].AsStr,
                 Summary = new ReportSummary
                 {
-                    RulesTotal = Int(s["total"]), RulesChecked = Int(s["checked"]), Violated = Int(s["violated"]),
+                    RulesTotal = Int(s["total"]), RulesChecked = Int(s["rules_checked"]), Violated = Int(s["violated"]),
                     Review = Int(s["review"]), NoData = Int(s["no_data"]), Ok = Int(s["ok"]),
                 },
             };
@@ -135,7 +137,7 @@ namespace Caltania.Bim.Rules
 
         static Outcome ToOutcome(string value) => value switch
         {
-            "violated" => Outcome.Violated, "review" => Outcome.Review, "no-data" => Outcome.NoData,
+            "violated" => Outcome.Violated, "review" => Outcome.Review, "nodata" => Outcome.NoData,
             "ok" => Outcome.Ok, "not-checked" => Outcome.NotChecked,
             _ => throw new FormatException("рецепт: нет вердикта"),
         };

@@ -25,8 +25,8 @@ public sealed class LocalPackStore(string cacheFolder, IReadOnlyList<string> fil
     public static readonly ReadLimits PackLimits = new(17_825_792, 64, 4);
 
     public static readonly LogEvent
-        CacheFailed = new(code: 1012, what: "The downloaded standard could not be read on this machine; the built-in checks are used instead"),
-        PackDeleted = new(code: 1016, what: "A downloaded standard has been removed");
+        CacheFailed = new(Id: 1012, Name: "The downloaded standard could not be read on this machine; the built-in checks are used instead"),
+        PackDeleted = new(Id: 1016, Name: "A downloaded standard has been removed");
 
     public const string Extension = ".agpack";
 
@@ -97,7 +97,7 @@ public sealed class LocalPackStore(string cacheFolder, IReadOnlyList<string> fil
 
         if (!held.TryGetValue(out _, out var failure))
         {
-            log.Warn(event_: CacheFailed,
+            log.Warn(evt: CacheFailed,
                 message: "The corporate standard could not be cached; the built-in checks remain in use", ("reason", failure.Code));
         }
     }
@@ -138,7 +138,7 @@ public sealed class LocalPackStore(string cacheFolder, IReadOnlyList<string> fil
 
         if (deleted > 0)
         {
-            log.Info(event_: PackDeleted,
+            log.Info(evt: PackDeleted,
                 message: "Downloaded standards have been removed from this machine", ("market", market), ("reason", reason), ("files", deleted));
         }
 
@@ -188,7 +188,7 @@ public sealed class LocalPackStore(string cacheFolder, IReadOnlyList<string> fil
 
         if (deleted > 0)
         {
-            log.Info(event_: PackDeleted,
+            log.Info(evt: PackDeleted,
                 message: "Downloaded standards have been removed from this machine", ("market", market), ("reason", "aged out"), ("files", deleted));
         }
 
@@ -296,7 +296,7 @@ public sealed class LocalPackStore(string cacheFolder, IReadOnlyList<string> fil
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
         {
-            log.Warn(event_: PackDeleted, message: "A downloaded standard could not be removed from this machine", ("exception", ex.GetType().Name));
+            log.Warn(evt: PackDeleted, message: "A downloaded standard could not be removed from this machine", ("exception", ex.GetType().Name));
 
             return false;
         }
@@ -361,7 +361,7 @@ public sealed class LocalPackStore(string cacheFolder, IReadOnlyList<string> fil
         catch (Exception ex) when (ex is FormatException or ArgumentOutOfRangeException)
         {
             // One pack that cannot be read must behave as no pack at all.
-            log.Warn(event_: CacheFailed, message: "The stored standard could not be read; the built-in checks are used instead", ("exception", ex.GetType().Name));
+            log.Warn(evt: CacheFailed, message: "The stored standard could not be read; the built-in checks are used instead", ("exception", ex.GetType().Name));
 
             return null;
         }
