@@ -8,37 +8,100 @@ namespace Caltania.Bim.Revit.Tests;
 
 public class RulesTests
 {
-    internal static readonly string Markets = FindMarkets();
+    private static readonly string Root = FindRoot();
+    private static readonly string Markets = Path.Combine(Root, "002_caltania", "rules", "markets");
+    private static readonly DateTimeOffset Now = new(2026, 6, 1, 0, 0, 0, TimeSpan.Zero);
 
-    private static string FindMarkets()
+    // the test's own signing key pair, handed in as the listed trusted keys; the add-in trusts no such key
+    private static readonly byte[] Seed = Enumerable.Range(1, 32).Select(i => (byte)i).ToArray();
+    private static readonly Dictionary<string, byte[]> Trusted = new() { ["test-key"] = Ed25519.PublicKey(Seed) };
+    private static readonly PackExpectations Expect = new() { Market = "RU" };
+
+    private static string FindRoot()
     {
         for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-        {
-            var candidate = Path.Combine(dir.FullName, "002_caltania", "rules", "markets");
-            if (Directory.Exists(candidate)) return candidate;
-        }
-        throw new DirectoryNotFoundException("002_caltania/rules/markets");
+            if (Directory.Exists(Path.Combine(dir.FullName, "002_caltania", "rules"))) return dir.FullName;
+        throw new DirectoryNotFoundException("002_caltania/rules");
     }
 
-    internal static InventoryPackage Inventory(params (string Id, double Width)[] doors)
+    private static InventoryPackage OwnInventory() => JsonParser.Default.Parse<InventoryPackage>(
+        File.ReadAllText(Path.Combine(Root, "tests", "Caltania.Bim.Revit.Tests", "Data", "Rules", "inventory.json")));
+
+    private static SignedRulePack Sealed(byte[]? licencePublic = null) => RulePacks.Seal(RulePacks.FromDirectory(Markets, "RU"),
+        new PackSeal { KeyId = "test-key", IssuedAt = Now.AddDays(-1), NotBefore = Now.AddDays(-1), ExpiresAt = Now.AddDays(20) },
+        Seed, licencePublic);
+
+    [Fact]
+    public void TheEmbeddedOpenSetChecksAnInventoryAndSaysWhichElementViolatesWhat()
     {
-        var elements = new ElementsSection { State = new SectionState { Status = SectionStatus.Collected, ItemCount = doors.Length } };
-        foreach (var (id, width) in doors)
-            elements.Doors.Add(new Door { UniqueId = id, ElementId = id.Substring(id.Length - 3), TypeName = "ДП 21-" + width / 100, WidthMm = width, HeightMm = 2100 });
-        return new InventoryPackage { ModelId = "m-" + new string('0', 32), Platform = "revit", Elements = elements };
+        var openSet = OpenSetFiles.Embedded(typeof(RulePacks).Assembly, "RU")!;
+        var result = LocalNorms.CheckOpen(openSet, "2025.1", OwnInventory());
+
+        Assert.True(result.Ran, result.Refusal + " " + result.Detail);
+        Assert.True(result.Pack.IsOpenSet);
+        var width = Assert.Single(result.Report.Rules, r => r.Id == "exit_door_width");
+        Assert.Equal((2, 1, 1), (width.Checked, width.Ok, width.Violated));
+        Assert.Equal(new[] { "exit_door_width", "stair_riser_height" }, result.Report.Findings.Select(f => f.RuleId));
+        var door = result.Report.Findings[0];
+        Assert.Equal(Caltania.Bim.Findings.V2.Outcome.Violated, door.Outcome);
+        Assert.Equal(("5d1c-door-exit-west", "311388"), (Assert.Single(door.Elements).UniqueId, door.Elements[0].ElementId));
+        Assert.Equal((700, 800), (door.Measured, door.Required));
+        Assert.Equal("7a20-stair-basement", Assert.Single(result.Report.Findings[1].Elements).UniqueId);
+        // the accessibility audit is not part of the open set
+        Assert.DoesNotContain(result.Report.Rules, r => r.Id == "accessible_door_width");
     }
 
     [Fact]
-    public void TheOpenSetChecksAnInventoryAndNamesTheDoorThatViolatesTheExitWidth()
+    public void TheEmbeddedOpenSetIsTheOpenCutOfTheRulesFolder()
     {
-        var open = OpenRuleSet.Cut(RulePacks.FromDirectory(Markets, "RU"));
-        var result = LocalNorms.CheckOpen(open, "2025.1", Inventory(("door-001", 900), ("door-002", 700)));
+        var built = OpenRuleSet.Cut(RulePacks.FromDirectory(Markets, "RU")).ToByteArray();
+        // CALTANIA_WRITE_OPEN_SETS=1 rewrites the embedded file from the folder
+        if (Environment.GetEnvironmentVariable("CALTANIA_WRITE_OPEN_SETS") == "1")
+            File.WriteAllBytes(Path.Combine(Root, "002_caltania", "rules", "RU.pack.bin"), built);
+        Assert.Equal(built, OpenSetFiles.Embedded(typeof(RulePacks).Assembly, "RU")?.ToByteArray());
+    }
+
+    [Fact]
+    public void APackSealedFromTheRulesFolderOpensAndRunsUnderItsSigningKey()
+    {
+        var signed = SignedRulePack.Parser.ParseFrom(Sealed().ToByteArray());
+        var result = LocalNorms.Check(signed, "test", OwnInventory(), Trusted, Expect, Now);
+
         Assert.True(result.Ran, result.Refusal + " " + result.Detail);
-        var finding = Assert.Single(result.Report.Findings, f => f.RuleId == "exit_door_width");
-        Assert.Equal(Caltania.Bim.Findings.V2.Outcome.Violated, finding.Outcome);
-        Assert.Equal("door-002", Assert.Single(finding.Elements).UniqueId);
-        var rule = Assert.Single(result.Report.Rules, r => r.Id == "exit_door_width");
-        Assert.Equal((2, 1, 1), (rule.Checked, rule.Ok, rule.Violated));
-        Assert.DoesNotContain(result.Report.Rules, r => r.Id == "accessible_door_width");
+        Assert.Equal(("RU", "2025.1", "test-key", false), (result.Pack.Market, result.Pack.DataVersion, result.Pack.KeyId, result.Pack.IsOpenSet));
+        // the full pack also holds the accessibility audit, whose 900 mm the 700 mm door misses
+        Assert.Equal(1, Assert.Single(result.Report.Rules, r => r.Id == "accessible_door_width").Violated);
+    }
+
+    [Fact]
+    public void APackIsRefusedForAnUnknownKeyABadSignatureATamperedPayloadOrOutsideItsWindow()
+    {
+        var signed = Sealed();
+        var otherSeed = Enumerable.Repeat((byte)7, 32).ToArray();
+        var tampered = signed.Clone();
+        tampered.Payload = ByteString.CopyFrom(signed.Payload.Concat(new byte[] { 0 }).ToArray());
+        var cases = new (SignedRulePack Pack, Dictionary<string, byte[]> Keys, DateTimeOffset At, string Code)[]
+        {
+            (signed, new Dictionary<string, byte[]> { ["other-key"] = Ed25519.PublicKey(Seed) }, Now, RulePackException.UnknownKey),
+            (signed, new Dictionary<string, byte[]> { ["test-key"] = Ed25519.PublicKey(otherSeed) }, Now, RulePackException.BadSignature),
+            (tampered, Trusted, Now, RulePackException.PayloadMismatch),
+            (signed, Trusted, Now.AddDays(-2), RulePackException.NotYetValid),
+            (signed, Trusted, Now.AddDays(20), RulePackException.Expired),
+        };
+        foreach (var (pack, keys, at, code) in cases)
+            Assert.Equal(code, LocalNorms.Check(pack, "test", OwnInventory(), keys, Expect, at).Refusal);
+    }
+
+    [Fact]
+    public void AnEncryptedPackIsRefusedWithoutItsLicenceKey()
+    {
+        // sealed to a licence public key whose private half nobody here holds
+        var signed = Sealed(PackCrypto.X25519Public(PackCrypto.Random(32)));
+        Assert.Equal(PackEncryption.Aes256GcmLicense, RulePackHeader.Parser.ParseFrom(signed.Header).Encryption);
+
+        var result = LocalNorms.Check(signed, "test", OwnInventory(), Trusted,
+            new PackExpectations { Market = "RU", LicenseFingerprint = RulePackHeader.Parser.ParseFrom(signed.Header).LicenseFingerprint },
+            Now, cipher: LicencePackCipher.Instance);
+        Assert.Equal(RulePackException.Encrypted, result.Refusal);
     }
 }

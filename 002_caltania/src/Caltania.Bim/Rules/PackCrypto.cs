@@ -442,6 +442,12 @@ public sealed class PackLifecycle
 
     /// <summary>The defaults — the 30-day ceiling is both the default and the maximum.</summary>
     public static readonly PackLifecycle Default = new(MaxCeilingDays);
+
+    /// <summary>The renewal kinds <see cref="Decide"/> returns, under the name the norms runner reads them by.</summary>
+    public static class RenewalKind
+    {
+        public const PackAction Keep = PackAction.Keep;
+    }
 }
 
 /// <summary>A sealed pack failed its checks.</summary>

@@ -7,7 +7,7 @@ namespace Caltania.Rules.Engine.Packs;
 public static class Ed25519
 {
     private static readonly BigInteger p = BigInteger.Pow(2, 255) - 19;
-    private static readonly BigInteger l = BigInteger.Pow(2, 252) + BigInteger.Parse("", System.Globalization.CultureInfo.InvariantCulture);
+    private static readonly BigInteger l = BigInteger.Pow(2, 252) + BigInteger.Parse("27742317777372353535851937790883648493", System.Globalization.CultureInfo.InvariantCulture);
     private static readonly BigInteger d = Mod(-121665 * Inverse(121666));
     private static readonly BigInteger SqrtM1 = BigInteger.ModPow(2, (p - 1) / 4, p);
 
