@@ -1,4 +1,6 @@
+using Caltania.Bim.Host.Norms;
 using Caltania.Bim.Inventory.V2;
+using Caltania.Diagnostics;
 using Caltania.Bim.Rules;
 using Caltania.Rules.Engine.Packs;
 using Caltania.Rules.V1;
@@ -103,5 +105,20 @@ public class RulesTests
             new PackExpectations { Market = "RU", LicenseFingerprint = RulePackHeader.Parser.ParseFrom(signed.Header).LicenseFingerprint },
             Now, cipher: LicencePackCipher.Instance);
         Assert.Equal(RulePackException.Encrypted, result.Refusal);
+    }
+
+    [Fact]
+    public void TheStoreHandsBackASavedPackAndSweepsItOnceItsLifetimeEnds()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "caltania-" + Guid.NewGuid().ToString("N"));
+        var store = new LocalPackStore(folder, Array.Empty<string>(), "test", Log.Null);
+        var signed = Sealed();
+        store.Save("RU", signed, Now);
+
+        Assert.Equal(signed, Assert.Single(store.Candidates("RU")).Pack);
+        Assert.Equal(0, store.Sweep("RU", PackLifecycle.Default, Now.AddDays(5), false));
+        Assert.Equal(1, store.Sweep("RU", PackLifecycle.Default, Now.AddDays(20), false));
+        Assert.Empty(store.Candidates("RU"));
+        Directory.Delete(folder, true);
     }
 }

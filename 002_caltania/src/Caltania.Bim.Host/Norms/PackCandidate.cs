@@ -6,5 +6,9 @@ namespace Caltania.Bim.Host.Norms {
         SignedRulePack Pack,
         string Origin,
         string Where,
-        DateTimeOffset? ReceivedAt = null);
+        DateTimeOffset? ReceivedAt = null)
+    {
+        /// <summary>When the pack reached this machine: <see cref="ReceivedAt"/>, under the name the norms runner reads.</summary>
+        public DateTimeOffset? CachedAt => ReceivedAt;
+    }
 }
