@@ -92,7 +92,7 @@ public sealed class InventorySchema
         foreach (var sv in AsList(doc, "sections"))
         {
             var entry = AsDict(sv, "sections");
-            var section = new SectionDef(Str(entry, "key"), Str(entry, "file"), Str(entry, "type"));
+            var section = new SectionDef(Str(entry, "key"), Str(entry, "file"), Str(entry, "datatype"));
             if (!types.ContainsKey(section.Type)) throw new InventorySchemaException($"inventory schema — section {section.Key} references an unknown record type");
             sections.Add(section);
         }
@@ -149,7 +149,7 @@ public sealed class InventorySchema
 
     private static FieldType ParseType(PyDict field)
     {
-        string kind = Str(field, "type");
+        string kind = Str(field, "datatype");
         bool optional = field.TryGet("nullable", out var optV) && optV.Truthy;
         return kind switch
         {

@@ -10012,7 +10012,7 @@ namespace Caltania.Rules.V1 {
     public InventorySection(InventorySection other) : this() {
       key_ = other.key_;
       file_ = other.file_;
-      type_ = other.type_;
+      datatype_ = other.datatype_;
       _unknownFields = pb::UnknownFieldSet.Clone(other._unknownFields);
     }
 
@@ -10046,15 +10046,15 @@ namespace Caltania.Rules.V1 {
       }
     }
 
-    /// <summary>Field number for the "type" field.</summary>
-    public const int TypeFieldNumber = 3;
-    private string type_ = "";
+    /// <summary>Field number for the "datatype" field.</summary>
+    public const int DatatypeFieldNumber = 3;
+    private string datatype_ = "";
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public string Type {
-      get { return type_; }
+    public string Datatype {
+      get { return datatype_; }
       set {
-        type_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
+        datatype_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -10075,7 +10075,7 @@ namespace Caltania.Rules.V1 {
       }
       if (Key != other.Key) return false;
       if (File != other.File) return false;
-      if (Type != other.Type) return false;
+      if (Datatype != other.Datatype) return false;
       return Equals(_unknownFields, other._unknownFields);
     }
 
@@ -10085,7 +10085,7 @@ namespace Caltania.Rules.V1 {
       int hash = 1;
       if (Key.Length != 0) hash ^= Key.GetHashCode();
       if (File.Length != 0) hash ^= File.GetHashCode();
-      if (Type.Length != 0) hash ^= Type.GetHashCode();
+      if (Datatype.Length != 0) hash ^= Datatype.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
       }
@@ -10112,9 +10112,9 @@ namespace Caltania.Rules.V1 {
         output.WriteRawTag(18);
         output.WriteString(File);
       }
-      if (Type.Length != 0) {
+      if (Datatype.Length != 0) {
         output.WriteRawTag(26);
-        output.WriteString(Type);
+        output.WriteString(Datatype);
       }
       if (_unknownFields != null) {
         _unknownFields.WriteTo(output);
@@ -10134,9 +10134,9 @@ namespace Caltania.Rules.V1 {
         output.WriteRawTag(18);
         output.WriteString(File);
       }
-      if (Type.Length != 0) {
+      if (Datatype.Length != 0) {
         output.WriteRawTag(26);
-        output.WriteString(Type);
+        output.WriteString(Datatype);
       }
       if (_unknownFields != null) {
         _unknownFields.WriteTo(ref output);
@@ -10154,8 +10154,8 @@ namespace Caltania.Rules.V1 {
       if (File.Length != 0) {
         size += 1 + pb::CodedOutputStream.ComputeStringSize(File);
       }
-      if (Type.Length != 0) {
-        size += 1 + pb::CodedOutputStream.ComputeStringSize(Type);
+      if (Datatype.Length != 0) {
+        size += 1 + pb::CodedOutputStream.ComputeStringSize(Datatype);
       }
       if (_unknownFields != null) {
         size += _unknownFields.CalculateSize();
@@ -10175,8 +10175,8 @@ namespace Caltania.Rules.V1 {
       if (other.File.Length != 0) {
         File = other.File;
       }
-      if (other.Type.Length != 0) {
-        Type = other.Type;
+      if (other.Datatype.Length != 0) {
+        Datatype = other.Datatype;
       }
       _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
     }
@@ -10206,7 +10206,7 @@ namespace Caltania.Rules.V1 {
             break;
           }
           case 26: {
-            Type = input.ReadString();
+            Datatype = input.ReadString();
             break;
           }
         }
@@ -10237,7 +10237,7 @@ namespace Caltania.Rules.V1 {
             break;
           }
           case 26: {
-            Type = input.ReadString();
+            Datatype = input.ReadString();
             break;
           }
         }
@@ -10546,7 +10546,7 @@ namespace Caltania.Rules.V1 {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public InventoryFieldType(InventoryFieldType other) : this() {
-      type_ = other.type_;
+      datatype_ = other.datatype_;
       nullable_ = other.nullable_;
       item_ = other.item_ != null ? other.item_.Clone() : null;
       record_ = other.record_;
@@ -10560,15 +10560,15 @@ namespace Caltania.Rules.V1 {
       return new InventoryFieldType(this);
     }
 
-    /// <summary>Field number for the "type" field.</summary>
-    public const int TypeFieldNumber = 1;
-    private string type_ = "";
+    /// <summary>Field number for the "datatype" field.</summary>
+    public const int DatatypeFieldNumber = 1;
+    private string datatype_ = "";
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public string Type {
-      get { return type_; }
+    public string Datatype {
+      get { return datatype_; }
       set {
-        type_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
+        datatype_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -10648,7 +10648,7 @@ namespace Caltania.Rules.V1 {
       if (ReferenceEquals(other, this)) {
         return true;
       }
-      if (Type != other.Type) return false;
+      if (Datatype != other.Datatype) return false;
       if (Nullable != other.Nullable) return false;
       if (!object.Equals(Item, other.Item)) return false;
       if (Record != other.Record) return false;
@@ -10660,7 +10660,7 @@ namespace Caltania.Rules.V1 {
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public override int GetHashCode() {
       int hash = 1;
-      if (Type.Length != 0) hash ^= Type.GetHashCode();
+      if (Datatype.Length != 0) hash ^= Datatype.GetHashCode();
       if (Nullable != false) hash ^= Nullable.GetHashCode();
       if (item_ != null) hash ^= Item.GetHashCode();
       if (HasRecord) hash ^= Record.GetHashCode();
@@ -10683,9 +10683,9 @@ namespace Caltania.Rules.V1 {
     #if !GOOGLE_PROTOBUF_REFSTRUCT_COMPATIBILITY_MODE
       output.WriteRawMessage(this);
     #else
-      if (Type.Length != 0) {
+      if (Datatype.Length != 0) {
         output.WriteRawTag(10);
-        output.WriteString(Type);
+        output.WriteString(Datatype);
       }
       if (Nullable != false) {
         output.WriteRawTag(16);
@@ -10710,9 +10710,9 @@ namespace Caltania.Rules.V1 {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     void pb::IBufferMessage.InternalWriteTo(ref pb::WriteContext output) {
-      if (Type.Length != 0) {
+      if (Datatype.Length != 0) {
         output.WriteRawTag(10);
-        output.WriteString(Type);
+        output.WriteString(Datatype);
       }
       if (Nullable != false) {
         output.WriteRawTag(16);
@@ -10737,8 +10737,8 @@ namespace Caltania.Rules.V1 {
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public int CalculateSize() {
       int size = 0;
-      if (Type.Length != 0) {
-        size += 1 + pb::CodedOutputStream.ComputeStringSize(Type);
+      if (Datatype.Length != 0) {
+        size += 1 + pb::CodedOutputStream.ComputeStringSize(Datatype);
       }
       if (Nullable != false) {
         size += 1 + 1;
@@ -10762,8 +10762,8 @@ namespace Caltania.Rules.V1 {
       if (other == null) {
         return;
       }
-      if (other.Type.Length != 0) {
-        Type = other.Type;
+      if (other.Datatype.Length != 0) {
+        Datatype = other.Datatype;
       }
       if (other.Nullable != false) {
         Nullable = other.Nullable;
@@ -10798,7 +10798,7 @@ namespace Caltania.Rules.V1 {
             _unknownFields = pb::UnknownFieldSet.MergeFieldFrom(_unknownFields, input);
             break;
           case 10: {
-            Type = input.ReadString();
+            Datatype = input.ReadString();
             break;
           }
           case 16: {
@@ -10840,7 +10840,7 @@ namespace Caltania.Rules.V1 {
             _unknownFields = pb::UnknownFieldSet.MergeFieldFrom(_unknownFields, ref input);
             break;
           case 10: {
-            Type = input.ReadString();
+            Datatype = input.ReadString();
             break;
           }
           case 16: {
@@ -10906,7 +10906,7 @@ namespace Caltania.Rules.V1 {
     public InventoryField(InventoryField other) : this() {
       name_ = other.name_;
       alias_ = other.alias_;
-      type_ = other.type_;
+      datatype_ = other.datatype_;
       nullable_ = other.nullable_;
       item_ = other.item_ != null ? other.item_.Clone() : null;
       record_ = other.record_;
@@ -10959,15 +10959,15 @@ namespace Caltania.Rules.V1 {
       alias_ = null;
     }
 
-    /// <summary>Field number for the "type" field.</summary>
-    public const int TypeFieldNumber = 3;
-    private string type_ = "";
+    /// <summary>Field number for the "datatype" field.</summary>
+    public const int DatatypeFieldNumber = 3;
+    private string datatype_ = "";
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public string Type {
-      get { return type_; }
+    public string Datatype {
+      get { return datatype_; }
       set {
-        type_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
+        datatype_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -11061,7 +11061,7 @@ namespace Caltania.Rules.V1 {
       }
       if (Name != other.Name) return false;
       if (Alias != other.Alias) return false;
-      if (Type != other.Type) return false;
+      if (Datatype != other.Datatype) return false;
       if (Nullable != other.Nullable) return false;
       if (!object.Equals(Item, other.Item)) return false;
       if (Record != other.Record) return false;
@@ -11076,7 +11076,7 @@ namespace Caltania.Rules.V1 {
       int hash = 1;
       if (Name.Length != 0) hash ^= Name.GetHashCode();
       if (HasAlias) hash ^= Alias.GetHashCode();
-      if (Type.Length != 0) hash ^= Type.GetHashCode();
+      if (Datatype.Length != 0) hash ^= Datatype.GetHashCode();
       if (Nullable != false) hash ^= Nullable.GetHashCode();
       if (item_ != null) hash ^= Item.GetHashCode();
       if (HasRecord) hash ^= Record.GetHashCode();
@@ -11108,9 +11108,9 @@ namespace Caltania.Rules.V1 {
         output.WriteRawTag(18);
         output.WriteString(Alias);
       }
-      if (Type.Length != 0) {
+      if (Datatype.Length != 0) {
         output.WriteRawTag(26);
-        output.WriteString(Type);
+        output.WriteString(Datatype);
       }
       if (Nullable != false) {
         output.WriteRawTag(32);
@@ -11147,9 +11147,9 @@ namespace Caltania.Rules.V1 {
         output.WriteRawTag(18);
         output.WriteString(Alias);
       }
-      if (Type.Length != 0) {
+      if (Datatype.Length != 0) {
         output.WriteRawTag(26);
-        output.WriteString(Type);
+        output.WriteString(Datatype);
       }
       if (Nullable != false) {
         output.WriteRawTag(32);
@@ -11184,8 +11184,8 @@ namespace Caltania.Rules.V1 {
       if (HasAlias) {
         size += 1 + pb::CodedOutputStream.ComputeStringSize(Alias);
       }
-      if (Type.Length != 0) {
-        size += 1 + pb::CodedOutputStream.ComputeStringSize(Type);
+      if (Datatype.Length != 0) {
+        size += 1 + pb::CodedOutputStream.ComputeStringSize(Datatype);
       }
       if (Nullable != false) {
         size += 1 + 1;
@@ -11218,8 +11218,8 @@ namespace Caltania.Rules.V1 {
       if (other.HasAlias) {
         Alias = other.Alias;
       }
-      if (other.Type.Length != 0) {
-        Type = other.Type;
+      if (other.Datatype.Length != 0) {
+        Datatype = other.Datatype;
       }
       if (other.Nullable != false) {
         Nullable = other.Nullable;
@@ -11268,7 +11268,7 @@ namespace Caltania.Rules.V1 {
             break;
           }
           case 26: {
-            Type = input.ReadString();
+            Datatype = input.ReadString();
             break;
           }
           case 32: {
@@ -11325,7 +11325,7 @@ namespace Caltania.Rules.V1 {
             break;
           }
           case 26: {
-            Type = input.ReadString();
+            Datatype = input.ReadString();
             break;
           }
           case 32: {
