@@ -9,6 +9,13 @@ namespace Caltania.Bim.Tep
 {
     public sealed class TepIndicator
     {
+        public const string KindAreaExpected = "area";
+        public const string KindCountExpected = "count";
+        public const string KindWallReflection = "height";
+        public const string KindApartmentCount = "storeys";
+        public const string KindTriangleText = "sum";
+        public const string KindLabelSet = "list";
+
         internal TepIndicator(JsonValue json)
         {
             this.id = json.Str("id", "");

@@ -1,0 +1,117 @@
+using System.Text;
+using System.Xml.Linq;
+using Caltania.Bim.Ids.V1;
+using Caltania.Bim.Tep;
+
+namespace Caltania.Bim.Revit.Tests;
+
+public class TepTests
+{
+    private static ValueView Text(string text) => new() { DataType = "IFCLABEL", Text = text };
+
+    private static ValueView Area(double squareMetres) => new() { DataType = "IFCAREAMEASURE", Real = squareMetres };
+
+    private static PropertySetView Set(string name, params (string Name, ValueView Value)[] properties)
+    {
+        var set = new PropertySetView { Name = name };
+        foreach (var (property, value) in properties)
+            set.Properties.Add(new PropertyView { Name = property, Kind = PropertyKind.SingleValue, Values = { value } });
+        return set;
+    }
+
+    // A room of a TEP zone; its area in the TEP property, or else only in the IFC base quantities.
+    private static ElementView Room(string key, string zone, double area, bool quantityOnly = false) => new()
+    {
+        Key = key,
+        IfcClass = "IfcSpace",
+        PropertySets =
+        {
+            quantityOnly ? Set("TEP", ("TEP_Zone", Text(zone))) : Set("TEP", ("TEP_Zone", Text(zone)), ("TEP_Area", Area(area))),
+            Set("Qto_SpaceBaseQuantities", ("NetFloorArea", Area(quantityOnly ? area : 1))),
+        },
+    };
+
+    // Three rooms of two zones: two apartments' rooms and a shop whose area is only in its base quantities.
+    private static TepModel Model()
+    {
+        var view = new ModelView { IfcSchema = "IFC4" };
+        view.Elements.Add(Room("room-1", "Квартиры", 40.5));
+        view.Elements.Add(Room("room-2", "Квартиры", 30.25));
+        view.Elements.Add(Room("shop-1", "Нежилые помещения", 100, quantityOnly: true));
+        return TepModel.Read(view, "house.ifc", TepDefinition.Moscow);
+    }
+
+    private static string Value(byte[] xml, string name) => XDocument.Parse(Encoding.UTF8.GetString(xml)).Root!.Element(name)?.Value ?? "";
+
+    [Fact]
+    public void TheTepFileIsFilledFromTheRoomsOfTwoZonesWithTheAreasSummedPerIndicatorAndIsValid()
+    {
+        var result = TepFill.Write(TepDefinition.Moscow, new[] { Model() }, null);
+
+        Assert.True(result.Valid, string.Join("; ", result.Problems.Select(p => p.Code + " " + p.Element)));
+        Assert.False(result.BasedOnGiven);
+        Assert.Equal("170.75", Value(result.Xml, "TotalArea"));
+        Assert.Equal("70.75", Value(result.Xml, "ApartmentArea"));
+        Assert.Equal("100", Value(result.Xml, "NonResidentialArea"));
+        Assert.Equal("2", Value(result.Xml, "RoomCount"));
+        var states = result.Items.ToDictionary(i => i.Id, i => i.State);
+        Assert.Equal("filled", states["total_area"]);
+        Assert.Equal("empty", states["floors_above_ground"]);
+        Assert.Contains("\"valid\":true", result.Describe());
+    }
+
+    [Fact]
+    public void AGivenFileKeepsWhatTheModelDoesNotGiveAndAnElementTheSchemaDoesNotKnowMakesTheResultInvalid()
+    {
+        var given = Encoding.UTF8.GetBytes("<TEP><Address>Moscow</Address><ApartmentArea>65</ApartmentArea><FloorsAboveGround>9</FloorsAboveGround></TEP>");
+
+        var result = TepFill.Write(TepDefinition.Moscow, new[] { Model() }, given);
+
+        Assert.True(result.BasedOnGiven);
+        Assert.Equal("9", Value(result.Xml, "FloorsAboveGround"));
+        var apartments = result.Items.Single(i => i.Id == "apartment_area");
+        Assert.Equal(("70.75", "65"), (apartments.Value, apartments.Previous));
+        Assert.Equal("kept", result.Items.Single(i => i.Id == "floors_above_ground").State);
+        Assert.False(result.Valid);
+        Assert.Contains(result.Problems, p => p.Code == "invalid" && p.Element == "Address" && p.Line > 0);
+    }
+
+    [Fact]
+    public void TheReportChecksTheDeclaredValuesAgainstTheModelWithinTheIndicatorsToleranceAndNamesTheProblemsOfAnInvalidFile()
+    {
+        var declared = Encoding.UTF8.GetBytes("<TEP>\n<TotalArea>175</TotalArea>\n<NonResidentialArea>120</NonResidentialArea>\n<RoomCount>two</RoomCount>\n</TEP>");
+
+        var report = TepReport.Describe(TepDefinition.Moscow, new[] { Model() }, declared, null!);
+
+        Assert.Contains("\"declared\":{\"valid\":false,\"problems\":[{\"code\":\"invalid\",\"line\":4,", report);
+        Assert.Contains("\"element\":\"RoomCount\"", report);
+        Assert.Matches("\"id\":\"total_area\"[^{}]*\"tolerance\":\"8.75\",\"verdict\":\"pass\"", report);
+        Assert.Matches("\"id\":\"non_residential_area\"[^{}]*\"verdict\":\"fail\"", report);
+        Assert.Matches("\"id\":\"room_count\"[^{}]*\"verdict\":\"declared value is not a number\"", report);
+    }
+
+    [Fact]
+    public void AMalformedGivenFileIsNotTheBaseOfTheFill()
+    {
+        var result = TepFill.Write(TepDefinition.Moscow, new[] { Model() }, Encoding.UTF8.GetBytes("<TEP><TotalArea>1</TEP>"));
+
+        Assert.False(result.BasedOnGiven);
+        Assert.True(result.Valid);
+        Assert.Equal("170.75", Value(result.Xml, "TotalArea"));
+    }
+
+    [Fact]
+    public void TheModelListIsCheckedAgainstTheNamingConventionsAndTheModelsDelivered()
+    {
+        var list = Encoding.UTF8.GetBytes("<models>"
+            + "<model position=\"1\" name=\"house.ifc\" identifier=\"AR\" />"
+            + "<model position=\"2\" name=\"HOUSE_01_KR_P.ifc\" identifier=\"KR\" />"
+            + "<model position=\"2\" name=\"HOUSE_01_XX_P.ifc\" identifier=\"XX\" /></models>");
+
+        var report = TepReport.Describe(TepDefinition.Moscow, new[] { Model() }, null!, list);
+
+        Assert.Contains("\"name\":\"house.ifc\",\"containers\":\"\",\"description\":\"\",\"identifier\":\"AR\",\"conventions\":[\"wrong number of name fields\"],\"computed\":\"delivered\"", report);
+        Assert.Contains("\"identifier\":\"KR\",\"conventions\":[],\"computed\":\"not delivered\"", report);
+        Assert.Contains("\"conventions\":[\"identifier\",\"duplicated position\"]", report);
+    }
+}
