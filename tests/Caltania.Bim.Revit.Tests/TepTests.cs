@@ -19,25 +19,30 @@ public class TepTests
         return set;
     }
 
-    // A room of a TEP zone; its area in the TEP property, or else only in the IFC base quantities.
+    // A room of a TEP zone on a floor; its area in the TEP property, or else only in the IFC base quantities.
     private static ElementView Room(string key, string zone, double area, bool quantityOnly = false) => new()
     {
         Key = key,
-        IfcClass = "IfcSpace",
+        IfcClass = "IFCSPACE",
         PropertySets =
         {
             quantityOnly ? Set("TEP", ("TEP_Zone", Text(zone))) : Set("TEP", ("TEP_Zone", Text(zone)), ("TEP_Area", Area(area))),
             Set("Qto_SpaceBaseQuantities", ("NetFloorArea", Area(quantityOnly ? area : 1))),
         },
+        Relations = { new RelationView { Kind = RelationKind.ContainedIn, TargetKey = "floor-1" } },
     };
 
-    // Three rooms of two zones: two apartments' rooms and a shop whose area is only in its base quantities.
+    // Three rooms of two zones on one floor (two apartments' rooms and a shop whose area is only in its base
+    // quantities), an empty floor, and a space type with the building's purposes and parking places.
     private static TepModel Model()
     {
         var view = new ModelView { IfcSchema = "IFC4" };
+        view.Elements.Add(new ElementView { Key = "floor-1", IfcClass = "IFCZONE", Attributes = { new AttributeView { Name = "GrossArea", Value = new ValueView { Real = 171 } } } });
+        view.Elements.Add(new ElementView { Key = "floor-2", IfcClass = "IFCZONE" });
         view.Elements.Add(Room("room-1", "Квартиры", 40.5));
         view.Elements.Add(Room("room-2", "Квартиры", 30.25));
         view.Elements.Add(Room("shop-1", "Нежилые помещения", 100, quantityOnly: true));
+        view.Elements.Add(new ElementView { Key = "type-1", IfcClass = "IFCSPACETYPE", PropertySets = { Set("TEP", ("TEP_Purpose", Text("Жильё; Торговля")), ("TEP_Amount", new ValueView { Integer = 12 })) } });
         return TepModel.Read(view, "house.ifc", TepDefinition.Moscow);
     }
 
@@ -54,24 +59,28 @@ public class TepTests
         Assert.Equal("70.75", Value(result.Xml, "ApartmentArea"));
         Assert.Equal("100", Value(result.Xml, "NonResidentialArea"));
         Assert.Equal("2", Value(result.Xml, "RoomCount"));
+        Assert.Equal("1", Value(result.Xml, "FloorsAboveGround"));
+        Assert.Equal("12", Value(result.Xml, "ParkingPlaces"));
+        Assert.Equal("<Purposes><Purpose>Жильё</Purpose><Purpose>Торговля</Purpose></Purposes>",
+            XDocument.Parse(Encoding.UTF8.GetString(result.Xml)).Root!.Element("Purposes")!.ToString(SaveOptions.DisableFormatting));
         var states = result.Items.ToDictionary(i => i.Id, i => i.State);
         Assert.Equal("filled", states["total_area"]);
-        Assert.Equal("empty", states["floors_above_ground"]);
+        Assert.Equal("empty", states["building_height"]);
         Assert.Contains("\"valid\":true", result.Describe());
     }
 
     [Fact]
     public void AGivenFileKeepsWhatTheModelDoesNotGiveAndAnElementTheSchemaDoesNotKnowMakesTheResultInvalid()
     {
-        var given = Encoding.UTF8.GetBytes("<TEP><Address>Moscow</Address><ApartmentArea>65</ApartmentArea><FloorsAboveGround>9</FloorsAboveGround></TEP>");
+        var given = Encoding.UTF8.GetBytes("<TEP><Address>Moscow</Address><ApartmentArea>65</ApartmentArea><BuildingHeight>30</BuildingHeight></TEP>");
 
         var result = TepFill.Write(TepDefinition.Moscow, new[] { Model() }, given);
 
         Assert.True(result.BasedOnGiven);
-        Assert.Equal("9", Value(result.Xml, "FloorsAboveGround"));
+        Assert.Equal("30", Value(result.Xml, "BuildingHeight"));
         var apartments = result.Items.Single(i => i.Id == "apartment_area");
         Assert.Equal(("70.75", "65"), (apartments.Value, apartments.Previous));
-        Assert.Equal("kept", result.Items.Single(i => i.Id == "floors_above_ground").State);
+        Assert.Equal("kept", result.Items.Single(i => i.Id == "building_height").State);
         Assert.False(result.Valid);
         Assert.Contains(result.Problems, p => p.Code == "invalid" && p.Element == "Address" && p.Line > 0);
     }

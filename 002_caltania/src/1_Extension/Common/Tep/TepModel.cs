@@ -58,7 +58,7 @@ namespace Caltania.Bim.Tep
 
             foreach (ElementView element in view.Elements)
             {
-                if (element.IfcClass == "IfcZone")
+                if (element.IfcClass == "IFCZONE")
                 {
                     _ = zoneKeys.Add(element.Key);
                 }
@@ -73,7 +73,7 @@ namespace Caltania.Bim.Tep
 
                 switch (element.IfcClass)
                 {
-                case "IfcZone":
+                case "IFCZONE":
                     model.Storeys.Add(new TepSimpleRecord
                     {
                         Name = element.Key,
@@ -82,7 +82,7 @@ namespace Caltania.Bim.Tep
                     });
 
                     continue;
-                case "IfcSpaceType":
+                case "IFCSPACETYPE":
                     model.TypeGroups.Add(new TepRangeRecord
                     {
                         Title = element.Key,
@@ -96,7 +96,7 @@ namespace Caltania.Bim.Tep
 
                 string containerKey = Container(element, zoneKeys);
                 string longName = Text(element, definition.Names("TEP.SpaceLongNameProperty"));
-                if (longName.Length == 0 && element.IfcClass != "IfcSpace")
+                if (longName.Length == 0 && element.IfcClass != "IFCSPACE")
                 {
                     continue;
                 }
