@@ -3,19 +3,13 @@ namespace Resources
     // CAD model to IDS model view: mapping rows, IFC export classes and versions, value types.
     internal static partial class StringTable
     {
-        public static string ResourceString20() => ": ";
         public static string ResourceString59() => "IfcMember";
         public static string ResourceString70() => "Beam";
         public static string ResourceString71() => "Brace";
         public static string ResourceString72() => "Column";
         public static string ResourceString73() => "Footing";
         public static string ResourceString74() => "$";
-        public static string ResourceString587() => "Type";
-        public static string ResourceString596() => "Default";
         public static string ResourceString877() => Iw();
-        public static string ResourceString930() => "";
-        public static string iX() => ResourceString930();
-        public static string Jd() => "'";
         public static string lj() => "Line ";
         public static string lK() => "class";
         public static string lk() => "property";
@@ -31,9 +25,6 @@ namespace Resources
         public static string lp() => "typepredefined";
         public static string lQ() => "An override is of class, predefined, typeclass or typepredefined.";
         public static string lq() => "Unknown row kind '";
-        public static string lR() => "instance";
-        public static string lr() => "type";
-        public static string lS() => "any";
         public static string ls() => "A scope is instance, type or any.";
         public static string lT() => "*";
         public static string lt() => "Unknown parameter source '";
@@ -118,9 +109,9 @@ namespace Resources
         public static string ResourceString3864() => "IfcStair";
         public static string ResourceString3865() => "IfcBuildingElementComponent";
         public static string ResourceString3866() => "IfcBuildingElementType";
-        public static string BuiltInKindName() => "builtin";
+        public static string BuiltInKindName() => lG();
         public static string BuiltInPrefix() => "builtin:";
-        public static string NameKindName() => "name";
+        public static string NameKindName() => lg();
         public static string NamePrefix() => "name:";
         public static string GuidKindName() => "guid";
         public static string GuidPrefix() => "guid:";

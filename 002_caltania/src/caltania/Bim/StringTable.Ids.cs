@@ -11,7 +11,7 @@ namespace Resources
         public static string Jp() => ResourceString967();
         public static string ResourceString968() => "true";
         public static string JQ() => ResourceString968();
-        public static string Jr() => "e";
+        public static string Jr() => "E";
         public static string lg() => "name";
         public static string lJ() => "#";
         public static string lZ() => "PredefinedType";
