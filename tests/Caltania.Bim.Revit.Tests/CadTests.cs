@@ -171,4 +171,26 @@ public class CadTests
     {
         Assert.Equal("0$9GJWJuaHqveC0mNeB3C1", IfcGuid.Compress(new Guid("3f2504e0-4f89-11d3-9a0c-0305e82c3301")));
     }
+
+    [Fact]
+    public void TheUsersMappingFilesAreToldApartAndRememberedInOrder()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "cad-mapping-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        var sets = Path.Combine(folder, "psets.xml");
+        var layers = Path.Combine(folder, "layers.txt");
+        File.WriteAllText(sets, UserPropertySets);
+        File.WriteAllText(layers, "Walls\t\tIfcWall\n");
+
+        var mapping = Caltania.Bim.Host.Ids.IdsExportMapping.Load([layers, Path.Combine(folder, "missing.txt"), sets])!;
+        Assert.Equal((UserPropertySets, "Walls\t\tIfcWall\n"), (mapping.PropertySets, mapping.Layers));
+        Assert.Equal(["layers.txt", "psets.xml"], mapping.Names);
+        Assert.Null(Caltania.Bim.Host.Ids.IdsExportMapping.Load([Path.Combine(folder, "missing.txt")]));
+
+        var store = new Caltania.Bim.Host.Ids.IdsExportMappingStore(new Caltania.Foundation.SettingsStore(folder)) { Version = " IFC4RV " };
+        store.Save([sets, " ", layers]);
+        Assert.Equal([sets, layers], store.Paths);
+        Assert.Equal("IFC4RV", store.Version);
+        Directory.Delete(folder, true);
+    }
 }
