@@ -29,6 +29,7 @@ namespace Resources
         public static string lT() => "*";
         public static string lt() => "Unknown parameter source '";
         public static string lU() => "A column is missing.";
+        public static string ResourceString1243() => "IFCLENGTHMEASURE";
         public static string ResourceString1245() => "IFCLABEL";
         public static string ResourceString1249() => "IFCDOOR";
         public static string ResourceString1250() => "IFCWINDOW";
@@ -77,6 +78,11 @@ namespace Resources
         public static string ResourceString1297() => "Caltania.Bim.Revit.Ids.Cad.ifc-export-versions.txt";
         public static string ResourceString1298() => "The IFC export versions table is missing from the add-in.";
         public static string ResourceString1302() => "IfcTypeObject";
+        public static string ResourceString1320() => "IFCAREAMEASURE";
+        public static string ResourceString1322() => "IFCVOLUMEMEASURE";
+        public static string ResourceString1324() => "IFCMASSMEASURE";
+        public static string ResourceString1326() => "IFCPLANEANGLEMEASURE";
+        public static string ResourceString1339() => "IFCTHERMODYNAMICTEMPERATUREMEASURE";
         public static string ResourceString2373() => "$Name";
         public static string ResourceString2374() => "$TypeName";
         public static string ResourceString2375() => "$ElementId";
