@@ -1,0 +1,3 @@
+namespace Resources { internal static partial class Strings {
+    public const string IdsCaltaniaGateway_SessionExpiredMessage = AuthRetry.AuthRetryHandler.ExpiredAuthPath;
+} }
