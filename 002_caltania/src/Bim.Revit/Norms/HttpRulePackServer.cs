@@ -86,10 +86,10 @@ public static class RefusalHeader
 
     public static bool IsCode(string? code)
     {
-        if (code is null || code.Length is <= 2 or > 64 || code.IndexOf('/') <= 0)
+        if (code is null || code.Length is <= 2 or > 64 || code.IndexOf('/') <= 0 && !code.StartsWith("LIC_", StringComparison.Ordinal))
             return false;
 
-        return code.All(k => k is (>= 'a' and <= 'z') or (>= '0' and <= '9') or '.' or '/' or '-' or '_');
+        return code.All(k => k is (>= 'a' and <= 'z') or (>= 'A' and <= 'Z') or (>= '0' and <= '9') or '.' or '/' or '-' or '_' or ':');
     }
 }
 

@@ -1,0 +1,286 @@
+// Stand-in for the Caltania server (the "cabinet") that the add-in's account code talks to. It listens on 127.0.0.1
+// only and keeps everything in memory. It is not the product's back end:
+// - sign-in is a plain stand-in: GET oauth/authorize approves at once and redirects to the loopback redirect_uri with
+//   a code and the state it was given; POST oauth/token swaps that code (PKCE S256 checked) for a key (TokenResponse);
+// - upload is a small tus 1.0.0 server (creation, HEAD offset, PATCH) behind the Bearer key;
+// - POST v1/checks starts a check of an uploaded InventoryPackage; GET v1/checks/{id} is to run the project's own norms
+//   check (LocalNorms, issue 7) on it with the open-set pack. That check is not in the build yet, so the status answers
+//   501 with the code check/norms-unavailable: no report is made up;
+// - GET v1/check-plan answers 404: the account has no IDS plan;
+// - POST v1/rules/pack, the licence/pack-key grant, always refuses: 403 with x-caltania-refusal: LIC_UNPAID.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using Caltania.Bim.Addin.V1;
+using Caltania.Bim.Contracts;
+using Caltania.Bim.Inventory.V2;
+using Google.Protobuf;
+
+namespace Caltania.Stubs;
+
+public sealed class StandInServer : IDisposable
+{
+    public const string AuthorizeRoute = "oauth/authorize";
+    public const string TokenRoute = "oauth/token";
+    public const string UploadsRoute = "v1/uploads/";
+    public const string ChecksRoute = "v1/checks";
+    public const string PlanRoute = "v1/check-plan";
+    public const string PackRoute = "v1/rules/pack";
+    public const string PackRefusal = "LIC_UNPAID";
+    public const string NormsUnavailable = "check/norms-unavailable";
+    public const long MaxUploadBytes = 64L * 1024 * 1024;
+
+    private readonly HttpListener listener;
+    private readonly ConcurrentDictionary<string, (string Challenge, string Redirect)> codes = new();
+    private readonly ConcurrentDictionary<string, string> keys = new();
+    private readonly ConcurrentDictionary<string, Upload> uploads = new();
+    private readonly ConcurrentDictionary<string, InventoryPackage> checks = new();
+
+    private sealed class Upload
+    {
+        public long Length;
+        public MemoryStream Bytes = new();
+    }
+
+    private StandInServer(HttpListener listener, Uri address)
+    {
+        this.listener = listener;
+        Address = address;
+    }
+
+    /// <summary>http://127.0.0.1:port/, the base of every route.</summary>
+    public Uri Address { get; }
+
+    /// <summary>Starts on <paramref name="port"/>, or on a free port when it is 0.</summary>
+    public static StandInServer Start(int port = 0)
+    {
+        if (port == 0)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+        }
+        var address = new Uri("http://127.0.0.1:" + port + "/");
+        var listener = new HttpListener();
+        listener.Prefixes.Add(address.AbsoluteUri);
+        listener.Start();
+        var server = new StandInServer(listener, address);
+        Task.Run(server.ServeAsync);
+        return server;
+    }
+
+    public void Dispose() => listener.Close();
+
+    private async Task ServeAsync()
+    {
+        while (listener.IsListening)
+        {
+            HttpListenerContext context;
+            try { context = await listener.GetContextAsync().ConfigureAwait(false); }
+            catch (Exception caught) when (caught is HttpListenerException or ObjectDisposedException or InvalidOperationException) { return; }
+            _ = Task.Run(() => Handle(context));
+        }
+    }
+
+    private void Handle(HttpListenerContext context)
+    {
+        HttpListenerRequest request = context.Request;
+        HttpListenerResponse response = context.Response;
+        try
+        {
+            string path = request.Url.AbsolutePath.TrimStart('/');
+            string method = request.HttpMethod;
+            if (method == "GET" && path == AuthorizeRoute)
+                Authorize(request, response);
+            else if (method == "POST" && path == TokenRoute)
+                Token(request, response);
+            else if (method == "POST" && path == PackRoute)
+            {
+                response.AddHeader("x-caltania-refusal", PackRefusal);
+                Text(response, 403, PackRefusal);
+            }
+            else if (!Authorized(request))
+                Text(response, 401, "auth/expired");
+            else if (path.StartsWith(UploadsRoute, StringComparison.Ordinal))
+                Tus(method, path.Substring(UploadsRoute.Length), request, response);
+            else if (method == "POST" && path == ChecksRoute)
+                StartCheck(request, response);
+            else if (method == "GET" && path.StartsWith(ChecksRoute + "/", StringComparison.Ordinal))
+                Text(response, checks.ContainsKey(path.Substring(ChecksRoute.Length + 1)) ? 501 : 404, NormsUnavailable);
+            else if (method == "GET" && path == PlanRoute)
+                Text(response, 404, "");
+            else
+                Text(response, 404, "");
+        }
+        catch (Exception caught)
+        {
+            Console.Error.WriteLine(caught);
+            Text(response, 500, "");
+        }
+    }
+
+    private void Authorize(HttpListenerRequest request, HttpListenerResponse response)
+    {
+        var query = request.QueryString;
+        string? redirect = query["redirect_uri"], state = query["state"], challenge = query["code_challenge"];
+        if (!Uri.TryCreate(redirect, UriKind.Absolute, out Uri? target) || !target.IsLoopback || target.Scheme != "http"
+            || string.IsNullOrEmpty(state) || string.IsNullOrEmpty(challenge) || query["code_challenge_method"] != "S256")
+        {
+            Text(response, 400, "auth/invalid-request");
+            return;
+        }
+        string code = Random();
+        codes[code] = (challenge!, redirect!);
+        response.Redirect(redirect + (redirect!.Contains('?') ? "&" : "?") + "code=" + code + "&state=" + Uri.EscapeDataString(state!));
+        response.Close();
+    }
+
+    private void Token(HttpListenerRequest request, HttpListenerResponse response)
+    {
+        Dictionary<string, string> form = Encoding.UTF8.GetString(Body(request)).Split('&')
+            .Select(pair => pair.Split(new[] { '=' }, 2)).Where(pair => pair.Length == 2)
+            .ToDictionary(pair => Uri.UnescapeDataString(pair[0]), pair => Uri.UnescapeDataString(pair[1].Replace('+', ' ')));
+        if (!form.TryGetValue("code", out string? code) || !codes.TryRemove(code, out var issued)
+            || form.TryGetValue("grant_type", out string? grant) && grant != "authorization_code"
+            || !form.TryGetValue("code_verifier", out string? verifier) || Challenge(verifier) != issued.Challenge
+            || !form.TryGetValue("redirect_uri", out string? redirect) || redirect != issued.Redirect)
+        {
+            Text(response, 400, "auth/invalid-grant");
+            return;
+        }
+        string key = Random();
+        keys[key] = form.TryGetValue("device_label", out string? label) ? label : "";
+        Message(response, 200, new TokenResponse { Key = key });
+    }
+
+    private void Tus(string method, string id, HttpListenerRequest request, HttpListenerResponse response)
+    {
+        if (request.Headers["Tus-Resumable"] != "1.0.0")
+        {
+            Text(response, 412, "");
+            return;
+        }
+        if (method == "POST" && id.Length == 0)
+        {
+            if (!long.TryParse(request.Headers["Upload-Length"], out long length) || length < 0 || length > MaxUploadBytes)
+            {
+                Text(response, 413, "");
+                return;
+            }
+            id = Random();
+            uploads[id] = new Upload { Length = length };
+            response.AddHeader("Location", new Uri(Address, UploadsRoute + id).AbsoluteUri);
+            Text(response, 201, "");
+            return;
+        }
+        if (!uploads.TryGetValue(id, out Upload? upload))
+        {
+            Text(response, 404, "");
+            return;
+        }
+        lock (upload)
+        {
+            if (method == "PATCH")
+            {
+                if (request.ContentType != "application/offset+octet-stream")
+                {
+                    Text(response, 415, "");
+                    return;
+                }
+                byte[] chunk = Body(request);
+                if (request.Headers["Upload-Offset"] != upload.Bytes.Length.ToString() || upload.Bytes.Length + chunk.Length > upload.Length)
+                {
+                    Text(response, 409, "");
+                    return;
+                }
+                upload.Bytes.Write(chunk, 0, chunk.Length);
+            }
+            else if (method != "HEAD")
+            {
+                Text(response, 405, "");
+                return;
+            }
+            response.AddHeader("Upload-Offset", upload.Bytes.Length.ToString());
+            response.AddHeader("Upload-Length", upload.Length.ToString());
+            response.AddHeader("Cache-Control", "no-store");
+            Text(response, method == "HEAD" ? 200 : 204, "");
+        }
+    }
+
+    private void StartCheck(HttpListenerRequest request, HttpListenerResponse response)
+    {
+        StartCheckRequest start = StartCheckRequest.Parser.ParseFrom(Body(request));
+        if (!uploads.TryGetValue(start.UploadId, out Upload? upload) || upload.Bytes.Length != upload.Length)
+        {
+            Text(response, 409, "check/upload-incomplete");
+            return;
+        }
+        InventoryPackage package;
+        try { package = InventoryPackage.Parser.ParseFrom(upload.Bytes.ToArray()); }
+        catch (InvalidProtocolBufferException)
+        {
+            Text(response, 422, "check/not-an-inventory");
+            return;
+        }
+        string id = Random();
+        checks[id] = package;
+        Message(response, 202, new StartCheckResponse { CheckId = id });
+    }
+
+    private bool Authorized(HttpListenerRequest request)
+    {
+        string? header = request.Headers["Authorization"];
+        return header != null && header.StartsWith("Bearer ", StringComparison.Ordinal) && keys.ContainsKey(header.Substring(7));
+    }
+
+    private static string Challenge(string verifier)
+    {
+        using var sha = SHA256.Create();
+        return Convert.ToBase64String(sha.ComputeHash(Encoding.ASCII.GetBytes(verifier))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+    }
+
+    private static string Random()
+    {
+        var bytes = new byte[16];
+        using (var random = RandomNumberGenerator.Create())
+            random.GetBytes(bytes);
+        return string.Concat(bytes.Select(b => b.ToString("x2")));
+    }
+
+    private static byte[] Body(HttpListenerRequest request)
+    {
+        using var buffer = new MemoryStream();
+        request.InputStream.CopyTo(buffer);
+        return buffer.ToArray();
+    }
+
+    private static void Message(HttpListenerResponse response, int status, IMessage message)
+    {
+        response.ContentType = ContractCodec.ContentType(message.Descriptor).ToString();
+        Send(response, status, message.ToByteArray());
+    }
+
+    private static void Text(HttpListenerResponse response, int status, string text)
+    {
+        if (text.Length > 0)
+            response.ContentType = "text/plain; charset=utf-8";
+        Send(response, status, Encoding.UTF8.GetBytes(text));
+    }
+
+    private static void Send(HttpListenerResponse response, int status, byte[] body)
+    {
+        response.StatusCode = status;
+        response.ContentLength64 = body.Length;
+        if (body.Length > 0)
+            response.OutputStream.Write(body, 0, body.Length);
+        response.Close();
+    }
+}
