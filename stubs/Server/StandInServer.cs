@@ -105,25 +105,25 @@ public sealed class StandInServer : IDisposable
             else if (method == "POST" && path == PackRoute)
             {
                 response.AddHeader("x-caltania-refusal", PackRefusal);
-                Text(response, 403, PackRefusal);
+                Refuse(response, 403, PackRefusal);
             }
             else if (!Authorized(request))
-                Text(response, 401, "auth/expired");
+                Refuse(response, 401, "auth/expired");
             else if (path.StartsWith(UploadsRoute, StringComparison.Ordinal))
                 Tus(method, path.Substring(UploadsRoute.Length), request, response);
             else if (method == "POST" && path == ChecksRoute)
                 StartCheck(request, response);
             else if (method == "GET" && path.StartsWith(ChecksRoute + "/", StringComparison.Ordinal))
-                Text(response, checks.ContainsKey(path.Substring(ChecksRoute.Length + 1)) ? 501 : 404, NormsUnavailable);
+                Refuse(response, checks.ContainsKey(path.Substring(ChecksRoute.Length + 1)) ? 501 : 404, NormsUnavailable);
             else if (method == "GET" && path == PlanRoute)
-                Text(response, 404, "");
+                Empty(response, 404);
             else
-                Text(response, 404, "");
+                Empty(response, 404);
         }
         catch (Exception caught)
         {
             Console.Error.WriteLine(caught);
-            Text(response, 500, "");
+            Empty(response, 500);
         }
     }
 
@@ -134,7 +134,7 @@ public sealed class StandInServer : IDisposable
         if (!Uri.TryCreate(redirect, UriKind.Absolute, out Uri? target) || !target.IsLoopback || target.Scheme != "http"
             || string.IsNullOrEmpty(state) || string.IsNullOrEmpty(challenge) || query["code_challenge_method"] != "S256")
         {
-            Text(response, 400, "auth/invalid-request");
+            Refuse(response, 400, "auth/invalid-request");
             return;
         }
         string code = Random();
@@ -153,7 +153,7 @@ public sealed class StandInServer : IDisposable
             || !form.TryGetValue("code_verifier", out string? verifier) || Challenge(verifier) != issued.Challenge
             || !form.TryGetValue("redirect_uri", out string? redirect) || redirect != issued.Redirect)
         {
-            Text(response, 400, "auth/invalid-grant");
+            Refuse(response, 400, "auth/invalid-grant");
             return;
         }
         string key = Random();
@@ -165,25 +165,25 @@ public sealed class StandInServer : IDisposable
     {
         if (request.Headers["Tus-Resumable"] != "1.0.0")
         {
-            Text(response, 412, "");
+            Empty(response, 412);
             return;
         }
         if (method == "POST" && id.Length == 0)
         {
             if (!long.TryParse(request.Headers["Upload-Length"], out long length) || length < 0 || length > MaxUploadBytes)
             {
-                Text(response, 413, "");
+                Empty(response, 413);
                 return;
             }
             id = Random();
             uploads[id] = new Upload { Length = length };
             response.AddHeader("Location", new Uri(Address, UploadsRoute + id).AbsoluteUri);
-            Text(response, 201, "");
+            Empty(response, 201);
             return;
         }
         if (!uploads.TryGetValue(id, out Upload? upload))
         {
-            Text(response, 404, "");
+            Empty(response, 404);
             return;
         }
         lock (upload)
@@ -192,26 +192,26 @@ public sealed class StandInServer : IDisposable
             {
                 if (request.ContentType != "application/offset+octet-stream")
                 {
-                    Text(response, 415, "");
+                    Empty(response, 415);
                     return;
                 }
                 byte[] chunk = Body(request);
                 if (request.Headers["Upload-Offset"] != upload.Bytes.Length.ToString() || upload.Bytes.Length + chunk.Length > upload.Length)
                 {
-                    Text(response, 409, "");
+                    Empty(response, 409);
                     return;
                 }
                 upload.Bytes.Write(chunk, 0, chunk.Length);
             }
             else if (method != "HEAD")
             {
-                Text(response, 405, "");
+                Empty(response, 405);
                 return;
             }
             response.AddHeader("Upload-Offset", upload.Bytes.Length.ToString());
             response.AddHeader("Upload-Length", upload.Length.ToString());
             response.AddHeader("Cache-Control", "no-store");
-            Text(response, method == "HEAD" ? 200 : 204, "");
+            Empty(response, method == "HEAD" ? 200 : 204);
         }
     }
 
@@ -220,14 +220,14 @@ public sealed class StandInServer : IDisposable
         StartCheckRequest start = StartCheckRequest.Parser.ParseFrom(Body(request));
         if (!uploads.TryGetValue(start.UploadId, out Upload? upload) || upload.Bytes.Length != upload.Length)
         {
-            Text(response, 409, "check/upload-incomplete");
+            Refuse(response, 409, "check/upload-incomplete");
             return;
         }
         InventoryPackage package;
         try { package = InventoryPackage.Parser.ParseFrom(upload.Bytes.ToArray()); }
         catch (InvalidProtocolBufferException)
         {
-            Text(response, 422, "check/not-an-inventory");
+            Refuse(response, 422, "check/not-an-inventory");
             return;
         }
         string id = Random();
@@ -268,12 +268,14 @@ public sealed class StandInServer : IDisposable
         Send(response, status, message.ToByteArray());
     }
 
-    private static void Text(HttpListenerResponse response, int status, string text)
+    // A refusal names its code in a small JSON body, as the add-in reads it.
+    private static void Refuse(HttpListenerResponse response, int status, string code)
     {
-        if (text.Length > 0)
-            response.ContentType = "text/plain; charset=utf-8";
-        Send(response, status, Encoding.UTF8.GetBytes(text));
+        response.ContentType = "application/json";
+        Send(response, status, Encoding.UTF8.GetBytes("{\"code\":\"" + code + "\"}"));
     }
+
+    private static void Empty(HttpListenerResponse response, int status) => Send(response, status, new byte[0]);
 
     private static void Send(HttpListenerResponse response, int status, byte[] body)
     {
