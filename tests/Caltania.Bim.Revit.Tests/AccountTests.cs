@@ -1,6 +1,8 @@
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using AuthRetry;
 using Caltania.Auth;
@@ -153,17 +155,26 @@ public class AccountTests : IDisposable
     }
 
     [Fact]
-    public void MachinePolicyPinsKeepTheValidOnesAndChainErrorsAreRefusedInEveryMode()
+    public void PinsMatchTheCertificatesKeyAndChainErrorsAreRefusedInEveryMode()
     {
         var log = new Log("security", sink);
+        var certificate = new X509Certificate2(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Data", "Account", "pinned.cer")));
+        using var chain = new X509Chain();
+        chain.Build(certificate);
+        var pinned = new PinSet(PinningMode.Enforce, new[] { SpkiPin.Parse("sha256/n9QX+ocCsPlPtIvWF153FcF2RzgEbhGctfO06s9JRJI=") });
+        Assert.True(SecureHandler.ValidateChain(pinned, log, "host", certificate, chain, SslPolicyErrors.None));
+        Assert.False(SecureHandler.ValidateChain(new PinSet(PinningMode.Enforce, new[] { SpkiPin.Parse("sha256/" + Convert.ToBase64String(new byte[32])) }),
+            log, "host", certificate, chain, SslPolicyErrors.None));
+        Assert.False(SecureHandler.ValidateChain(new PinSet(PinningMode.Enforce, new SpkiPin[0]), log, "host", certificate, chain, SslPolicyErrors.None));
+        Assert.False(SecureHandler.ValidateChain(new PinSet(PinningMode.ChainOnly, new SpkiPin[0]), log, "host", certificate, chain,
+            SslPolicyErrors.RemoteCertificateNameMismatch));
+
         string pin = "sha256/" + Convert.ToBase64String(new byte[32]);
         var pins = new MachinePolicyPinSource(@"SOFTWARE\Policies\Caltania", log, _ => pin + "; sha256/short ,not-a-pin").Read();
         Assert.Equal(pin, Assert.Single(pins).ToString());
         Assert.Equal(2, sink.Records.Count(record => record.Message == SecurityMessages.PolicyPinInvalid));
         Assert.Empty(new MachinePolicyPinSource("key", log, _ => throw new UnauthorizedAccessException()).Read());
 
-        Assert.False(SecureHandler.ValidateChain(new PinSet(PinningMode.ChainOnly, pins), log, "host", null, null,
-            System.Net.Security.SslPolicyErrors.RemoteCertificateNameMismatch));
     }
 
     [Fact]
