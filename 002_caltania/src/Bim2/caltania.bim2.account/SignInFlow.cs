@@ -95,7 +95,7 @@ public sealed class SignInFlow
 				}),
 				Encoding.UTF8,
 				"application/x-www-form-urlencoded"),
-			Headers = { Accept = { new MediaTypeWithQualityHeaderValue(Transport.MediaTypeName) } }
+			Headers = { Accept = { new MediaTypeWithQualityHeaderValue(ContractCodec.MediaType) } }
 		}, cancellation).ConfigureAwait(false);
 
 		if (!sent.TryGetValue(out HttpResponseMessage reply, out Failure failure))
