@@ -5,5 +5,5 @@ namespace Caltania.Upload;
 /// <summary>The upload's log events.</summary>
 public static class UploadEvents
 {
-    public static readonly LogEvent ForeignLocation = new(1201, TusUploader.ForeignLocationCode);
+    public static readonly LogEvent ForeignLocation = new(1220, TusUploader.ForeignLocationCode);
 }

@@ -1,7 +1,9 @@
+using Caltania.Diagnostics;
+
 namespace Caltania.Security;
 
-/// <summary>The security layer's log messages, failure codes and key-derivation labels.</summary>
-internal static class SecurityMessages
+/// <summary>The security log's messages, failure codes and key-derivation labels (TLS, pins, envelope).</summary>
+internal static partial class SecurityMessages
 {
     public const string EnforceModeWithNoPins = "Pinning is enforced but no pins are configured; every TLS connection will be refused.";
     public const string TlsChainInvalid = "The server's certificate chain is not valid; the connection is refused.";
@@ -13,12 +15,19 @@ internal static class SecurityMessages
     public const string PolicyPinInvalid = "A pin from machine policy is not a valid SPKI pin and is ignored.";
     public const string PolicyPinsLoaded = "Extra pins were loaded from machine policy.";
 
-    public const string SecretMigrated = "A secret in the older format was re-sealed.";
-    public const string SecretProtectFailed = "The secret could not be protected for this user.";
-    public const string SecretUnprotectFailed = "The stored secret could not be opened for this user.";
-    public const string SecretSaveFailed = "secret/save-failed";
-
     public const string EnvelopeInvalid = "envelope/invalid";
     public const string EnvelopeEncryptLabel = "caltania-envelope-v1-encrypt";
     public const string EnvelopeMacLabel = "caltania-envelope-v1-mac";
+}
+
+/// <summary>The security log's events (TLS, pins, address policy).</summary>
+internal static partial class SecurityEvents
+{
+    public static readonly LogEvent TlsChainInvalid = new(1210, "TlsChainInvalid");
+    public static readonly LogEvent TlsChainOnly = new(1211, "TlsChainOnly");
+    public static readonly LogEvent TlsPinsMissing = new(1212, "TlsPinsMissing");
+    public static readonly LogEvent TlsPinMismatch = new(1213, "TlsPinMismatch");
+    public static readonly LogEvent PolicyPinInvalid = new(1214, "PolicyPinInvalid");
+    public static readonly LogEvent PolicyPinsLoaded = new(1215, "PolicyPinsLoaded");
+    public static readonly LogEvent AddressRefused = new(1216, "AddressRefused");
 }
