@@ -2,6 +2,7 @@ using System.Globalization;
 using System.Linq;
 using Caltania.Bim.Contracts;
 using Caltania.Rules.V1;
+using System.Net.Http;
 using System.Net.Http.Headers;
 
 namespace Caltania.Bim.Host.Norms;

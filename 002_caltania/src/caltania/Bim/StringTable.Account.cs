@@ -3,16 +3,11 @@ namespace Resources
     // Account: device label; RemoteCheck (upload metadata, routes, failure codes).
     internal static partial class StringTable
     {
-        public static string ResourceString89() => "state";
-        public static string ResourceString92() => "code";
         public static string ResourceString875() => "x2";
         public static string ResourceString897() => "application/x-protobuf";
-        public static string ResourceString910() => "kind";
         public static string ResourceString911() => "inventory";
-        public static string ResourceString912() => "schema";
-        public static string ResourceString913() => "sha256";
         public static string ResourceString914() => "consent_version";
-        public static string ResourceString915() => "model_id";
+        public static string ResourceString915() => "model";
         public static string ResourceString916() => "withheld";
         public static string ResourceString917() => "^[a-z][a-z0-9-]*/[a-z0-9-]+(/[a-z0-9-]+)*$";
         public static string ResourceString918() => "\"code\"\\s*:\\s*\"([^\"]{1,64})\"";

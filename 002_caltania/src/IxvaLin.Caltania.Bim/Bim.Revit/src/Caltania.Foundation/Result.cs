@@ -6,6 +6,8 @@ namespace Caltania.Foundation;
 
 public sealed record Failure(string Code, string? Detail = null)
 {
+public const string FormatNot = "format/not-recognised";
+public const string IncompatibleVersion = "format/incompatible-version";
 public override string ToString() => Detail is null ? Code : Code + ": " + Detail;
 }
 
