@@ -3,10 +3,9 @@
 // - sign-in is a plain stand-in: GET oauth/authorize approves at once and redirects to the loopback redirect_uri with
 //   a code and the state it was given; POST oauth/token swaps that code (PKCE S256 checked) for a key (TokenResponse);
 // - upload is a small tus 1.0.0 server (creation, HEAD offset, PATCH) behind the Bearer key;
-// - POST v1/checks starts a check of an uploaded InventoryPackage; GET v1/checks/{id} is to run the project's own norms
-//   check (LocalNorms, issue 7) on it with the open-set pack. That check is not in the build yet, so the status answers
-//   501 with the code check/norms-unavailable: no report is made up;
-// - GET v1/check-plan answers 404: the account has no IDS plan;
+// - POST v1/checks checks an uploaded InventoryPackage with the project's own norms check (LocalNorms) and the open-set
+//   pack that the add-in ships for the server's market; GET v1/checks/{id} answers its CheckStatus with the report;
+// - any other route answers 404, the check plan (v1/check-plan) too: the account has no IDS plan;
 // - POST v1/rules/pack, the licence/pack-key grant, always refuses: 403 with x-caltania-refusal: LIC_UNPAID.
 using System;
 using System.Collections.Concurrent;
@@ -21,6 +20,8 @@ using System.Threading.Tasks;
 using Caltania.Bim.Addin.V1;
 using Caltania.Bim.Contracts;
 using Caltania.Bim.Inventory.V2;
+using Caltania.Bim.Rules;
+using Caltania.Rules.V1;
 using Google.Protobuf;
 
 namespace Caltania.Stubs;
@@ -31,17 +32,16 @@ public sealed class StandInServer : IDisposable
     public const string TokenRoute = "oauth/token";
     public const string UploadsRoute = "v1/uploads/";
     public const string ChecksRoute = "v1/checks";
-    public const string PlanRoute = "v1/check-plan";
     public const string PackRoute = "v1/rules/pack";
     public const string PackRefusal = "LIC_UNPAID";
-    public const string NormsUnavailable = "check/norms-unavailable";
     public const long MaxUploadBytes = 64L * 1024 * 1024;
 
     private readonly HttpListener listener;
     private readonly ConcurrentDictionary<string, (string Challenge, string Redirect)> codes = new();
     private readonly ConcurrentDictionary<string, string> keys = new();
     private readonly ConcurrentDictionary<string, Upload> uploads = new();
-    private readonly ConcurrentDictionary<string, InventoryPackage> checks = new();
+    private readonly ConcurrentDictionary<string, CheckStatus> checks = new();
+    private readonly string market;
 
     private sealed class Upload
     {
@@ -49,17 +49,18 @@ public sealed class StandInServer : IDisposable
         public MemoryStream Bytes = new();
     }
 
-    private StandInServer(HttpListener listener, Uri address)
+    private StandInServer(HttpListener listener, Uri address, string market)
     {
         this.listener = listener;
+        this.market = market;
         Address = address;
     }
 
     /// <summary>http://127.0.0.1:port/, the base of every route.</summary>
     public Uri Address { get; }
 
-    /// <summary>Starts on <paramref name="port"/>, or on a free port when it is 0.</summary>
-    public static StandInServer Start(int port = 0)
+    /// <summary>Starts on <paramref name="port"/>, or on a free port when it is 0; checks use the market's open set.</summary>
+    public static StandInServer Start(int port = 0, string market = "RU")
     {
         if (port == 0)
         {
@@ -72,7 +73,7 @@ public sealed class StandInServer : IDisposable
         var listener = new HttpListener();
         listener.Prefixes.Add(address.AbsoluteUri);
         listener.Start();
-        var server = new StandInServer(listener, address);
+        var server = new StandInServer(listener, address, market);
         Task.Run(server.ServeAsync);
         return server;
     }
@@ -113,10 +114,9 @@ public sealed class StandInServer : IDisposable
                 Tus(method, path.Substring(UploadsRoute.Length), request, response);
             else if (method == "POST" && path == ChecksRoute)
                 StartCheck(request, response);
-            else if (method == "GET" && path.StartsWith(ChecksRoute + "/", StringComparison.Ordinal))
-                Refuse(response, checks.ContainsKey(path.Substring(ChecksRoute.Length + 1)) ? 501 : 404, NormsUnavailable);
-            else if (method == "GET" && path == PlanRoute)
-                Empty(response, 404);
+            else if (method == "GET" && path.StartsWith(ChecksRoute + "/", StringComparison.Ordinal)
+                && checks.TryGetValue(path.Substring(ChecksRoute.Length + 1), out CheckStatus? status))
+                Message(response, 200, status);
             else
                 Empty(response, 404);
         }
@@ -230,8 +230,12 @@ public sealed class StandInServer : IDisposable
             Refuse(response, 422, "check/not-an-inventory");
             return;
         }
+        RulePack openSet = OpenSetFiles.Embedded(typeof(OpenSetFiles).Assembly, market)!;
+        LocalNormsResult result = LocalNorms.CheckOpen(openSet, openSet.Ruleset.Version, package);
+        if (!result.Ran)
+            Console.Error.WriteLine("check refused: " + result.Refusal + " " + result.Detail);
         string id = Random();
-        checks[id] = package;
+        checks[id] = result.Ran ? new CheckStatus { State = CheckState.Done, Report = result.Report } : new CheckStatus { State = CheckState.Failed };
         Message(response, 202, new StartCheckResponse { CheckId = id });
     }
 

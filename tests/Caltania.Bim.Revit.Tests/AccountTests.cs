@@ -9,7 +9,9 @@ using Caltania.Auth;
 using Caltania.Bim.Account;
 using Caltania.Bim.Addin.V1;
 using Caltania.Bim.Contracts;
+using Caltania.Bim.Host.Norms;
 using Caltania.Bim.Inventory.V2;
+using Caltania.Bim.Rules;
 using Caltania.Diagnostics;
 using Caltania.Foundation;
 using Caltania.Security;
@@ -81,7 +83,9 @@ public class AccountTests : IDisposable
 
     SendRequest Authorized(IKeyStore keys) => (make, time) => AuthRetryHandler.SendWithAuthRetry(client.SendAsync, keys, make, time);
 
-    static byte[] Package() => new InventoryPackage { ModelId = "model-1", ProjectInfo = new ProjectInfoSection() }.ToByteArray();
+    // The rules area's own inventory: two exit doors, one too narrow, and a stair.
+    static byte[] Package() => JsonParser.Default.Parse<InventoryPackage>(
+        File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Rules", "inventory.json"))).ToByteArray();
 
     [Fact]
     public async Task SignInThroughTheLoopbackListenerAndRefuseAForgedState()
@@ -118,21 +122,36 @@ public class AccountTests : IDisposable
         Assert.Equal(HttpStatusCode.Accepted, started.StatusCode);
         var check = ContractCodec.FromBinary<StartCheckResponse>(await started.Content.ReadAsByteArrayAsync(), ReadLimits.Small, "bad").ValueOrThrow();
 
-        // The report needs the project's norms check (issue 7), which the stand-in refuses to fake.
-        using var status = (await Authorized(keys)(() => new HttpRequestMessage(HttpMethod.Get, new Uri(server.Address, StandInServer.ChecksRoute + "/" + check.CheckId)),
+        using var polled = (await Authorized(keys)(() => new HttpRequestMessage(HttpMethod.Get, new Uri(server.Address, StandInServer.ChecksRoute + "/" + check.CheckId)),
             CancellationToken.None)).ValueOrThrow();
-        Assert.Equal((HttpStatusCode)501, status.StatusCode);
+        var status = ContractCodec.FromBinary<CheckStatus>(await polled.Content.ReadAsByteArrayAsync(), ReadLimits.Report, "bad").ValueOrThrow();
+        Assert.Equal(CheckState.Done, status.State);
+        Assert.Equal(new[] { "exit_door_width", "stair_riser_height" }, status.Report.Findings.Select(finding => finding.RuleId));
+    }
+
+    [Fact]
+    public async Task ThePackRefreshIsRefusedWithoutALicenceAndReadAsUnpaid()
+    {
+        var keys = new MemoryKeys { Key = await SignIn() };
+        var packs = new HttpRulePackServer(new Uri(server.Address, StandInServer.PackRoute), Authorized(keys), () => keys.Key != null, "caltania-ru", Log.Null);
+        Assert.True(packs.CanAsk);
+        var refused = await packs.RequestAsync("RU", "", CancellationToken.None);
+        Assert.False(refused.TryGetValue(out _, out var failure));
+        Assert.Equal(StandInServer.PackRefusal, failure!.Code);
+        Assert.True(PackLifecycle.IsUnpaid(failure.Code));
     }
 
     [Fact]
     public async Task AnExpiredKeyIsForgottenAndTheSessionReportedExpired()
     {
-        var keys = new MemoryKeys { Key = "stale" };
+        var keys = new TokenFileStore(Path.Combine(Path.GetTempPath(), "caltania-tests", Guid.NewGuid().ToString("N")), "caltania-ru.token", Log.Null);
+        keys.Save("stale");
+        Assert.Equal("stale", keys.Load());
         var uploaded = await new TusUploader(Authorized(keys)).UploadAsync(new Uri(server.Address, StandInServer.UploadsRoute),
             new MemoryStream(Package()), new Dictionary<string, string>(), null, _ => { }, null, CancellationToken.None);
         Assert.False(uploaded.TryGetValue(out _, out var failure));
         Assert.Equal(AuthRetryHandler.ExpiredAuthPath, failure!.Code);
-        Assert.Null(keys.Key);
+        Assert.Null(keys.Load());
     }
 
     [Fact]
