@@ -22,6 +22,7 @@ using Caltania.Bim.Contracts;
 using Caltania.Bim.Inventory.V2;
 using Caltania.Bim.Rules;
 using Caltania.Rules.V1;
+using Caltania.Security;
 using Google.Protobuf;
 
 namespace Caltania.Stubs;
@@ -32,7 +33,7 @@ public sealed class StandInServer : IDisposable
     public const string TokenRoute = "oauth/token";
     public const string UploadsRoute = "v1/uploads/";
     public const string ChecksRoute = "v1/checks";
-    public const string PackRoute = "v1/rules/pack";
+    public static readonly string PackRoute = RouteTable.PackManifest.Value;
     public const string PackRefusal = "LIC_UNPAID";
     public const long MaxUploadBytes = 64L * 1024 * 1024;
 
