@@ -27,8 +27,8 @@ namespace Resources
         public static string ResourceString3770() => "check/failed";
         public static string ResourceString3771() => "report";
         public static string ResourceString3772() => "check/timeout";
-        public static string HostPattern() => "^[a-z][a-z0-9-]{0,31}$";
-        public static string InvalidHostMessage() => "The host must be a short lower-case name: a letter, then letters, digits or hyphens.";
+        public static string HostPattern() => "^[A-Za-z][A-Za-z0-9-]{0,31}$";
+        public static string InvalidHostMessage() => "The host must be a short name: a letter, then letters, digits or hyphens.";
         public static string HostParameterName() => "host";
         public static string LabelSeparator() => "-";
         public static string SuffixFormat() => "x4";
