@@ -98,16 +98,15 @@ public class AccountTests : IDisposable
     }
 
     [Fact]
-    public async Task UploadTheInventoryWithTusResumeItAndStartTheCheck()
+    public async Task UploadTheInventoryWithTusAndGetItsFindingsBack()
     {
         var keys = new MemoryKeys { Key = await SignIn() };
         var uploads = new Uri(server.Address, StandInServer.UploadsRoute);
         byte[] package = Package();
         var uploader = new TusUploader(Authorized(keys), 7);
-        var sent = new List<long>();
         UploadTicket? noted = null;
         var ticket = (await uploader.UploadAsync(uploads, new MemoryStream(package), new Dictionary<string, string> { ["kind"] = "inventory" },
-            null, given => noted = given, new Progress<long>(sent.Add), CancellationToken.None)).ValueOrThrow();
+            null, given => noted = given, null, CancellationToken.None)).ValueOrThrow();
         Assert.Equal(package.Length, ticket.Length);
         Assert.Same(ticket, noted);
 
@@ -193,7 +192,6 @@ public class AccountTests : IDisposable
         Assert.Equal(pin, Assert.Single(pins).ToString());
         Assert.Equal(2, sink.Records.Count(record => record.Message == SecurityMessages.PolicyPinInvalid));
         Assert.Empty(new MachinePolicyPinSource("key", log, _ => throw new UnauthorizedAccessException()).Read());
-
     }
 
     [Fact]
