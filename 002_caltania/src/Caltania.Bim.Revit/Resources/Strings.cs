@@ -1,7 +1,7 @@
 namespace Resources;
 
 /// <summary>The host's codes, log texts and file-dialog texts that are not the pane's keyed texts.</summary>
-internal static class Strings
+internal static partial class Strings
 {
     // Why the IDS model view cache missed (IdsViewCache.LastMiss).
     public const string Cache_Empty = "empty";
@@ -18,7 +18,6 @@ internal static class Strings
     public const string TepFillFailed = "tep_fill_failed";
     public const string TepNotValid = "tep_not_valid";
     public const string TepWriteFailed = "tep_write_failed";
-    public const string IdsCaltaniaGateway_SessionExpiredMessage = "session_expired";
 
     // The states of a filled TEP item.
     public const string TepState_Filled = "filled";
