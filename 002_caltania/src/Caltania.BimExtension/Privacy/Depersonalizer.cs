@@ -264,7 +264,7 @@ internal static class RuleSet
         new PiiRule(StringTable.aao(), StringTable.aan(), StringTable.aaP()),
         new PiiRule(StringTable.aap(), StringTable.aan(), StringTable.aaQ())
       },
-      [StringTable.hl()] = new PiiRule[20]
+      [StringTable.hl()] = new PiiRule[21]
       {
         new PiiRule(StringTable.aaq(), StringTable.Hn(), StringTable.aaR()),
         new PiiRule(StringTable.aar(), StringTable.Hn(), StringTable.aaS(), 1, true),

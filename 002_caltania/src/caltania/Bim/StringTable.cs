@@ -28,35 +28,35 @@ namespace Resources
         private static readonly string?[] Tail =
         {
             null, // 4068
-            null, // 4069
+            "unexpected ", // 4069
             null, // 4070
             null, // 4071
-            null, // 4072
-            null, // 4073
-            null, // 4074
-            null, // 4075
-            null, // 4076
-            null, // 4077
-            null, // 4078
-            null, // 4079
-            null, // 4080
-            null, // 4081
-            null, // 4082
-            null, // 4083
-            null, // 4084
-            null, // 4085
-            null, // 4086
-            null, // 4087
-            null, // 4088
-            null, // 4089
-            null, // 4090
-            null, // 4091
-            null, // 4092
-            null, // 4093
-            null, // 4094
-            null, // 4095
-            null, // 4096
-            null, // 4097
+            "open-lower-bound", // 4072
+            "max is less than min", // 4073
+            "nothing to repeat", // 4074
+            "literal-brace", // 4075
+            "missing ", // 4076
+            "global inline flags", // 4077
+            "unknown group extension", // 4078
+            "missing ')'", // 4079
+            "lookbehind-variable", // 4080
+            "trailing backslash", // 4081
+            "backref-group", // 4082
+            "expected '{' name", // 4083
+            "\\p", // 4084
+            "\\u needs four hex digits", // 4085
+            "\\x needs two hex digits", // 4086
+            "missing ']'", // 4087
+            "--", // 4088
+            "&&", // 4089
+            "~~", // 4090
+            "||", // 4091
+            "class-set-operation", // 4092
+            "nested set opening", // 4093
+            "set difference -[", // 4094
+            "\\b inside a class", // 4095
+            "bad range", // 4096
+            "range end is a class escape", // 4097
             null, // 4098
             null, // 4099
             null, // 4100

@@ -1,0 +1,107 @@
+using System.Text;
+using Caltania.Bim.Privacy;
+using Caltania.Foundation;
+using Caltania.Privacy;
+using Caltania.Privacy.Packs;
+
+namespace Caltania.Bim.Revit.Tests;
+
+public class PrivacyTests
+{
+    private const string Text = "Исполнитель: Иванов И.И., тел. +7 912 345-67-89, почта ivanov.ii@example.ru; стена 200 мм.";
+
+    private static PiiPack Pack => BimPack.Embedded.ValueOrThrow();
+
+    private static Dictionary<string, byte[]> EmbeddedFiles()
+    {
+        var assembly = typeof(BimPack).Assembly;
+        return BimPack.EmbeddedPaths(assembly).ToDictionary(p => p, p =>
+        {
+            using var stream = assembly.GetManifestResourceStream(BimPack.ResourcePrefix + p)!;
+            using var buffer = new MemoryStream();
+            stream.CopyTo(buffer);
+            return buffer.ToArray();
+        });
+    }
+
+    /// <summary>The embedded pack's files with <paramref name="path"/> replaced and the manifest sealed again.</summary>
+    private static Dictionary<string, byte[]> Resealed(string path, Func<string, string> edit)
+    {
+        var files = EmbeddedFiles();
+        files[path] = Encoding.UTF8.GetBytes(edit(Encoding.UTF8.GetString(files[path])));
+        var listed = files.Keys.Where(p => p != PackLoader.Manifest).ToDictionary(p => p, p => PackLoader.Sha256Hex(files[p]));
+        var entries = string.Join(",", listed.Select(p => "\"" + p.Key + "\":\"" + p.Value + "\""));
+        files[PackLoader.Manifest] = Encoding.UTF8.GetBytes("{\"schema\":\"" + PackLoader.Schema + "\",\"kind\":\"depersonalization_pack\",\"version\":\"" + Pack.Version
+            + "\",\"files\":{" + entries + "},\"digest\":\"" + PackLoader.ComputeDigest(listed) + "\"}");
+        return files;
+    }
+
+    [Fact]
+    public void PackDepersonalizerMasksNamePhoneAndEmailAndLeavesTheRest()
+    {
+        var guard = PackDepersonalizer.Create(Pack, "RU", "all").ValueOrThrow();
+
+        Assert.Equal("Исполнитель: [NAME], тел. [PHONE], почта [EMAIL]; стена 200 мм.", guard.Clean(Text, out var replaced));
+        Assert.Equal(3, replaced);
+        Assert.Equal(new[] { "ru.surname_initials", "contact.phone", "contact.email" }, guard.Find(Text).Select(s => s.Rule));
+        Assert.True(guard.HasPersonalData(Text));
+    }
+
+    [Fact]
+    public void CleanTextPassesUnchanged()
+    {
+        const string clean = "Стена 200 мм, этаж 3, помещение 12: кладка, отметка +3.600.";
+        var guard = PackDepersonalizer.Create(Pack, "RU", "all").ValueOrThrow();
+
+        Assert.Same(clean, guard.Clean(clean));
+        Assert.False(guard.HasPersonalData(clean));
+    }
+
+    [Fact]
+    public void ModeMarketAndKeepLiteralsNarrowWhatIsMasked()
+    {
+        var contacts = PackDepersonalizer.Create(Pack, "RU", "contacts").ValueOrThrow();
+        Assert.Equal("Исполнитель: Иванов И.И., тел. [PHONE], почта [EMAIL]; стена 200 мм.", contacts.Clean(Text));
+
+        var sweden = PackDepersonalizer.Create(Pack, "SE", "all").ValueOrThrow();
+        Assert.Equal("id [ID], inte 198112189877", sweden.Clean("id 19811218-9876, inte 198112189877"));
+
+        var hosts = PackDepersonalizer.Create(Pack, "RU", "all", new FirstLineOptions { HostStrings = [new HostString("ACME Bygg"), new HostString("A")] }).ValueOrThrow();
+        Assert.Equal("[D1] и [D1], A", hosts.Clean("ACME Bygg и acme bygg, A"));
+
+        Assert.Equal("market_unknown", PackDepersonalizer.Create(Pack, "NO", "all").FailureOrNull!.Code);
+        Assert.Equal("mode_unknown", PackDepersonalizer.Create(Pack, "RU", "none").FailureOrNull!.Code);
+    }
+
+    [Fact]
+    public void PackWhoseDigestOrFilesDoNotMatchIsRefused()
+    {
+        var files = Resealed("rules/kz.json", text => text.Replace("12", "11"));
+        Assert.True(PackLoader.Load(files).IsSuccess);
+        Assert.Equal("expected_digest_mismatch", PackLoader.Load(files, Pack.Digest).FailureOrNull!.Code);
+
+        files["rules/ru.json"] = Encoding.UTF8.GetBytes("{}");
+        Assert.Equal("file_hash_mismatch", PackLoader.Load(files).FailureOrNull!.Code);
+    }
+
+    [Fact]
+    public void RuleOutsideTheRegexSubsetIsRefused()
+    {
+        var pack = PackLoader.Load(Resealed("rules/ru.json", text => text.Replace("{digit}{3}-{digit}{3}", "\\\\w{3}-{digit}{3}"))).ValueOrThrow();
+
+        var failure = PackDepersonalizer.Create(pack, "RU", "all").FailureOrNull!;
+        Assert.Equal("word-class", failure.Code);
+        Assert.StartsWith("ru.snils: ", failure.Detail);
+    }
+
+#pragma warning disable CS0618
+    [Fact]
+    public void OlderDepersonalizerMasksWithItsNamedRules()
+    {
+        var depersonalizer = new Depersonalizer(["email", "phone"]);
+
+        Assert.Equal("почта [CONTACT], тел. [CONTACT]", depersonalizer.Clean("почта a.b@example.se, тел. +46 70 123 45 67"));
+        Assert.Throws<ArgumentException>(() => new Depersonalizer(["none"]));
+    }
+#pragma warning restore CS0618
+}
