@@ -2,6 +2,7 @@ using System.Text;
 using Caltania.Bim.Privacy;
 using Caltania.Foundation;
 using Caltania.Privacy;
+using Caltania.Privacy.Fields;
 using Caltania.Privacy.Packs;
 
 namespace Caltania.Bim.Revit.Tests;
@@ -92,6 +93,55 @@ public class PrivacyTests
         var failure = PackDepersonalizer.Create(pack, "RU", "all").FailureOrNull!;
         Assert.Equal("word-class", failure.Code);
         Assert.StartsWith("ru.snils: ", failure.Detail);
+    }
+
+    [Fact]
+    public void WhitelistRefusesAFieldOutsideItAndFingerprintsAnAllowedOne()
+    {
+        var whitelist = FieldWhitelist.Load(Pack).ValueOrThrow();
+        var key = Fingerprint.NewKey();
+
+        var refused = whitelist.Read("door.comments", FieldValue.Of("Иванов И.И."), "RU", key);
+        Assert.Equal("unknown", refused.Failure!.Code);
+        Assert.Equal(new[] { "door.comments: не из перечня" }, whitelist.Check("door.comments", refused, "RU"));
+
+        var typeName = whitelist.Read("door.type_name", FieldValue.Of("  ДГ 21-9   Иванов "), "RU", key);
+        Assert.Equal(new[] { "fingerprint" }, typeName.Names);
+        Assert.Equal(Fingerprint.Of(key, "ДГ 21-9 Иванов", 32), typeName.Fingerprint);
+        Assert.NotEqual(typeName.Fingerprint, whitelist.Read("door.type_name", FieldValue.Of("ДГ 21-9 Иванов"), "RU", Fingerprint.NewKey()).Fingerprint);
+        Assert.Empty(whitelist.Check("door.type_name", typeName, "RU"));
+    }
+
+    [Fact]
+    public void WhitelistCodesValuesFromTheMarketsDictionariesAndRules()
+    {
+        var whitelist = FieldWhitelist.Load(Pack).ValueOrThrow();
+        var key = Fingerprint.NewKey();
+
+        var room = whitelist.Read("room.name", FieldValue.Of("Коридор 101"), "RU", key);
+        Assert.Equal(("corridor", "step"), (room.Code, room.Source));
+        var level = whitelist.Read("level.name", FieldValue.Of("Этаж 3 (Петров)"), "RU", key);
+        Assert.Equal(("floor", "fallback_codes", 3), (level.Code, level.Source, level.Number));
+        Assert.Equal("unknown", whitelist.Read("room.name", FieldValue.Of("Кабинет Петрова"), "RU", key).Code);
+        Assert.Equal("EI 60", whitelist.Read("door.fire_rating", FieldValue.Of("ЕI60"), "RU", key).Code);
+        Assert.Equal("ambiguous", whitelist.Read("wall.fire_rating", FieldValue.Of("REI 90 / EI 60"), "RU", key).Code);
+        Assert.Equal(2400.0, whitelist.Read("door.height_mm", FieldValue.Of(2400L), "RU", key).Value);
+        Assert.Null(whitelist.Read("door.height_mm", FieldValue.Of(-1.0), "RU", key).Value);
+        Assert.Equal("unknown_market", whitelist.Read("room.name", FieldValue.Of("Коридор"), "NO", key).Failure!.Code);
+        Assert.Equal(new[] { "corridor", "stair", "toilet", "office", "apartment", "hall", "technical" }, whitelist.DictionaryCodes("SE", "room_names"));
+    }
+
+    [Fact]
+    public void WhitelistCheckFlagsPartsTheFieldDoesNotAllow()
+    {
+        var whitelist = FieldWhitelist.Load(Pack).ValueOrThrow();
+
+        Assert.Equal(new[] { "door.type_name: поле «text» вне допустимого перечня" },
+            whitelist.Check("door.type_name", new FieldParts { Text = "Иванов" }, "RU"));
+        Assert.Equal(new[] { "wall.function: поле «code» — код вне перечня значений поля" },
+            whitelist.Check("wall.function", new FieldParts { Code = "garden" }, "RU"));
+        Assert.Equal(new[] { "door.fire_rating: поле «code» — код не из правила вывода кода" },
+            whitelist.Check("door.fire_rating", new FieldParts { Code = "Иванов" }, "RU"));
     }
 
 #pragma warning disable CS0618

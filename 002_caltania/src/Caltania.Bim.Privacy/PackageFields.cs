@@ -73,11 +73,11 @@ public static class PackageFields
 			{
 				hashSet.Add(StringTable.ResourceString782());
 			}
-			if (text == StringTable.ResourceString782() && value[StringTable.ResourceString783()].Kind != JsonValueKind.Absent)
+			if (text == StringTable.ResourceString782() && value[StringTable.ResourceString783()].Kind != JsonKind.Missing)
 			{
 				hashSet.Add(StringTable.ResourceString783());
 			}
-			if (text == StringTable.ResourceString92() && value[StringTable.ResourceString784()].Kind != JsonValueKind.Absent)
+			if (text == StringTable.ResourceString92() && value[StringTable.ResourceString784()].Kind != JsonKind.Missing)
 			{
 				hashSet.Add(StringTable.ResourceString785());
 			}

@@ -130,8 +130,7 @@ namespace Caltania.Privacy.Fields
             }
             if (!filled)
             {
-                FieldParts empty = new FieldParts { Filled = filledOut };
-                empty.Codes = form == "codes" ? System.Array.Empty<string>() : null;
+                FieldParts empty = new FieldParts { Filled = filledOut, Codes = form == "codes" ? System.Array.Empty<string>() : null };
                 return empty;
             }
             if (form == "code")
@@ -192,9 +191,9 @@ namespace Caltania.Privacy.Fields
             if (reference is not null)
             {
                 System.Collections.Generic.IReadOnlyList<string> codes = this.rules[reference].ResolveAll(this.GetSettings(), value);
-                return new((codes.Count == 1) ? codes[0] : (codes.Count > 1) ? "matched_multiple" : "unmatched", null, null);
+                return new((codes.Count == 1) ? codes[0] : (codes.Count > 1) ? Ambiguous : Unknown, null, null);
             }
-            return new(System.Linq.Enumerable.Contains(this.dictionaries[entry["dictionary"].AsString()], value, System.StringComparer.Ordinal) ? value : "unmatched", null, null);
+            return new(System.Linq.Enumerable.Contains(this.dictionaries[entry["dictionary"].AsString()], value, System.StringComparer.Ordinal) ? value : Unknown, null, null);
         }
         
         private FieldParts Assembled(JsonNode entry, System.Collections.Generic.IReadOnlyDictionary<string, FieldValue> inputs, string market, System.Collections.Generic.IReadOnlyDictionary<string, string>? bureau)
@@ -228,7 +227,7 @@ namespace Caltania.Privacy.Fields
                     if (fallbackCodes != false)
                     {
                         (string fallback, string fallbackSource) = KeyResolver.Resolve(this.GetSettings(), codeSet, value, null, true);
-                        if ((fallbackSource is not null) || (fallback == "matched_multiple"))
+                        if ((fallbackSource is not null) || (fallback == Ambiguous))
                         {
                             return new FieldParts { Code = fallback, Source = fallbackSource };
                         }
@@ -239,7 +238,7 @@ namespace Caltania.Privacy.Fields
             {
                 return FieldParts.Empty;
             }
-            return new FieldParts { Code = "unmatched" };
+            return new FieldParts { Code = Unknown };
         }
         
         public string FingerprintOf(byte[] key, string value)
@@ -611,7 +610,7 @@ namespace Caltania.Privacy.Fields
                 problems.Add(field + ": превышено время проверки регулярным выражением");
             }
             {
-                if ((parts.Source is not null) && ((parts.Code == "unmatched") || (parts.Code == "matched_multiple")))
+                if ((parts.Source is not null) && ((parts.Code == Unknown) || (parts.Code == Ambiguous)))
                 {
                     problems.Add(field + ": совпадение из справочника выводится для непустого значения");
                 }
@@ -642,7 +641,7 @@ namespace Caltania.Privacy.Fields
             System.Collections.Generic.SortedDictionary<string, int> counts = new System.Collections.Generic.SortedDictionary<string, int>(System.StringComparer.Ordinal);
             foreach (FieldItem item in items ?? System.Array.Empty<FieldItem>())
             {
-                if ((item.Parts?.Code == "unmatched") || (item.Parts?.Code == "matched_multiple"))
+                if ((item.Parts?.Code == Unknown) || (item.Parts?.Code == Ambiguous))
                 {
                     int count;
                     counts[item.Field] = counts.TryGetValue(item.Field, out count) ? count + 1 : 1;
@@ -787,7 +786,7 @@ namespace Caltania.Privacy.Fields
                     string variant = entry["member"].AsString();
                     if (variant is not null)
                     {
-                        if (!System.Linq.Enumerable.Contains(this.GetCodeSet(market, variant).GetKeys(), code, System.StringComparer.Ordinal) && !((code == "unmatched") || (code == "matched_multiple")))
+                        if (!System.Linq.Enumerable.Contains(this.GetCodeSet(market, variant).GetKeys(), code, System.StringComparer.Ordinal) && !((code == Unknown) || (code == Ambiguous)))
                         {
                             return "код не из справочника варианта";
                         }
@@ -796,7 +795,7 @@ namespace Caltania.Privacy.Fields
                     string reference = entry["vehicle_orientation"].AsString();
                     if (reference is not null)
                     {
-                        if (!((code == "unmatched") || (code == "matched_multiple")) && !this.rules[reference].MatchesExactly(this.GetSettings(), code))
+                        if (!((code == Unknown) || (code == Ambiguous)) && !this.rules[reference].MatchesExactly(this.GetSettings(), code))
                         {
                             return "код не из правила вывода кода";
                         }
@@ -805,7 +804,7 @@ namespace Caltania.Privacy.Fields
                     string normalLevel = entry["dictionary"].AsString();
                     if (normalLevel is not null)
                     {
-                        if (!System.Linq.Enumerable.Contains(this.dictionaries[normalLevel], code, System.StringComparer.Ordinal) && !(code == "unmatched"))
+                        if (!System.Linq.Enumerable.Contains(this.dictionaries[normalLevel], code, System.StringComparer.Ordinal) && !(code == Unknown))
                         {
                             return "код вне перечня значений поля";
                         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Caltania.Foundation;
+using Resources;
 
 namespace Caltania.Privacy.Packs;
 
@@ -11,7 +12,8 @@ public static partial class RegexSubset
     /// <summary>
     /// Checks <paramref name="source"/> against the subset and compiles it. A violation fails the call unless its code
     /// is one of the <paramref name="legacy"/> features the rule declares (hard violations always fail).
-    /// <paramref name="sourceTransform"/> wraps the checked source before it is compiled.
+    /// <paramref name="sourceTransform"/> wraps the checked source before it is compiled; a <paramref name="use"/> of
+    /// fullmatch or match anchors it at both ends or at the start.
     /// </summary>
     public static Result<Regex> Compile(
         string source,
@@ -50,7 +52,9 @@ public static partial class RegexSubset
 
         try
         {
-            return Result.Ok(new Regex(sourceTransform?.Invoke(source) ?? source, options, timeout));
+            var pattern = sourceTransform?.Invoke(source) ?? source;
+            pattern = use == StringTable.JN() ? "\\A(?:" + pattern + ")\\z" : use == StringTable.Jn() ? "\\A(?:" + pattern + ")" : pattern;
+            return Result.Ok(new Regex(pattern, options, timeout));
         }
         catch (ArgumentException e)
         {
