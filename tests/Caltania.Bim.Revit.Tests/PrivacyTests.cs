@@ -1,4 +1,5 @@
 using System.Text;
+using Caltania.Bim.Inventory.V2;
 using Caltania.Bim.Privacy;
 using Caltania.Foundation;
 using Caltania.Privacy;
@@ -142,6 +143,26 @@ public class PrivacyTests
             whitelist.Check("wall.function", new FieldParts { Code = "garden" }, "RU"));
         Assert.Equal(new[] { "door.fire_rating: поле «code» — код не из правила вывода кода" },
             whitelist.Check("door.fire_rating", new FieldParts { Code = "Иванов" }, "RU"));
+    }
+
+    [Fact]
+    public void PackageWalkGivesWhitelistedPartsAndReportsFieldsOutsideIt()
+    {
+        var whitelist = FieldWhitelist.Load(Pack).ValueOrThrow();
+        var allowed = PackageFields.AllowedParts(Pack.ReadJson("inventory/fields.json").ValueOrThrow());
+        var package = new InventoryPackage { Elements = new ElementsSection() };
+        package.Elements.Rooms.Add(new Room { UniqueId = "0a1b2c3d-0000-1111-2222-333344445555-000a1b2c", Name = "corridor", NameSource = CodeSource.Whole, AreaM2 = 12.5 });
+        package.Elements.Levels.Add(new Level { Name = "floor", NameNumber = 3 });
+        package.Elements.Doors.Add(new Door { TypeName = new string('a', 32), FromRoomUniqueId = "0a1b2c3d-0000-1111-2222-333344445555-000a1b2c" });
+
+        var walk = PackageFields.Read(package, whitelist, allowed);
+
+        var room = walk.Items.Single(item => item.Field == "room.name");
+        Assert.Equal(("corridor", "step", "elements.rooms[0].name"), (room.Parts.Code, room.Parts.Source, room.Path));
+        Assert.Equal(12.5, walk.Items.Single(item => item.Field == "room.area_m2").Parts.Value);
+        Assert.Equal(3, walk.Items.Single(item => item.Field == "level.name").Parts.Number);
+        Assert.Equal(new[] { "elements.doors[0].from_room_unique_id: door.from_room_unique_id: not in the whitelist" }, walk.Problems);
+        Assert.Empty(walk.Items.SelectMany(item => whitelist.Check(item.Field, item.Parts, "RU")));
     }
 
 #pragma warning disable CS0618

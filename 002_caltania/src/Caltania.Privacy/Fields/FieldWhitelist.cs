@@ -77,7 +77,7 @@ namespace Caltania.Privacy.Fields
             {
                 return FieldParts.Empty;
             }
-            if (form == "number")
+            if (form == "measure")
             {
                 if ((value.Kind != FieldValueKind.Number) || double.IsNaN(value.Number) || double.IsInfinity(value.Number))
                 {
@@ -420,7 +420,7 @@ namespace Caltania.Privacy.Fields
                 case "empty":
                 case "designation":
                 case "fingerprint":
-                case "number":
+                case "measure":
                 case "filled":
                 case "identifier":
                 case "order_key":
@@ -656,7 +656,7 @@ namespace Caltania.Privacy.Fields
             System.Collections.Generic.HashSet<string> allowed = new System.Collections.Generic.HashSet<string>(System.StringComparer.Ordinal);
             switch (form)
             {
-                case "number":
+                case "measure":
                     allowed.Add("value");
                     break;
                 

@@ -7,7 +7,6 @@ namespace Resources
         public static string ResourceString21() => " ";
         public static string ResourceString24() => "unknown";
         public static string ResourceString25() => "ambiguous";
-        public static string ResourceString81() => " { ";
         public static string ResourceString92() => "code";
         public static string ResourceString730() => ".";
         public static string ResourceString735() => "[";

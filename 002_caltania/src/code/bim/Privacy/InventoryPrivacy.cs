@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Caltania.Bim.Depersonalization;
 using Caltania.Bim.Inventory.V2;
 using Caltania.Bim.Markets;
 using Caltania.Foundation;
@@ -20,7 +19,7 @@ public sealed class InventoryPrivacy
 
 	private readonly IReadOnlyDictionary<string, IReadOnlyCollection<string>> allowedParts;
 
-	private InventoryPrivacy(FieldWhitelist whitelist, MachineGuard firstLine, string market, IReadOnlyDictionary<string, IReadOnlyCollection<string>> allowedParts)
+	private InventoryPrivacy(FieldWhitelist whitelist, PackDepersonalizer firstLine, string market, IReadOnlyDictionary<string, IReadOnlyCollection<string>> allowedParts)
 	{
 		Whitelist = whitelist;
 		FirstLine = firstLine;
@@ -30,7 +29,7 @@ public sealed class InventoryPrivacy
 
 	public FieldWhitelist Whitelist { get; }
 
-	public MachineGuard FirstLine { get; }
+	public PackDepersonalizer FirstLine { get; }
 
 	public string Market { get; }
 
@@ -47,7 +46,7 @@ public sealed class InventoryPrivacy
 			return (Result<InventoryPrivacy>)failure;
 		if (!whitelist.Markets.Contains(country, StringComparer.Ordinal))
 			return Result.Fail<InventoryPrivacy>(StringTable.ResourceString762(), country);
-		if (!MachineGuard.Create(pack, country, hostStrings).TryGetValue(out var guard, out failure))
+		if (!PackDepersonalizer.Create(pack, country, FirstLineMode, new FirstLineOptions { HostStrings = (hostStrings ?? []).Select(value => new HostString(value)).ToArray() }).TryGetValue(out var guard, out failure))
 			return (Result<InventoryPrivacy>)failure;
 		return Result.Ok(new InventoryPrivacy(whitelist, guard, country, PackageFields.AllowedParts(parts)));
 	}
