@@ -18,6 +18,7 @@ namespace Resources
         public static string ResourceString762() => "market_not_in_whitelist";
         public static string ResourceString763() => "project_code";
         public static string ResourceString764() => "modelKey";
+        public static string ResourceString765() => "project_fields.code";
         public static string ResourceString766() => "value_tolerance";
         public static string ResourceString767() => "step";
         public static string ResourceString768() => "fallback_codes";
@@ -80,9 +81,15 @@ namespace Resources
         public static string ResourceString1043() => "label_pattern";
         public static string ResourceString1044() => "fold";
         public static string ResourceString1045() => "table";
+        public static string ResourceString1050() => "nfc";
+        public static string ResourceString1051() => "nfkd";
+        public static string ResourceString1052() => "nfd";
         public static string ResourceString1054() => "lower";
         public static string ResourceString1056() => "\\{(=?)([A-Za-z_][A-Za-z0-9_]*)\\}";
+        public static string ResourceString1057() => "normalize";
         public static string ResourceString1965() => "Text = ";
+        public static string ResourceString2774() => "Start = ";
+        public static string ResourceString2777() => ", End = ";
         public static string ResourceString2778() => "Unknown personal-data rule set: ";
         public static string ResourceString2779() => "ruleNames";
         public static string ResourceString2780() => "card_number";
@@ -193,6 +200,8 @@ namespace Resources
         public static string ResourceString3073() => "comment";
         public static string ResourceString3075() => "inline-flags";
         public static string ResourceString3076() => "possessive";
+        public static string ResourceString3230() => "ModelToken";
+        public static string ResourceString3231() => ", PartOfSpeech = ";
         public static string ResourceString3354() => "\\";
         public static string ResourceString3984() => "escape";
         public static string HN() => ResourceString754();
@@ -235,7 +244,11 @@ namespace Resources
         public static string Kb() => ResourceString1043();
         public static string KC() => ResourceString1044();
         public static string Kc() => ResourceString1045();
+        public static string KF() => ResourceString1050();
+        public static string Kf() => ResourceString1051();
+        public static string KG() => ResourceString1052();
         public static string KH() => ResourceString1054();
+        public static string Ki() => ResourceString1057();
         public static string su() => ResourceString1965();
         public static string aaL() => ResourceString2778();
         public static string aal() => ResourceString2779();
@@ -327,6 +340,7 @@ namespace Resources
         public static string CheckKey() => "check";
         public static string DefaultText() => "";
         public static string DefinitionsKey() => "definitions";
+        public static string DetailCaption() => ", Detail = ";
         public static string DigestKey() => "digest";
         public static string DigestMismatchMessage() => "digest_mismatch";
         public static string DigitChecksKey() => "checks";
@@ -359,7 +373,9 @@ namespace Resources
         public static string KindKey() => "kind";
         public static string KindMismatchMessage() => "kind_mismatch";
         public static string KindRejectedCode() => "kind_rejected";
+        public static string LabelCaption() => "Label = ";
         public static string LabelMemberLabel() => ", Label = ";
+        public static string LimitCaption() => ", Limit = ";
         public static string LineLabel() => ", line ";
         public static string ManifestMissingMessage() => "manifest_missing";
         public static string ManifestPath() => "pack.json";
@@ -373,6 +389,7 @@ namespace Resources
         public static string PackKind() => "depersonalization_pack";
         public static string PackMissingCode() => "pack_missing";
         public static string PackSchema() => "caltania-depersonalization/1";
+        public static string PatternCaption() => ", Pattern = ";
         public static string ProfileKindsKey() => "kinds";
         public static string ProfileMismatchCode() => "profile_mismatch";
         public static string ProfileName() => "first_line";
@@ -393,10 +410,12 @@ namespace Resources
         public static string TextMemberLabel() => "Text = ";
         public static string TimeoutCategory() => "TIMEOUT";
         public static string TimeoutMsKey() => "timeout_ms";
+        public static string ToStringPrefix() => "PatternRule";
         public static string UnknownDigitCheckMessage() => "digit_check_unknown";
         public static string UnknownEntryMessage() => "entry_unknown";
         public static string UnlistedFileMessage() => "file_unlisted";
         public static string UnresolvedRuleMessage() => "rule_unresolved";
+        public static string ValidatorCaption() => ", Validator = ";
         public static string VersionInvalidMessage() => "version_invalid";
         public static string VersionKey() => "version";
         public static string WholeWordsKind() => "whole_words";
