@@ -67,7 +67,7 @@ namespace Resources
             null, // 4105
             null, // 4106
             null, // 4107
-            null, // 4108
+            "endswith", // 4108
             null, // 4109
             null, // 4110
             null, // 4111

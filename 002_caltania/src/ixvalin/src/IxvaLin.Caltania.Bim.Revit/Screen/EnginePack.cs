@@ -154,7 +154,7 @@ public sealed class EnginePack
         var source = record["regex"].AsString() ?? throw new PackException($"{scope}: a record has no regex");
         var id = record["id"].AsString() ?? record["label"].AsString() ?? source.Substring(0, Math.Min(40, source.Length));
         var key = values is null || values.Count == 0
-            ? $"{scope}\u0000{id}\u0000{source}\u0000{record["flags"].AsString("")}"
+            ? $"{scope}\u0000{id}\u0000{source}\u0000{(record["flags"].AsString() ?? "")}"
             : null;
         if (key is not null)
         {
@@ -192,7 +192,7 @@ public sealed class EnginePack
         PyPattern pattern;
         try
         {
-            pattern = PyPattern.Compile(expanded, record["flags"].AsString(""), Timeout);
+            pattern = PyPattern.Compile(expanded, (record["flags"].AsString() ?? ""), Timeout);
         }
         catch (ArgumentException e)
         {
