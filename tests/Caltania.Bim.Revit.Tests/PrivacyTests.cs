@@ -60,7 +60,7 @@ public class PrivacyTests
     }
 
     [Fact]
-    public void ModeMarketAndKeepLiteralsNarrowWhatIsMasked()
+    public void ModeMarketAndHostStringsDecideWhatIsMasked()
     {
         var contacts = PackDepersonalizer.Create(Pack, "RU", "contacts").ValueOrThrow();
         Assert.Equal("Исполнитель: Иванов И.И., тел. [PHONE], почта [EMAIL]; стена 200 мм.", contacts.Clean(Text));
