@@ -212,7 +212,6 @@ namespace Resources
         public static string ResourceString3984() => "escape";
         public static string HN() => ResourceString754();
         public static string Hn() => ResourceString755();
-        public static string ha() => ResourceString781();
         public static string hc() => ResourceString785();
         public static string hK() => ResourceString800();
         public static string hk() => ResourceString801();
