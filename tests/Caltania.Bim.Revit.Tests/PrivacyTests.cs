@@ -150,10 +150,11 @@ public class PrivacyTests
     {
         var whitelist = FieldWhitelist.Load(Pack).ValueOrThrow();
         var allowed = PackageFields.AllowedParts(Pack.ReadJson("inventory/fields.json").ValueOrThrow());
-        var package = new InventoryPackage { Elements = new ElementsSection() };
+        var package = new InventoryPackage { ProjectInfo = new ProjectInfoSection(), Elements = new ElementsSection() };
+        package.ProjectInfo.Warnings.Add(new ModelWarning { Severity = "warning", Text = "Иванов: стены пересекаются" });
         package.Elements.Rooms.Add(new Room { UniqueId = "0a1b2c3d-0000-1111-2222-333344445555-000a1b2c", Name = "corridor", NameSource = CodeSource.Whole, AreaM2 = 12.5 });
         package.Elements.Levels.Add(new Level { Name = "floor", NameNumber = 3 });
-        package.Elements.Doors.Add(new Door { TypeName = new string('a', 32), FromRoomUniqueId = "0a1b2c3d-0000-1111-2222-333344445555-000a1b2c" });
+        package.Elements.Doors.Add(new Door { TypeName = new string('a', 32), FromRoomUniqueId = "0a1b2c3d-0000-1111-2222-333344445555-000a1b2c", WidthMm = 900 });
 
         var walk = PackageFields.Read(package, whitelist, allowed);
 
@@ -161,7 +162,7 @@ public class PrivacyTests
         Assert.Equal(("corridor", "step", "elements.rooms[0].name"), (room.Parts.Code, room.Parts.Source, room.Path));
         Assert.Equal(12.5, walk.Items.Single(item => item.Field == "room.area_m2").Parts.Value);
         Assert.Equal(3, walk.Items.Single(item => item.Field == "level.name").Parts.Number);
-        Assert.Equal(new[] { "elements.doors[0].from_room_unique_id: door.from_room_unique_id: not in the whitelist" }, walk.Problems);
+        Assert.Equal(new[] { "project_info.warnings[0].text: model_warning.text: not in the whitelist" }, walk.Problems);
         Assert.Empty(walk.Items.SelectMany(item => whitelist.Check(item.Field, item.Parts, "RU")));
     }
 
