@@ -77,7 +77,7 @@ namespace Caltania.Privacy.Fields
             {
                 return FieldParts.Empty;
             }
-            if (form == "measure")
+            if (form == "quantity")
             {
                 if ((value.Kind != FieldValueKind.Number) || double.IsNaN(value.Number) || double.IsInfinity(value.Number))
                 {
@@ -420,7 +420,7 @@ namespace Caltania.Privacy.Fields
                 case "empty":
                 case "designation":
                 case "fingerprint":
-                case "measure":
+                case "quantity":
                 case "filled":
                 case "identifier":
                 case "order_key":
@@ -656,7 +656,7 @@ namespace Caltania.Privacy.Fields
             System.Collections.Generic.HashSet<string> allowed = new System.Collections.Generic.HashSet<string>(System.StringComparer.Ordinal);
             switch (form)
             {
-                case "measure":
+                case "quantity":
                     allowed.Add("value");
                     break;
                 

@@ -3,15 +3,10 @@ namespace Resources
     // Privacy: PII packs and their rules, the regex subset, depersonalisation, the field whitelist.
     internal static partial class StringTable
     {
-        public static string ResourceString20() => ": ";
-        public static string ResourceString21() => " ";
-        public static string ResourceString24() => "unknown";
         public static string ResourceString25() => "ambiguous";
-        public static string ResourceString92() => "code";
-        public static string ResourceString730() => ".";
         public static string ResourceString735() => "[";
         public static string ResourceString736() => "]";
-        public static string ResourceString754() => "collect";
+        public static string ResourceString754() => "all";
         public static string ResourceString755() => "ID";
         public static string ResourceString760() => "no_pack";
         public static string ResourceString761() => "inventory/fields.json";
@@ -25,8 +20,8 @@ namespace Resources
         public static string ResourceString775() => "fields";
         public static string ResourceString776() => "form";
         public static string ResourceString777() => "order_key";
-        public static string ResourceString778() => "measure";
-        public static string ResourceString779() => "empty";
+        public static string ResourceString778() => "quantity";
+        public static string ResourceString779() => "omitted";
         public static string ResourceString780() => "text";
         public static string ResourceString781() => "value";
         public static string ResourceString782() => "filled";
@@ -34,7 +29,6 @@ namespace Resources
         public static string ResourceString784() => "member";
         public static string ResourceString785() => "source";
         public static string ResourceString786() => "number";
-        public static string ResourceString787() => "fingerprint";
         public static string ResourceString788() => "designation";
         public static string ResourceString789() => "references";
         public static string ResourceString790() => "codes";
@@ -51,7 +45,6 @@ namespace Resources
         public static string ResourceString831() => "personnummer";
         public static string ResourceString832() => "bankgiro";
         public static string ResourceString841() => "iin";
-        public static string ResourceString930() => "";
         public static string ResourceString945() => "aliases";
         public static string ResourceString947() => "mode";
         public static string ResourceString948() => "raw";
@@ -84,7 +77,6 @@ namespace Resources
         public static string ResourceString1050() => "nfc";
         public static string ResourceString1051() => "nfkd";
         public static string ResourceString1052() => "nfd";
-        public static string ResourceString1054() => "lower";
         public static string ResourceString1056() => "\\{(=?)([A-Za-z_][A-Za-z0-9_]*)\\}";
         public static string ResourceString1057() => "normalize";
         public static string ResourceString1965() => "Text = ";
@@ -95,7 +87,6 @@ namespace Resources
         public static string ResourceString2779() => "names";
         public static string ResourceString2780() => "card_number";
         public static string ResourceString2781() => "\\b\\d{4}(?:[ -]?\\d{4}){3}\\b";
-        public static string ResourceString2782() => "url";
         public static string ResourceString2783() => "CONTACT";
         public static string ResourceString2784() => "\\b(?:https?://|www\\.)[^\\s<>\\\"]+|\\b[A-Z0-9._%+-]+@[A-Z0-9.-]+\\.[A-Z]{2,}\\b";
         public static string ResourceString2785() => "phone_international";
@@ -203,14 +194,13 @@ namespace Resources
         public static string ResourceString3076() => "possessive";
         public static string ResourceString3225() => "term_pattern";
         public static string ResourceString3226() => "a term matcher has no term_pattern";
-        public static string ResourceString3227() => "inflections";
+        public static string ResourceString3227() => "variants";
         public static string ResourceString3228() => "strip";
         public static string ResourceString3229() => "suffixes";
         public static string ResourceString3230() => "ModelToken";
         public static string ResourceString3231() => ", PartOfSpeech = ";
-        public static string ResourceString3354() => "\\";
+        public static string ResourceString3354() => "escape \\";
         public static string ResourceString3984() => "escape";
-        public static string HN() => ResourceString754();
         public static string Hn() => ResourceString755();
         public static string hc() => ResourceString785();
         public static string hK() => ResourceString800();
@@ -220,7 +210,6 @@ namespace Resources
         public static string hz() => ResourceString831();
         public static string IA() => ResourceString832();
         public static string Ie() => ResourceString841();
-        public static string iX() => ResourceString930();
         public static string Je() => ResourceString945();
         public static string Jf() => ResourceString947();
         public static string JG() => ResourceString948();
@@ -252,7 +241,6 @@ namespace Resources
         public static string KF() => ResourceString1050();
         public static string Kf() => ResourceString1051();
         public static string KG() => ResourceString1052();
-        public static string KH() => ResourceString1054();
         public static string Ki() => ResourceString1057();
         public static string su() => ResourceString1965();
         public static string aaL() => ResourceString2778();
@@ -343,7 +331,6 @@ namespace Resources
         public static string CategoryKey() => "category";
         public static string CategoryUnknownCode() => "category_unknown";
         public static string CheckKey() => "check";
-        public static string DefaultText() => "";
         public static string DefinitionsKey() => "definitions";
         public static string DetailCaption() => ", Detail = ";
         public static string DigestKey() => "digest";
@@ -351,7 +338,6 @@ namespace Resources
         public static string DigitChecksKey() => "checks";
         public static string DigitChecksPath() => "rules/checks.json";
         public static string DocumentSuffix() => ".json";
-        public static string EmptyText() => "";
         public static string EntriesKey() => "entries";
         public static string ExpectedDigestMismatchMessage() => "expected_digest_mismatch";
         public static string FileEntryInvalidMessage() => "file_entry_invalid";
