@@ -10012,7 +10012,7 @@ namespace Caltania.Rules.V1 {
     public InventorySection(InventorySection other) : this() {
       key_ = other.key_;
       file_ = other.file_;
-      datatype_ = other.datatype_;
+      type_ = other.type_;
       _unknownFields = pb::UnknownFieldSet.Clone(other._unknownFields);
     }
 
@@ -10047,14 +10047,14 @@ namespace Caltania.Rules.V1 {
     }
 
     /// <summary>Field number for the "datatype" field.</summary>
-    public const int DatatypeFieldNumber = 3;
-    private string datatype_ = "";
+    public const int TypeFieldNumber = 3;
+    private string type_ = "";
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public string Datatype {
-      get { return datatype_; }
+    public string Type {
+      get { return type_; }
       set {
-        datatype_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
+        type_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -10075,7 +10075,7 @@ namespace Caltania.Rules.V1 {
       }
       if (Key != other.Key) return false;
       if (File != other.File) return false;
-      if (Datatype != other.Datatype) return false;
+      if (Type != other.Type) return false;
       return Equals(_unknownFields, other._unknownFields);
     }
 
@@ -10085,7 +10085,7 @@ namespace Caltania.Rules.V1 {
       int hash = 1;
       if (Key.Length != 0) hash ^= Key.GetHashCode();
       if (File.Length != 0) hash ^= File.GetHashCode();
-      if (Datatype.Length != 0) hash ^= Datatype.GetHashCode();
+      if (Type.Length != 0) hash ^= Type.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
       }
@@ -10112,9 +10112,9 @@ namespace Caltania.Rules.V1 {
         output.WriteRawTag(18);
         output.WriteString(File);
       }
-      if (Datatype.Length != 0) {
+      if (Type.Length != 0) {
         output.WriteRawTag(26);
-        output.WriteString(Datatype);
+        output.WriteString(Type);
       }
       if (_unknownFields != null) {
         _unknownFields.WriteTo(output);
@@ -10134,9 +10134,9 @@ namespace Caltania.Rules.V1 {
         output.WriteRawTag(18);
         output.WriteString(File);
       }
-      if (Datatype.Length != 0) {
+      if (Type.Length != 0) {
         output.WriteRawTag(26);
-        output.WriteString(Datatype);
+        output.WriteString(Type);
       }
       if (_unknownFields != null) {
         _unknownFields.WriteTo(ref output);
@@ -10154,8 +10154,8 @@ namespace Caltania.Rules.V1 {
       if (File.Length != 0) {
         size += 1 + pb::CodedOutputStream.ComputeStringSize(File);
       }
-      if (Datatype.Length != 0) {
-        size += 1 + pb::CodedOutputStream.ComputeStringSize(Datatype);
+      if (Type.Length != 0) {
+        size += 1 + pb::CodedOutputStream.ComputeStringSize(Type);
       }
       if (_unknownFields != null) {
         size += _unknownFields.CalculateSize();
@@ -10175,8 +10175,8 @@ namespace Caltania.Rules.V1 {
       if (other.File.Length != 0) {
         File = other.File;
       }
-      if (other.Datatype.Length != 0) {
-        Datatype = other.Datatype;
+      if (other.Type.Length != 0) {
+        Type = other.Type;
       }
       _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
     }
@@ -10206,7 +10206,7 @@ namespace Caltania.Rules.V1 {
             break;
           }
           case 26: {
-            Datatype = input.ReadString();
+            Type = input.ReadString();
             break;
           }
         }
@@ -10237,7 +10237,7 @@ namespace Caltania.Rules.V1 {
             break;
           }
           case 26: {
-            Datatype = input.ReadString();
+            Type = input.ReadString();
             break;
           }
         }
@@ -10546,7 +10546,7 @@ namespace Caltania.Rules.V1 {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public InventoryFieldType(InventoryFieldType other) : this() {
-      datatype_ = other.datatype_;
+      type_ = other.type_;
       nullable_ = other.nullable_;
       item_ = other.item_ != null ? other.item_.Clone() : null;
       record_ = other.record_;
@@ -10561,14 +10561,14 @@ namespace Caltania.Rules.V1 {
     }
 
     /// <summary>Field number for the "datatype" field.</summary>
-    public const int DatatypeFieldNumber = 1;
-    private string datatype_ = "";
+    public const int TypeFieldNumber = 1;
+    private string type_ = "";
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public string Datatype {
-      get { return datatype_; }
+    public string Type {
+      get { return type_; }
       set {
-        datatype_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
+        type_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -10648,7 +10648,7 @@ namespace Caltania.Rules.V1 {
       if (ReferenceEquals(other, this)) {
         return true;
       }
-      if (Datatype != other.Datatype) return false;
+      if (Type != other.Type) return false;
       if (Nullable != other.Nullable) return false;
       if (!object.Equals(Item, other.Item)) return false;
       if (Record != other.Record) return false;
@@ -10660,7 +10660,7 @@ namespace Caltania.Rules.V1 {
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public override int GetHashCode() {
       int hash = 1;
-      if (Datatype.Length != 0) hash ^= Datatype.GetHashCode();
+      if (Type.Length != 0) hash ^= Type.GetHashCode();
       if (Nullable != false) hash ^= Nullable.GetHashCode();
       if (item_ != null) hash ^= Item.GetHashCode();
       if (HasRecord) hash ^= Record.GetHashCode();
@@ -10683,9 +10683,9 @@ namespace Caltania.Rules.V1 {
     #if !GOOGLE_PROTOBUF_REFSTRUCT_COMPATIBILITY_MODE
       output.WriteRawMessage(this);
     #else
-      if (Datatype.Length != 0) {
+      if (Type.Length != 0) {
         output.WriteRawTag(10);
-        output.WriteString(Datatype);
+        output.WriteString(Type);
       }
       if (Nullable != false) {
         output.WriteRawTag(16);
@@ -10710,9 +10710,9 @@ namespace Caltania.Rules.V1 {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     void pb::IBufferMessage.InternalWriteTo(ref pb::WriteContext output) {
-      if (Datatype.Length != 0) {
+      if (Type.Length != 0) {
         output.WriteRawTag(10);
-        output.WriteString(Datatype);
+        output.WriteString(Type);
       }
       if (Nullable != false) {
         output.WriteRawTag(16);
@@ -10737,8 +10737,8 @@ namespace Caltania.Rules.V1 {
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public int CalculateSize() {
       int size = 0;
-      if (Datatype.Length != 0) {
-        size += 1 + pb::CodedOutputStream.ComputeStringSize(Datatype);
+      if (Type.Length != 0) {
+        size += 1 + pb::CodedOutputStream.ComputeStringSize(Type);
       }
       if (Nullable != false) {
         size += 1 + 1;
@@ -10762,8 +10762,8 @@ namespace Caltania.Rules.V1 {
       if (other == null) {
         return;
       }
-      if (other.Datatype.Length != 0) {
-        Datatype = other.Datatype;
+      if (other.Type.Length != 0) {
+        Type = other.Type;
       }
       if (other.Nullable != false) {
         Nullable = other.Nullable;
@@ -10798,7 +10798,7 @@ namespace Caltania.Rules.V1 {
             _unknownFields = pb::UnknownFieldSet.MergeFieldFrom(_unknownFields, input);
             break;
           case 10: {
-            Datatype = input.ReadString();
+            Type = input.ReadString();
             break;
           }
           case 16: {
@@ -10840,7 +10840,7 @@ namespace Caltania.Rules.V1 {
             _unknownFields = pb::UnknownFieldSet.MergeFieldFrom(_unknownFields, ref input);
             break;
           case 10: {
-            Datatype = input.ReadString();
+            Type = input.ReadString();
             break;
           }
           case 16: {
@@ -10906,7 +10906,7 @@ namespace Caltania.Rules.V1 {
     public InventoryField(InventoryField other) : this() {
       name_ = other.name_;
       alias_ = other.alias_;
-      datatype_ = other.datatype_;
+      type_ = other.type_;
       nullable_ = other.nullable_;
       item_ = other.item_ != null ? other.item_.Clone() : null;
       record_ = other.record_;
@@ -10960,14 +10960,14 @@ namespace Caltania.Rules.V1 {
     }
 
     /// <summary>Field number for the "datatype" field.</summary>
-    public const int DatatypeFieldNumber = 3;
-    private string datatype_ = "";
+    public const int TypeFieldNumber = 3;
+    private string type_ = "";
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public string Datatype {
-      get { return datatype_; }
+    public string Type {
+      get { return type_; }
       set {
-        datatype_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
+        type_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -11061,7 +11061,7 @@ namespace Caltania.Rules.V1 {
       }
       if (Name != other.Name) return false;
       if (Alias != other.Alias) return false;
-      if (Datatype != other.Datatype) return false;
+      if (Type != other.Type) return false;
       if (Nullable != other.Nullable) return false;
       if (!object.Equals(Item, other.Item)) return false;
       if (Record != other.Record) return false;
@@ -11076,7 +11076,7 @@ namespace Caltania.Rules.V1 {
       int hash = 1;
       if (Name.Length != 0) hash ^= Name.GetHashCode();
       if (HasAlias) hash ^= Alias.GetHashCode();
-      if (Datatype.Length != 0) hash ^= Datatype.GetHashCode();
+      if (Type.Length != 0) hash ^= Type.GetHashCode();
       if (Nullable != false) hash ^= Nullable.GetHashCode();
       if (item_ != null) hash ^= Item.GetHashCode();
       if (HasRecord) hash ^= Record.GetHashCode();
@@ -11108,9 +11108,9 @@ namespace Caltania.Rules.V1 {
         output.WriteRawTag(18);
         output.WriteString(Alias);
       }
-      if (Datatype.Length != 0) {
+      if (Type.Length != 0) {
         output.WriteRawTag(26);
-        output.WriteString(Datatype);
+        output.WriteString(Type);
       }
       if (Nullable != false) {
         output.WriteRawTag(32);
@@ -11147,9 +11147,9 @@ namespace Caltania.Rules.V1 {
         output.WriteRawTag(18);
         output.WriteString(Alias);
       }
-      if (Datatype.Length != 0) {
+      if (Type.Length != 0) {
         output.WriteRawTag(26);
-        output.WriteString(Datatype);
+        output.WriteString(Type);
       }
       if (Nullable != false) {
         output.WriteRawTag(32);
@@ -11184,8 +11184,8 @@ namespace Caltania.Rules.V1 {
       if (HasAlias) {
         size += 1 + pb::CodedOutputStream.ComputeStringSize(Alias);
       }
-      if (Datatype.Length != 0) {
-        size += 1 + pb::CodedOutputStream.ComputeStringSize(Datatype);
+      if (Type.Length != 0) {
+        size += 1 + pb::CodedOutputStream.ComputeStringSize(Type);
       }
       if (Nullable != false) {
         size += 1 + 1;
@@ -11218,8 +11218,8 @@ namespace Caltania.Rules.V1 {
       if (other.HasAlias) {
         Alias = other.Alias;
       }
-      if (other.Datatype.Length != 0) {
-        Datatype = other.Datatype;
+      if (other.Type.Length != 0) {
+        Type = other.Type;
       }
       if (other.Nullable != false) {
         Nullable = other.Nullable;
@@ -11268,7 +11268,7 @@ namespace Caltania.Rules.V1 {
             break;
           }
           case 26: {
-            Datatype = input.ReadString();
+            Type = input.ReadString();
             break;
           }
           case 32: {
@@ -11325,7 +11325,7 @@ namespace Caltania.Rules.V1 {
             break;
           }
           case 26: {
-            Datatype = input.ReadString();
+            Type = input.ReadString();
             break;
           }
           case 32: {
