@@ -14,7 +14,7 @@ namespace Resources
         public static string lK() => "class";
         public static string lk() => "property";
         public static string lL() => "attribute";
-        public static string ll() => "default";
+        public static string ll() => "fallback";
         public static string lM() => "classification";
         public static string lm() => "override";
         public static string lN() => "weak";

@@ -699,10 +699,10 @@ namespace Resources
         public static string acW() => "-inf";
         public static string acw() => "inf";
         public static string acX() => "0.0";
-        public static string aDO() => "|";
+        public static string aDO() => "\u001f";
         public static string aFb() => "variants";
         public static string aFt() => "blank";
-        public static string aFU() => "filled";
+        public static string aFU() => "present";
         public static string aFu() => "nonempty";
         public static string aFV() => "zero";
         public static string aFv() => "positive";

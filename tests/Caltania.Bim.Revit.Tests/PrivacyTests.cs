@@ -1,0 +1,179 @@
+using System.Text;
+using Caltania.Bim.Inventory.V2;
+using Caltania.Bim.Privacy;
+using Caltania.Foundation;
+using Caltania.Privacy;
+using Caltania.Privacy.Fields;
+using Caltania.Privacy.Packs;
+
+namespace Caltania.Bim.Revit.Tests;
+
+public class PrivacyTests
+{
+    private const string Text = "Исполнитель: Иванов И.И., тел. +7 912 345-67-89, почта ivanov.ii@example.ru; стена 200 мм.";
+
+    private static PiiPack Pack => BimPack.Embedded.ValueOrThrow();
+
+    private static Dictionary<string, byte[]> EmbeddedFiles()
+    {
+        var assembly = typeof(BimPack).Assembly;
+        return BimPack.EmbeddedPaths(assembly).ToDictionary(p => p, p =>
+        {
+            using var stream = assembly.GetManifestResourceStream(BimPack.ResourcePrefix + p)!;
+            using var buffer = new MemoryStream();
+            stream.CopyTo(buffer);
+            return buffer.ToArray();
+        });
+    }
+
+    /// <summary>The embedded pack's files with <paramref name="path"/> replaced and the manifest sealed again.</summary>
+    private static Dictionary<string, byte[]> Resealed(string path, Func<string, string> edit)
+    {
+        var files = EmbeddedFiles();
+        files[path] = Encoding.UTF8.GetBytes(edit(Encoding.UTF8.GetString(files[path])));
+        var listed = files.Keys.Where(p => p != PackLoader.Manifest).ToDictionary(p => p, p => PackLoader.Sha256Hex(files[p]));
+        var entries = string.Join(",", listed.Select(p => "\"" + p.Key + "\":\"" + p.Value + "\""));
+        files[PackLoader.Manifest] = Encoding.UTF8.GetBytes("{\"schema\":\"" + PackLoader.Schema + "\",\"kind\":\"depersonalization_pack\",\"version\":\"" + Pack.Version
+            + "\",\"files\":{" + entries + "},\"digest\":\"" + PackLoader.ComputeDigest(listed) + "\"}");
+        return files;
+    }
+
+    [Fact]
+    public void PackDepersonalizerMasksNamePhoneAndEmailAndLeavesTheRest()
+    {
+        var guard = PackDepersonalizer.Create(Pack, "RU", "all").ValueOrThrow();
+
+        Assert.Equal("Исполнитель: [NAME], тел. [PHONE], почта [EMAIL]; стена 200 мм.", guard.Clean(Text, out var replaced));
+        Assert.Equal(3, replaced);
+        Assert.Equal(new[] { "ru.surname_initials", "contact.phone", "contact.email" }, guard.Find(Text).Select(s => s.Rule));
+        Assert.True(guard.HasPersonalData(Text));
+    }
+
+    [Fact]
+    public void CleanTextPassesUnchanged()
+    {
+        const string clean = "Стена 200 мм, этаж 3, помещение 12: кладка, отметка +3.600.";
+        var guard = PackDepersonalizer.Create(Pack, "RU", "all").ValueOrThrow();
+
+        Assert.Same(clean, guard.Clean(clean));
+        Assert.False(guard.HasPersonalData(clean));
+    }
+
+    [Fact]
+    public void ModeMarketAndHostStringsDecideWhatIsMasked()
+    {
+        var contacts = PackDepersonalizer.Create(Pack, "RU", "contacts").ValueOrThrow();
+        Assert.Equal("Исполнитель: Иванов И.И., тел. [PHONE], почта [EMAIL]; стена 200 мм.", contacts.Clean(Text));
+
+        var sweden = PackDepersonalizer.Create(Pack, "SE", "all").ValueOrThrow();
+        Assert.Equal("id [ID], inte 198112189877", sweden.Clean("id 19811218-9876, inte 198112189877"));
+
+        var hosts = PackDepersonalizer.Create(Pack, "RU", "all", new FirstLineOptions { HostStrings = [new HostString("ACME Bygg"), new HostString("A")] }).ValueOrThrow();
+        Assert.Equal("[D1] и [D1], A", hosts.Clean("ACME Bygg и acme bygg, A"));
+
+        Assert.Equal("market_unknown", PackDepersonalizer.Create(Pack, "NO", "all").FailureOrNull!.Code);
+        Assert.Equal("mode_unknown", PackDepersonalizer.Create(Pack, "RU", "none").FailureOrNull!.Code);
+    }
+
+    [Fact]
+    public void PackWhoseDigestOrFilesDoNotMatchIsRefused()
+    {
+        var files = Resealed("rules/kz.json", text => text.Replace("12", "11"));
+        Assert.True(PackLoader.Load(files).IsSuccess);
+        Assert.Equal("expected_digest_mismatch", PackLoader.Load(files, Pack.Digest).FailureOrNull!.Code);
+
+        files["rules/ru.json"] = Encoding.UTF8.GetBytes("{}");
+        Assert.Equal("file_hash_mismatch", PackLoader.Load(files).FailureOrNull!.Code);
+    }
+
+    [Fact]
+    public void RuleOutsideTheRegexSubsetIsRefused()
+    {
+        var pack = PackLoader.Load(Resealed("rules/ru.json", text => text.Replace("{digit}{3}-{digit}{3}", "\\\\w{3}-{digit}{3}"))).ValueOrThrow();
+
+        var failure = PackDepersonalizer.Create(pack, "RU", "all").FailureOrNull!;
+        Assert.Equal("word-class", failure.Code);
+        Assert.StartsWith("ru.snils: ", failure.Detail);
+    }
+
+    [Fact]
+    public void WhitelistRefusesAFieldOutsideItAndFingerprintsAnAllowedOne()
+    {
+        var whitelist = FieldWhitelist.Load(Pack).ValueOrThrow();
+        var key = Fingerprint.NewKey();
+
+        var refused = whitelist.Read("door.comments", FieldValue.Of("Иванов И.И."), "RU", key);
+        Assert.Equal("unknown", refused.Failure!.Code);
+        Assert.Equal(new[] { "door.comments: не из перечня" }, whitelist.Check("door.comments", refused, "RU"));
+
+        var typeName = whitelist.Read("door.type_name", FieldValue.Of("  ДГ 21-9   Иванов "), "RU", key);
+        Assert.Equal(new[] { "fingerprint" }, typeName.Names);
+        Assert.Equal(Fingerprint.Of(key, "ДГ 21-9 Иванов", 32), typeName.Fingerprint);
+        Assert.NotEqual(typeName.Fingerprint, whitelist.Read("door.type_name", FieldValue.Of("ДГ 21-9 Иванов"), "RU", Fingerprint.NewKey()).Fingerprint);
+        Assert.Empty(whitelist.Check("door.type_name", typeName, "RU"));
+    }
+
+    [Fact]
+    public void WhitelistCodesValuesFromTheMarketsDictionariesAndRules()
+    {
+        var whitelist = FieldWhitelist.Load(Pack).ValueOrThrow();
+        var key = Fingerprint.NewKey();
+
+        var room = whitelist.Read("room.name", FieldValue.Of("Коридор 101"), "RU", key);
+        Assert.Equal(("corridor", "step"), (room.Code, room.Source));
+        var level = whitelist.Read("level.name", FieldValue.Of("Этаж 3 (Петров)"), "RU", key);
+        Assert.Equal(("floor", "fallback_codes", 3), (level.Code, level.Source, level.Number));
+        Assert.Equal("unknown", whitelist.Read("room.name", FieldValue.Of("Кабинет Петрова"), "RU", key).Code);
+        Assert.Equal("EI 60", whitelist.Read("door.fire_rating", FieldValue.Of("ЕI60"), "RU", key).Code);
+        Assert.Equal("ambiguous", whitelist.Read("wall.fire_rating", FieldValue.Of("REI 90 / EI 60"), "RU", key).Code);
+        Assert.Equal(2400.0, whitelist.Read("door.height_mm", FieldValue.Of(2400L), "RU", key).Value);
+        Assert.Null(whitelist.Read("door.height_mm", FieldValue.Of(-1.0), "RU", key).Value);
+        Assert.Equal("unknown_market", whitelist.Read("room.name", FieldValue.Of("Коридор"), "NO", key).Failure!.Code);
+        Assert.Equal(new[] { "corridor", "stair", "toilet", "office", "apartment", "hall", "technical" }, whitelist.DictionaryCodes("SE", "room_names"));
+    }
+
+    [Fact]
+    public void WhitelistCheckFlagsPartsTheFieldDoesNotAllow()
+    {
+        var whitelist = FieldWhitelist.Load(Pack).ValueOrThrow();
+
+        Assert.Equal(new[] { "door.type_name: поле «text» вне допустимого перечня" },
+            whitelist.Check("door.type_name", new FieldParts { Text = "Иванов" }, "RU"));
+        Assert.Equal(new[] { "wall.function: поле «code» — код вне перечня значений поля" },
+            whitelist.Check("wall.function", new FieldParts { Code = "garden" }, "RU"));
+        Assert.Equal(new[] { "door.fire_rating: поле «code» — код не из правила вывода кода" },
+            whitelist.Check("door.fire_rating", new FieldParts { Code = "Иванов" }, "RU"));
+    }
+
+    [Fact]
+    public void PackageWalkGivesWhitelistedPartsAndReportsFieldsOutsideIt()
+    {
+        var whitelist = FieldWhitelist.Load(Pack).ValueOrThrow();
+        var allowed = PackageFields.AllowedParts(Pack.ReadJson("inventory/fields.json").ValueOrThrow());
+        var package = new InventoryPackage { ProjectInfo = new ProjectInfoSection(), Elements = new ElementsSection() };
+        package.ProjectInfo.Warnings.Add(new ModelWarning { Severity = "warning", Text = "Иванов: стены пересекаются" });
+        package.Elements.Rooms.Add(new Room { UniqueId = "0a1b2c3d-0000-1111-2222-333344445555-000a1b2c", Name = "corridor", NameSource = CodeSource.Whole, AreaM2 = 12.5 });
+        package.Elements.Levels.Add(new Level { Name = "floor", NameNumber = 3 });
+        package.Elements.Doors.Add(new Door { TypeName = new string('a', 32), FromRoomUniqueId = "0a1b2c3d-0000-1111-2222-333344445555-000a1b2c", WidthMm = 900 });
+
+        var walk = PackageFields.Read(package, whitelist, allowed);
+
+        var room = walk.Items.Single(item => item.Field == "room.name");
+        Assert.Equal(("corridor", "step", "elements.rooms[0].name"), (room.Parts.Code, room.Parts.Source, room.Path));
+        Assert.Equal(12.5, walk.Items.Single(item => item.Field == "room.area_m2").Parts.Value);
+        Assert.Equal(3, walk.Items.Single(item => item.Field == "level.name").Parts.Number);
+        Assert.Equal(new[] { "project_info.warnings[0].text: model_warning.text: not in the whitelist" }, walk.Problems);
+        Assert.Empty(walk.Items.SelectMany(item => whitelist.Check(item.Field, item.Parts, "RU")));
+    }
+
+#pragma warning disable CS0618
+    [Fact]
+    public void OlderDepersonalizerMasksWithItsNamedRules()
+    {
+        var depersonalizer = new Depersonalizer(["email", "phone"]);
+
+        Assert.Equal("почта [CONTACT], тел. [CONTACT]", depersonalizer.Clean("почта a.b@example.se, тел. +46 70 123 45 67"));
+        Assert.Throws<ArgumentException>(() => new Depersonalizer(["none"]));
+    }
+#pragma warning restore CS0618
+}
