@@ -197,7 +197,7 @@ public sealed class PdfDocument
     {
         if (text.Length == 0)
             return;
-        page.Append($"{Fill(color)}BT /{f.Name} {F(size)} Tf {F(x)} {F(baseline)} Td {f.EncodeGlyphs(text)} Tj ET\n");
+        page.Append($"{Fill(color)}BT /{f.Name} {F(size)} Tf {F(x)} {F(baseline)} Td <{f.EncodeGlyphs(text)}> Tj ET\n");
     }
 
     void Ink(double x1, double y1, double x2, double y2, PdfColor color) =>
@@ -209,7 +209,7 @@ public sealed class PdfDocument
     static string Stroke(PdfColor color) => $"{F(color)} RG ";
     static string Fill(PdfColor color) => $"{F(color)} rg ";
 
-    static string F(PdfColor color) => $"{F(color.R)} {F(color.G)} {F(color.B)}";
+    static string F(PdfColor color) => $"{F(color.Red)} {F(color.Green)} {F(color.Blue)}";
     internal static string F(double value) => Math.Round(value, 3).ToString("0.###", CultureInfo.InvariantCulture);
 
     static List<string> WrapLines(EmbeddedFont f, string text, double size, double width)
@@ -275,7 +275,7 @@ public sealed class PdfDocument
         {
             var stream = Flate(data);
             using var body = new MemoryStream();
-            var head = Ascii(dictionary + $" /Filter /FlateDecode /Length {stream.Length} >>\nstream\n");
+            var head = Ascii("<<" + dictionary + $" /Filter /FlateDecode /Length {stream.Length} >>\nstream\n");
             body.Write(head, 0, head.Length);
             body.Write(stream, 0, stream.Length);
             var tail = Ascii("\nendstream");
@@ -385,7 +385,7 @@ public sealed class PdfDocument
         return new string(hash.Take(6).Select(b => (char)('A' + b % 26)).ToArray());
     }
 
-    static string Text(string value) => "(" + string.Concat(value.Select(c => ((int)c).ToString("X4", CultureInfo.InvariantCulture))) + ")";
+    static string Text(string value) => "<FEFF" + string.Concat(value.Select(c => ((int)c).ToString("X4", CultureInfo.InvariantCulture))) + ">";
     static byte[] Ascii(string value)
     {
         var bytes = new byte[value.Length];
