@@ -155,7 +155,7 @@ public static class NormsBcf
     /// <summary>The findings an issue-tracker should hear about: everything that
     /// did not conform.</summary>
     public static IEnumerable<Finding> Problems(FindingsReport report) =>
-        report.Findings.Where(f => f.Outcome is Outcome.Violation or Outcome.Warning or Outcome.Unitless);
+        report.Findings.Where(f => f.Outcome is Outcome.Violated or Outcome.Review or Outcome.NoData);
 
     private static string Markup(
         Finding f, UiStrings strings, string report, Func<string, string?>? nameOf)
@@ -240,7 +240,7 @@ public static class NormsBcf
         var id1 = match.Groups[2].Value;
         var id2 = uint.Parse(match.Groups[3].Value, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
         var mask = uint.Parse(id1, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-        var restored = Guid.Parse($"{match.Groups[1].Value}{(id2 ^ mask).ToString("X", CultureInfo.InvariantCulture)}");
+        var restored = Guid.Parse($"{match.Groups[1].Value}{(id2 ^ mask).ToString("X8", CultureInfo.InvariantCulture)}");
         return IfcGuid.Compress(restored);
     }
 
@@ -286,6 +286,6 @@ public static class NormsBcf
     private static readonly byte[] NamespaceBytes = { 107, 167, 184, 17, 157, 173, 17, 209, 128, 180, 0, 192, 79, 212, 48, 200 };
 
     private static readonly Regex IfcGuidRegex = new Regex(@"^[0-9A-Za-z_$]{22}$", RegexOptions.CultureInvariant);
-    private static readonly Regex RevitIdRegex = new Regex(@"^([0-9A-Fa-f]{8}-[0-9A-Fa-f]{4})-([0-9A-Fa-f]{8})-([0-9A-Fa-f]{12})$", RegexOptions.CultureInvariant);
+    private static readonly Regex RevitIdRegex = new Regex(@"^([0-9A-Fa-f]{8}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4})([0-9A-Fa-f]{8})-([0-9A-Fa-f]{8})$", RegexOptions.CultureInvariant);
     private static readonly Regex InvalidXmlChars = new Regex(StringTable.vK(), RegexOptions.CultureInvariant);
 }

@@ -932,7 +932,7 @@ public sealed class ReviewPaneViewModel : ObservableObject, IDisposable
 
 		var idsHeader = new ReportHeader(modelName, stamp, VersionText);
 
-		byte[] Bcf() => IdsExports.ToBcfArchive(results, Strings, ProductName, modelName is { Length: > 0 } m ? m : name, stamp);
+		byte[] Bcf() => IdsExports.Bcf(results, Strings, ProductName, modelName is { Length: > 0 } m ? m : name, stamp);
 
 		byte[] Content(string format)
 		{
