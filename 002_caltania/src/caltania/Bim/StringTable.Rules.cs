@@ -395,7 +395,7 @@ namespace Resources
         public static string ResourceString584() => "Collected";
         public static string ResourceString585() => "Number";
         public static string ResourceString586() => "File";
-        public static string ResourceString587() => "Datatype";
+        public static string ResourceString587() => "Type";
         public static string ResourceString588() => "Base";
         public static string ResourceString589() => "Fields";
         public static string ResourceString590() => "Derived";
