@@ -9,7 +9,7 @@ using Caltania.Bim.Presentation.Pdf;
 
 namespace Caltania.Bim.Revit.Tests;
 
-public class ReportsTests
+public partial class ReportsTests
 {
     // The text a PDF shows, one string per text object in page order: each font's ToUnicode map turns the glyph ids back into text.
     internal static List<string> PdfTexts(byte[] pdf)

@@ -135,7 +135,7 @@ namespace Caltania.Bim.Presentation.Norms
 
         /// <summary>Where the norms came from: the open set or a signed pack with its key.</summary>
         public static string SourceLine(NormsPackLabel pack, UiStrings strings) =>
-            (pack.IsOpenSet ? strings[UiKeys.NormsSourceOpen] : strings[UiKeys.NormsSource]) + ": " + StatusLine(pack, strings)
+            strings[UiKeys.NormsSource] + ": " + StatusLine(pack, strings)
             + (pack.KeyId.Length > 0 && !pack.IsOpenSet ? "  ·  " + strings.Format(UiKeys.NormsPackKey, pack.KeyId) : string.Empty);
 
         /// <summary>The pack in one line: market, data version and validity.</summary>

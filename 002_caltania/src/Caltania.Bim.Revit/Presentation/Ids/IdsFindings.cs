@@ -211,7 +211,7 @@ namespace Caltania.Bim.Presentation.Ids
                                  .GroupBy(element => provenance.DescribeAttribute(element.Key, attributeName).EmptyFirst, StringComparer.Ordinal))
                     {
                         Add(Outcome.Review,
-                            strings.Format(SEngine.IdsEmptyFirstReview(), described, provenance.CadName, IdsWorkbook.RelationLabel(subject.Key, strings)),
+                            strings.Format(SEngine.IdsEmptyFirstReview(), described, provenance.CadName, IdsWorkbook.SetWord(subject.Key, strings)),
                             subject.ToList(), null, requirement, index);
                         uncertain.UnionWith(subject.Select(element => element.Key));
                     }
@@ -250,9 +250,9 @@ namespace Caltania.Bim.Presentation.Ids
                                 var place = strings[key.OnType ? SEngine.IdsParameterOnType() : SEngine.IdsParameterOnInstance()];
                                 mapping = key.EmptyFirst.Length > 0
                                     ? strings.Format(SEngine.IdsAttributeMappedEmptyFirst(), provenance.CadName,
-                                        IdsWorkbook.RelationLabel(key.EmptyFirst, strings), place, IdsWorkbook.RelationLabel(key.Parameter, strings), name.Text)
+                                        IdsWorkbook.SetWord(key.EmptyFirst, strings), place, IdsWorkbook.SetWord(key.Parameter, strings), name.Text)
                                     : strings.Format(SEngine.IdsAttributeMapped(), provenance.CadName,
-                                        IdsWorkbook.RelationLabel(key.Parameter, strings), place, name.Text);
+                                        IdsWorkbook.SetWord(key.Parameter, strings), place, name.Text);
                             }
 
                             AddRequirementFindings(group.ToList(), JoinLabel(headline, mapping), missingName);
