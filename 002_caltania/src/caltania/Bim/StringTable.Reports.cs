@@ -155,8 +155,8 @@ namespace Resources
         public static string IdsAtMostLength() => "length ≤ ";
         public static string IdsAuditId() => "ids-";
         public static string IdsCatalogRefreshed() => "catalog_refreshed";
-        public static string IdsGreaterThan() => "> ";
-        public static string IdsLessThan() => "< ";
+        public static string IdsGreaterThan() => "more than ";
+        public static string IdsLessThan() => "less than ";
         public static string IdsMatchingExample() => "like \"";
         public static string IdsMatchingPattern() => "matching ";
         public static string IdsOrWord() => " or ";
