@@ -112,6 +112,7 @@ public partial class ReportsTests
         Assert.Equal(2 + 4, Topics(merged).Count);
         var sheets = XlsxCells(XlsxWriter.Write([.. norms.Sheets(), .. IdsWorkbook.Sheets(checks, English)]));
         Assert.Equal(2 + 1 + 2, sheets.Count);
+        Assert.Contains("2 Walls are fire rated and thic", sheets.Keys); // Excel's 31 characters
     }
 
     [Fact]
