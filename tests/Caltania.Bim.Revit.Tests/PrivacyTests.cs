@@ -1,5 +1,6 @@
 using System.Text;
 using Caltania.Bim.Inventory.V2;
+using Caltania.Bim.Markets;
 using Caltania.Bim.Privacy;
 using Caltania.Foundation;
 using Caltania.Privacy;
@@ -146,24 +147,29 @@ public class PrivacyTests
     }
 
     [Fact]
-    public void PackageWalkGivesWhitelistedPartsAndReportsFieldsOutsideIt()
+    public void InventoryPrivacyReadsModelValuesThenChecksAndStampsThePackage()
     {
-        var whitelist = FieldWhitelist.Load(Pack).ValueOrThrow();
-        var allowed = PackageFields.AllowedParts(Pack.ReadJson("inventory/fields.json").ValueOrThrow());
+        var privacy = InventoryPrivacy.Create(Pack, BimMarkets.Russia, ["ACME Bygg"]).ValueOrThrow();
+        var fields = privacy.ForRun(MemoryFingerprintKeys.NewKey(), projectCodeAllowed: true);
+        Assert.Equal("corridor", fields.Code("room.name", "Коридор 101"));
+        Assert.Equal(900.0, fields.Number("door.width_mm", 900));
+        Assert.Equal("AB-12", fields.ProjectCode("AB-12"));
+        Assert.Equal("", fields.ProjectCode("ACME Bygg 2"));
+        Assert.True(fields.ProjectCodeWithheld);
+
         var package = new InventoryPackage { ProjectInfo = new ProjectInfoSection(), Elements = new ElementsSection() };
         package.ProjectInfo.Warnings.Add(new ModelWarning { Severity = "warning", Text = "Иванов: стены пересекаются" });
         package.Elements.Rooms.Add(new Room { UniqueId = "0a1b2c3d-0000-1111-2222-333344445555-000a1b2c", Name = "corridor", NameSource = CodeSource.Whole, AreaM2 = 12.5 });
-        package.Elements.Levels.Add(new Level { Name = "floor", NameNumber = 3 });
+        package.Elements.Rooms.Add(new Room { Name = "unknown" });
+        package.Elements.Levels.Add(new Level { Name = "floor", NameSource = CodeSource.Phrase, NameNumber = 3 });
         package.Elements.Doors.Add(new Door { TypeName = new string('a', 32), FromRoomUniqueId = "0a1b2c3d-0000-1111-2222-333344445555-000a1b2c", WidthMm = 900 });
+        privacy.Stamp(package);
 
-        var walk = PackageFields.Read(package, whitelist, allowed);
-
-        var room = walk.Items.Single(item => item.Field == "room.name");
-        Assert.Equal(("corridor", "step", "elements.rooms[0].name"), (room.Parts.Code, room.Parts.Source, room.Path));
-        Assert.Equal(12.5, walk.Items.Single(item => item.Field == "room.area_m2").Parts.Value);
-        Assert.Equal(3, walk.Items.Single(item => item.Field == "level.name").Parts.Number);
-        Assert.Equal(new[] { "project_info.warnings[0].text: model_warning.text: not in the whitelist" }, walk.Problems);
-        Assert.Empty(walk.Items.SelectMany(item => whitelist.Check(item.Field, item.Parts, "RU")));
+        Assert.Equal((Pack.Version, Pack.Digest), (package.DataVersion, package.DataDigest));
+        Assert.Equal(("room.name", 1), (package.UnknownCounts.Single().Field, package.UnknownCounts.Single().Count));
+        Assert.Equal(new[] { "project_info.warnings[0].text: model_warning.text: not in the whitelist" }, privacy.CheckPackage(package, projectCodeAllowed: true));
+        package.Elements.Levels[0].NameSource = (CodeSource)9;
+        Assert.Contains("elements.levels[0].name_source: level.name_source: unknown code source", privacy.CheckPackage(package, projectCodeAllowed: true));
     }
 
 #pragma warning disable CS0618
