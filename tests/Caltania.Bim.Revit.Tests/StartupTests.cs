@@ -1,4 +1,5 @@
 using System.Reflection;
+using AuthRetry;
 using Caltania.Bim.Consent;
 using Caltania.Bim.Markets;
 using Caltania.Bim.Presentation;
@@ -17,14 +18,11 @@ public sealed class StartupTests : IDisposable
         if (Directory.Exists(settings.Folder)) Directory.Delete(settings.Folder, true);
     }
 
-    // What HostContext.Create does for the pane's language: the saved preference, else Revit's language, else the default.
-    private UiStrings StringsFor(BimMarket market, string? revit)
-    {
-        var platform = market.Platform;
-        var language = CaltaniaLocalization.Resolve(platform.Languages, platform.DefaultLanguageEntry,
-            new LanguagePreference(settings).Read(), revit is null ? null : LanguageCode.Parse(revit));
-        return new UiStrings(language.Code);
-    }
+    // The runtime of a market as HostRuntime.Initialize makes it, without a backend.
+    private HostContext Start(BimMarket market, string? revit) =>
+        HostContext.Create(market, settings, "Revit", revit is null ? null : LanguageCode.Parse(revit), (log, strings, device) => null!);
+
+    private UiStrings StringsFor(BimMarket market, string? revit) => Start(market, revit).GetStrings();
 
     [Fact]
     public void TheAssemblyRunsForItsMarketAndNoOtherAssemblyNamesOne()
@@ -76,17 +74,30 @@ public sealed class StartupTests : IDisposable
     [Fact]
     public void ConsentIsGivenWithdrawnAndAskedAgainAfterTheWordingChanges()
     {
-        IConsent consent = new ConsentStore(settings);
+        var consent = Start(BimMarkets.Russia, null).GetConsent();
         Assert.False(consent.IsGiven);
         Assert.True(consent.Give());
-        Assert.True(new ConsentStore(settings).IsGiven);
+        Assert.True(Start(BimMarkets.Russia, null).GetConsent().IsGiven);
 
         consent.Withdraw();
-        Assert.False(new ConsentStore(settings).IsGiven);
+        Assert.False(Start(BimMarkets.Russia, null).GetConsent().IsGiven);
         Assert.Equal("withdrawn", settings.Read("consent"));
 
         settings.Write("consent", "given-v" + (ConsentStore.CurrentVersion - 1));
-        Assert.False(new ConsentStore(settings).IsGiven);
+        Assert.False(Start(BimMarkets.Russia, null).GetConsent().IsGiven);
+    }
+
+    [Fact]
+    public void TheRuntimeLogsToTheSettingsFolderAndKeepsEachModelsFingerprintKey()
+    {
+        var runtime = Start(BimMarkets.Kazakhstan, "ru");
+        runtime.GetLog().Info(new LogEvent(1000, "runtime.started"), "started");
+        Assert.Contains("\"category\":\"caltania-kz\"", File.ReadAllText(Path.Combine(settings.Folder, "caltania.log")));
+        Assert.NotEmpty(runtime.GetDeviceLabel());
+
+        var key = runtime.GetFingerprintKeys().KeyFor("model-a");
+        Assert.Equal(key, Start(BimMarkets.Kazakhstan, "ru").GetFingerprintKeys().KeyFor("model-a"));
+        Assert.NotEqual(key, runtime.GetFingerprintKeys().KeyFor("model-b"));
     }
 
     [Fact]
