@@ -20,7 +20,7 @@ internal sealed class ScheduleSectionCollector : ISectionCollector<ProjectContex
 
 	public Collected<SchedulesSection> Collect(ProjectContext context)
 	{
-		Document doc = context.Document();
+		Document doc = context.Document;
 		ModelFields fields = context.Fields;
 		List<ViewSchedule> schedules = (from s in new FilteredElementCollector(doc).OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>()
 			where !s.IsTemplate && !s.IsTitleblockRevisionSchedule && !s.IsInternalKeynoteSchedule

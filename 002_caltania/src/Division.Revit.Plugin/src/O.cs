@@ -24,7 +24,7 @@ internal sealed class SheetSectionCollector : ISectionCollector<ProjectContext, 
 
 	public Collected<SheetsAndAnnotationsSection> Collect(ProjectContext context)
 	{
-		Document doc = context.Document();
+		Document doc = context.Document;
 		ModelFields fields = context.Fields;
 		List<ViewSheet> sheets = new FilteredElementCollector(doc).OfClass(typeof(ViewSheet)).Cast<ViewSheet>()
 			.Where(s => !s.IsPlaceholder)

@@ -80,10 +80,4 @@ namespace Caltania.Bim.Host.Inventory {
         public static readonly LogEvent SectionDone = new LogEvent(1006, "Inventory section collected");
         public static readonly LogEvent FormRefused = new LogEvent(1007, "Inventory refused by the ingest service");
     }
-
-    /// <summary>
-    /// Collected items plus why none came back.
-    /// </summary>
-    public sealed record Collected<TSection>(TSection Section, int Count, string NotCollectedReason = null)
-        where TSection : IInventorySection;
 }

@@ -49,13 +49,13 @@ internal sealed class ProjectInventorySource : IInventorySource<ProjectContext>
         var info = new HostInfo
         {
             Kind = HostKind.Revit,
-            Version = context.Application().VersionNumber ?? string.Empty,
-            Build = context.Application().VersionBuild ?? string.Empty,
-            Language = context.Fields.Code(StringTable.ResourceString32(), context.Application().Language.ToString()),
+            Version = context.Application.VersionNumber ?? string.Empty,
+            Build = context.Application.VersionBuild ?? string.Empty,
+            Language = context.Fields.Code(StringTable.ResourceString32(), context.Application.Language.ToString()),
         };
         try
         {
-            info.LengthUnit = context.Document().GetUnits().GetFormatOptions(SpecTypeId.Length).GetUnitTypeId().TypeId ?? string.Empty;
+            info.LengthUnit = context.Document.GetUnits().GetFormatOptions(SpecTypeId.Length).GetUnitTypeId().TypeId ?? string.Empty;
         }
         catch (Exception)
         {

@@ -16,7 +16,7 @@ internal sealed class ProjectInfoCollector : ISectionCollector<ProjectContext, P
 
     public Collected<ProjectInfoSection> Collect(ProjectContext context)
     {
-        var document = context.Document();
+        var document = context.Document;
         var fields = context.Fields;
         var info = document.ProjectInformation;
 

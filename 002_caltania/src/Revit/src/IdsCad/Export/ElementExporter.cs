@@ -27,9 +27,9 @@ namespace Annotations
         private const long TrussWebCategoryId = -2009606;
         private const long AutomaticUsageCategoryId = -2009605;
 
-        private static readonly Type[] ExcludedTypes;
+        private static readonly Type[] ExcludedTypes = Type.EmptyTypes;
 
-        private static readonly BuiltInCategory[] ExcludedCategories;
+        private static readonly BuiltInCategory[] ExcludedCategories = Array.Empty<BuiltInCategory>();
 
         private readonly Document document;
         private readonly IfcExportVersion version;

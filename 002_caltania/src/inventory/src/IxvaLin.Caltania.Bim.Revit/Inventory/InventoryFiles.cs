@@ -11,6 +11,9 @@ namespace Caltania.Bim.Inventory
         public const string Package = "inventory.binpb";
         public const string PackageJson = "inventory.json";
 
+        // The BuiltInCategory name prefix of the MEP device categories.
+        public const string RevitMepCategoryPrefix = "OST_MEP";
+
         // One name per section field, in field-number order, read once from
         // the package descriptor.
         public static IReadOnlyList<string> Sections { get; } =

@@ -79,7 +79,7 @@ internal sealed class ElementsSectionCollector :
 
 	public Collected<Records.ElementsSection> Collect(ProjectContext context)
 	{
-		var document = context.Document();
+		var document = context.Document;
 		var fields = context.Fields;
 		var section = new Records.ElementsSection();
 		var count = 0;
@@ -110,7 +110,7 @@ internal sealed class ElementsSectionCollector :
 	/// <remarks>Levels and the envelope on top of them, plus the topography.</remarks>
 	private static int CollectBuildingElements(ProjectContext context, Records.ElementsSection section)
 	{
-		var document = context.Document();
+		var document = context.Document;
 		var fields = context.Fields;
 		return Bounded(section.Levels,
 				ElementValues.CollectElements<Level>(document, BuiltInCategory.OST_Levels),
@@ -145,12 +145,12 @@ internal sealed class ElementsSectionCollector :
 
 	private static int CollectStructural(ProjectContext context, RepeatedField<Records.StructuralElement> records, BuiltInCategory category)
 		=> Bounded(records,
-			ElementValues.CollectElements<Element>(context.Document(), category),
+			ElementValues.CollectElements<Element>(context.Document, category),
 			element => CollectStructuralElement(context, element));
 
 	private static int CollectMep(ProjectContext context, Records.ElementsSection section)
 	{
-		var document = context.Document();
+		var document = context.Document;
 		return CollectMepCurves(context, section.Pipes, BuiltInCategory.OST_PipeCurves)
 			+ CollectMepCurves(context, section.Ducts, BuiltInCategory.OST_DuctCurves)
 			+ CollectMepCurves(context, section.CableTrays, BuiltInCategory.OST_CableTray)
@@ -177,7 +177,7 @@ internal sealed class ElementsSectionCollector :
 
 	private static int CollectMepCurves(ProjectContext context, RepeatedField<Records.MepCurve> records, BuiltInCategory category)
 		=> Bounded(records,
-			ElementValues.CollectElements<MEPCurve>(context.Document(), category),
+			ElementValues.CollectElements<MEPCurve>(context.Document, category),
 			curve => CollectMepCurve(context, curve));
 
 	private static int CollectMepEquipment(ProjectContext context, RepeatedField<Records.MepEquipment> records, IEnumerable<FamilyInstance> items, EquipmentKind kind)
@@ -185,7 +185,7 @@ internal sealed class ElementsSectionCollector :
 
 	private static int CollectMepTerminals(ProjectContext context, Records.ElementsSection section)
 	{
-		var document = context.Document();
+		var document = context.Document;
 		return CollectMepEquipment(context, section.AirTerminals,
 				ElementValues.CollectElements<FamilyInstance>(document, BuiltInCategory.OST_DuctTerminal),
 				EquipmentKind.AirTerminal)
@@ -208,7 +208,7 @@ internal sealed class ElementsSectionCollector :
 
 	private static int CollectMepSystems(ProjectContext context, Records.ElementsSection section)
 	{
-		var document = context.Document();
+		var document = context.Document;
 		var fields = context.Fields;
 		var systems = SystemsOfType<PipingSystem>(document).Cast<MEPSystem>()
 			.Concat(SystemsOfType<MechanicalSystem>(document))
@@ -221,7 +221,7 @@ internal sealed class ElementsSectionCollector :
 
 	private static int CollectSpaces(ProjectContext context, Records.ElementsSection section)
 	{
-		var document = context.Document();
+		var document = context.Document;
 		var fields = context.Fields;
 		return Bounded(section.Spaces,
 			ElementValues.CollectElements<Space>(document, BuiltInCategory.OST_MEPSpaces),
@@ -461,7 +461,7 @@ internal sealed class ElementsSectionCollector :
 
 	private static Records.StructuralElement CollectStructuralElement(ProjectContext context, Element element)
 	{
-		var document = context.Document();
+		var document = context.Document;
 		var type = document.GetElement(element.GetTypeId());
 		var materialId = element
 			.get_Parameter(structuralMaterialParameter)
@@ -493,7 +493,7 @@ internal sealed class ElementsSectionCollector :
 		var fields = context.Fields;
 		var system = TryRead(() => curve.MEPSystem);
 		var box = TryRead(() => curve.get_BoundingBox(null));
-		var typeName = context.Document().GetElement(curve.GetTypeId())?.Name;
+		var typeName = context.Document.GetElement(curve.GetTypeId())?.Name;
 		context.Remember(curve.UniqueId, typeName);
 		var record = new Records.MepCurve
 		{
@@ -516,7 +516,7 @@ internal sealed class ElementsSectionCollector :
 		Assign(fields.Number(StringTable.MepCurveSlopeKey(),
 				Numbers.Rounded(ElementValues.GetNumericValue(curve, slopeParameter), 5)),
 			value => record.Slope = value);
-		Assign(HasInsulation(context.Document(), curve), value => record.HasInsulation = value);
+		Assign(HasInsulation(context.Document, curve), value => record.HasInsulation = value);
 		return record;
 	}
 
@@ -524,13 +524,13 @@ internal sealed class ElementsSectionCollector :
 	private static Records.MepEquipment CollectEquipmentItem(ProjectContext context, FamilyInstance item, EquipmentKind kind)
 	{
 		var fields = context.Fields;
-		var type = context.Document().GetElement(item.GetTypeId());
+		var type = context.Document.GetElement(item.GetTypeId());
 		context.Remember(item.UniqueId, FamilyAndTypeName(item, type));
 		var record = new Records.MepEquipment
 		{
 			UniqueId = item.UniqueId,
 			ElementId = ElementValues.FormatElementId(item.Id),
-			LevelUniqueId = LevelUniqueId(context.Document(), item.LevelId),
+			LevelUniqueId = LevelUniqueId(context.Document, item.LevelId),
 			TypeName = kind == EquipmentKind.Default
 				? fields.Fingerprint(StringTable.EquipmentTypeNameKey(), type?.Name)
 				: string.Empty,
