@@ -67,7 +67,7 @@ internal sealed class InventoryExporter : IModelExporter, IExternalEventHandler
         var result = Guard.Run<ExportSummary>(
             HostRuntime.Log,
             StringTable.ResourceString3730(),
-            () => Result.Ok<ExportSummary>(ExportActiveDocument(app)));
+            () => Caltania.Foundation.Result.Ok<ExportSummary>(ExportActiveDocument(app)));
         var summary = result.Match<ExportSummary>(
             exported => exported,
             failure => ExportSummary.Failed(StringTable.ResourceString1169()));
@@ -88,9 +88,7 @@ internal sealed class InventoryExporter : IModelExporter, IExternalEventHandler
             return summary;
         }
 
-        var named = summary.Clone();
-        named.ModelName = GetDocumentTitle(document);
-        return named;
+        return summary with { ModelName = GetDocumentTitle(document) };
     }
 
     internal static string GetDocumentTitle(Document document)
