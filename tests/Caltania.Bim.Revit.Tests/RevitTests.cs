@@ -44,6 +44,7 @@ public class RevitTests
         var elements = package.Elements;
         Assert.Equal(new[] { 3, 1, 2, 1, 1, 1 }, new[] { elements.Walls.Count, elements.Doors.Count, elements.Rooms.Count, elements.Stairs.Count, elements.Ducts.Count, elements.MepSystems.Count });
         Assert.Equal("REI 90", elements.Walls[0].FireRating);
+        Assert.Equal(("2024-03", "mm", "m2"), (package.ProjectInfo.Project.IssueMonth, package.ProjectInfo.Files[0].LengthUnit, package.ProjectInfo.Files[0].AreaUnit));
         Assert.Equal(3, package.Schedules.Schedules[0].ColumnCount);
         Assert.True(package.SheetsAndAnnotations.Sheets[0].TitleBlockFilled.DrawnBy);
         var text = package.ToString();
