@@ -13,7 +13,7 @@ namespace Caltania.Bim.Revit.Tests;
 public class RevitTests
 {
     // The stand-in's sample model (README, "Revit stand-in"), opened and made active as Revit does.
-    private static UIApplication Open()
+    internal static UIApplication Open()
     {
         var dir = new DirectoryInfo(AppContext.BaseDirectory);
         while (!Directory.Exists(Path.Combine(dir.FullName, "stubs"))) dir = dir.Parent!;
