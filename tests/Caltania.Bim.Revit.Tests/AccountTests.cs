@@ -1,19 +1,22 @@
-using System.Net;
 using System.Net.Http;
 using System.Net.Security;
-using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using System.Text;
+using System.Text.RegularExpressions;
 using AuthRetry;
 using Caltania.Auth;
 using Caltania.Bim.Account;
-using Caltania.Bim.Addin.V1;
 using Caltania.Bim.Contracts;
+using Caltania.Bim.Host;
 using Caltania.Bim.Host.Norms;
+using Caltania.Bim.Inventory;
 using Caltania.Bim.Inventory.V2;
+using Caltania.Bim.Markets;
+using Caltania.Bim.Presentation;
+using Caltania.Bim.Revit.Resources.Strings;
 using Caltania.Bim.Rules;
 using Caltania.Diagnostics;
 using Caltania.Foundation;
+using Caltania.Platform;
 using Caltania.Security;
 using Caltania.Stubs;
 using Caltania.Upload;
@@ -23,15 +26,17 @@ namespace Caltania.Bim.Revit.Tests;
 
 public class AccountTests : IDisposable
 {
+    static readonly PlatformProfile Platform = BimMarkets.Current.Platform;
     readonly StandInServer server = StandInServer.Start();
     readonly RecordingSink sink = new();
     readonly SecureHttpClient client;
+    readonly string folder = Path.Combine(Path.GetTempPath(), "caltania-tests", Guid.NewGuid().ToString("N"));
 
     public AccountTests()
     {
         var log = new Log("account", sink);
-        client = new SecureHttpClient(SecureHandler.Create(new PinSet(PinningMode.ChainOnly, new SpkiPin[0]), log),
-            address => UriOrigin.Same(new Uri(address, "/"), server.Address), log, TimeSpan.FromSeconds(20), 1 << 20);
+        client = new SecureHttpClient(SecureHandler.Create(BackendFactory.Pins(Platform.TlsPins), log),
+            address => ServerAddressPolicy.IsAllowed(address, Platform), log, TimeSpan.FromSeconds(20), 1 << 20);
     }
 
     public void Dispose() => server.Dispose();
@@ -42,44 +47,33 @@ public class AccountTests : IDisposable
         public void Write(LogRecord record) { lock (Records) Records.Add(record); }
     }
 
-    sealed class MemoryKeys : IKeyStore
+    // What the user's browser does: open the authorisation page and follow its redirect to the loopback listener.
+    sealed class Browser : ISystemBrowser
     {
-        public string? Key;
-        public string? Load() => Key;
-        public Result<bool> Save(string key) { Key = key; return Result.Ok(true); }
-        public void Forget() => Key = null;
-    }
-
-    const string Verifier = "v3rifier-v3rifier-v3rifier-v3rifier-v3rifier-1234";
-
-    // What the browser does: open the authorisation page and follow its redirect to the loopback listener.
-    async Task<(Result<SignInAnswer> Answer, Uri Redirect)> Browse(string sentState, string browserState)
-    {
-        using var listener = LoopbackCallbackListener.Start("<p>Signed in.</p>").ValueOrThrow();
-        var heard = listener.WaitAsync(sentState, TimeSpan.FromSeconds(20), CancellationToken.None);
-        string challenge;
-        using (var sha = SHA256.Create())
-            challenge = Convert.ToBase64String(sha.ComputeHash(Encoding.ASCII.GetBytes(Verifier))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-        var page = new Uri(server.Address, StandInServer.AuthorizeRoute + "?response_type=code&client_id=addin&code_challenge_method=S256"
-            + "&code_challenge=" + challenge + "&state=" + browserState + "&redirect_uri=" + Uri.EscapeDataString(listener.RedirectAddress.AbsoluteUri));
-        using (var browser = new HttpClient())
-            (await browser.GetAsync(page)).Dispose();
-        return (await heard, listener.RedirectAddress);
-    }
-
-    // The code for a key, as the add-in's token request has it.
-    async Task<string> SignIn()
-    {
-        var (answer, redirect) = await Browse("s-1", "s-1");
-        using var reply = (await client.SendAsync(() => new HttpRequestMessage(HttpMethod.Post, new Uri(server.Address, StandInServer.TokenRoute))
+        public Func<string, string> Tamper = address => address;
+        public bool Open(Uri address)
         {
-            Content = new StringContent("grant_type=authorization_code&client_id=addin&code=" + answer.ValueOrThrow().Code + "&code_verifier=" + Verifier
-                + "&redirect_uri=" + Uri.EscapeDataString(redirect.AbsoluteUri) + "&device_label=revit-0a1b", Encoding.UTF8, "application/x-www-form-urlencoded"),
-        }, CancellationToken.None)).ValueOrThrow();
-        Assert.False(ContractCodec.NamesAnotherMessage(reply.Content, TokenResponse.Descriptor));
-        var body = await ContractCodec.ReadBodyAsync(reply.Content, ReadLimits.Small.MaxBytes, SignInKeys.Unreachable, CancellationToken.None);
-        return body.Bind(bytes => ContractCodec.FromBinary<TokenResponse>(bytes, ReadLimits.Small, SignInKeys.Unreachable)).ValueOrThrow().Key;
+            Task.Run(async () => { using var http = new HttpClient(); (await http.GetAsync(Tamper(address.AbsoluteUri))).Dispose(); });
+            return true;
+        }
     }
+
+    // The token file that the backend and the pack refresh read.
+    TokenFileStore Keys() => new(folder, Platform.Id.Value + RevitStrings.NormsMarket_TokenStoreSuffix, Log.Null);
+
+    SignInFlow Flow(IKeyStore keys, Browser browser) => new(Platform,
+        new SignInEndpoints(new Uri(server.Address, StandInServer.AuthorizeRoute), new Uri(server.Address, StandInServer.TokenRoute)),
+        client.SendAsync, browser, keys, () => "revit-0a1b", () => "<p>Signed in.</p>");
+
+    async Task<TokenFileStore> SignedIn()
+    {
+        var keys = Keys();
+        (await Flow(keys, new Browser()).SignInAsync(CancellationToken.None)).ValueOrThrow();
+        return keys;
+    }
+
+    ICheckBackend Backend() => BackendFactory.Create(BimMarkets.Current, folder, Log.Null, new UiStrings(Platform.DefaultLanguage), "revit-0a1b",
+        name => name == BackendFactory.ServerSetting ? server.Address.AbsoluteUri : null);
 
     SendRequest Authorized(IKeyStore keys) => (make, time) => AuthRetryHandler.SendWithAuthRetry(client.SendAsync, keys, make, time);
 
@@ -87,52 +81,48 @@ public class AccountTests : IDisposable
     static byte[] Package() => JsonParser.Default.Parse<InventoryPackage>(
         File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Rules", "inventory.json"))).ToByteArray();
 
-    [Fact]
-    public async Task SignInThroughTheLoopbackListenerAndRefuseAForgedState()
+    // An export run's folder with its inventory package, as the inventory export leaves it.
+    static string Run()
     {
-        Assert.False(string.IsNullOrEmpty(await SignIn()));
+        File.WriteAllBytes(Path.Combine(WorkFolder.Current.Create(out string runId), global::Resources.StringTable.ResourceString1172()), Package());
+        return runId;
+    }
 
-        var (forged, _) = await Browse("s-2", "forged");
+    [Fact]
+    public async Task SignInThroughTheBrowserKeepsTheKeyAndRefusesAForgedState()
+    {
+        var keys = Keys();
+        var signIn = Flow(keys, new Browser());
+        Assert.False(signIn.IsSignedIn);
+        Assert.True((await signIn.SignInAsync(CancellationToken.None)).ValueOrThrow());
+        Assert.True(signIn.IsSignedIn);
+        Assert.False(string.IsNullOrEmpty(keys.Load()));
+
+        var forged = await Flow(Keys(), new Browser { Tamper = address => Regex.Replace(address, "state=[^&]*", "state=forged") })
+            .SignInAsync(CancellationToken.None);
         Assert.False(forged.TryGetValue(out _, out var failure));
         Assert.Equal(SignInKeys.StateMismatch, failure!.Code);
     }
 
     [Fact]
-    public async Task UploadTheInventoryWithTusAndGetItsFindingsBack()
+    public async Task TheServerCheckUploadsTheRunsInventoryAndGivesItsFindingsBack()
     {
-        var keys = new MemoryKeys { Key = await SignIn() };
-        var uploads = new Uri(server.Address, StandInServer.UploadsRoute);
-        byte[] package = Package();
-        var uploader = new TusUploader(Authorized(keys), 7);
-        UploadTicket? noted = null;
-        var ticket = (await uploader.UploadAsync(uploads, new MemoryStream(package), new Dictionary<string, string> { ["kind"] = "inventory" },
-            null, given => noted = given, null, CancellationToken.None)).ValueOrThrow();
-        Assert.Equal(package.Length, ticket.Length);
-        Assert.Same(ticket, noted);
+        await SignedIn();
+        var backend = Backend();
+        Assert.True(backend.IsSignedIn);
+        Assert.Empty((await backend.GetCheckPlanAsync(CancellationToken.None)).ValueOrThrow().Ids);
 
-        // A remembered ticket of the same length is asked where it stands, not created again.
-        var resumed = (await uploader.UploadAsync(uploads, new MemoryStream(package), new Dictionary<string, string>(), ticket, _ => { }, null,
-            CancellationToken.None)).ValueOrThrow();
-        Assert.Equal(ticket.UploadAddress, resumed.UploadAddress);
-
-        var start = new StartCheckRequest { UploadId = ticket.UploadAddress.Segments.Last() };
-        using var started = (await Authorized(keys)(() => new HttpRequestMessage(HttpMethod.Post, new Uri(server.Address, StandInServer.ChecksRoute))
-            { Content = ContractCodec.Body(start) }, CancellationToken.None)).ValueOrThrow();
-        Assert.Equal(HttpStatusCode.Accepted, started.StatusCode);
-        var check = ContractCodec.FromBinary<StartCheckResponse>(await started.Content.ReadAsByteArrayAsync(), ReadLimits.Small, "bad").ValueOrThrow();
-
-        using var polled = (await Authorized(keys)(() => new HttpRequestMessage(HttpMethod.Get, new Uri(server.Address, StandInServer.ChecksRoute + "/" + check.CheckId)),
-            CancellationToken.None)).ValueOrThrow();
-        var status = ContractCodec.FromBinary<CheckStatus>(await polled.Content.ReadAsByteArrayAsync(), ReadLimits.Report, "bad").ValueOrThrow();
-        Assert.Equal(CheckState.Done, status.State);
-        Assert.Equal(new[] { "exit_door_width", "stair_riser_height" }, status.Report.Findings.Select(finding => finding.RuleId));
+        string runId = Run();
+        var report = (await backend.CheckAsync(runId, null, CancellationToken.None)).ValueOrThrow();
+        Assert.Equal(new[] { "exit_door_width", "stair_riser_height" }, report.Findings.Select(finding => finding.RuleId));
+        Assert.Null(WorkFolder.Current.Resolve(runId));
     }
 
     [Fact]
     public async Task ThePackRefreshIsRefusedWithoutALicenceAndReadAsUnpaid()
     {
-        var keys = new MemoryKeys { Key = await SignIn() };
-        var packs = new HttpRulePackServer(new Uri(server.Address, StandInServer.PackRoute), Authorized(keys), () => keys.Key != null, "caltania-ru", Log.Null);
+        var keys = await SignedIn();
+        var packs = new HttpRulePackServer(new Uri(server.Address, StandInServer.PackRoute), Authorized(keys), () => keys.Load() != null, "caltania-ru", Log.Null);
         Assert.True(packs.CanAsk);
         var refused = await packs.RequestAsync("RU", "", CancellationToken.None);
         Assert.False(refused.TryGetValue(out _, out var failure));
@@ -143,28 +133,30 @@ public class AccountTests : IDisposable
     [Fact]
     public async Task AnExpiredKeyIsForgottenAndTheSessionReportedExpired()
     {
-        var keys = new TokenFileStore(Path.Combine(Path.GetTempPath(), "caltania-tests", Guid.NewGuid().ToString("N")), "caltania-ru.token", Log.Null);
-        keys.Save("stale");
-        Assert.Equal("stale", keys.Load());
-        var uploaded = await new TusUploader(Authorized(keys)).UploadAsync(new Uri(server.Address, StandInServer.UploadsRoute),
-            new MemoryStream(Package()), new Dictionary<string, string>(), null, _ => { }, null, CancellationToken.None);
-        Assert.False(uploaded.TryGetValue(out _, out var failure));
+        Keys().Save("stale");
+        var backend = Backend();
+        Assert.True(backend.IsSignedIn);
+        var checkedRun = await backend.CheckAsync(Run(), null, CancellationToken.None);
+        Assert.False(checkedRun.TryGetValue(out _, out var failure));
         Assert.Equal(AuthRetryHandler.ExpiredAuthPath, failure!.Code);
-        Assert.Null(keys.Load());
+        Assert.False(backend.IsSignedIn);
     }
 
     [Fact]
     public async Task RequestsOutsideTheAddressPolicyAreRefused()
     {
-        var keys = new MemoryKeys { Key = await SignIn() };
-        var foreign = new UriBuilder(server.Address) { Host = "localhost" }.Uri;
-        var refused = await client.SendAsync(() => new HttpRequestMessage(HttpMethod.Get, foreign), CancellationToken.None);
-        Assert.False(refused.TryGetValue(out _, out var failure));
-        Assert.Equal(SecureHttpClient.AddressRefusedCode, failure!.Code);
+        foreach (var outside in new[] { new Uri("https://example.org/"), new UriBuilder(Platform.AppUrl) { Scheme = "http", Port = 80 }.Uri })
+        {
+            var refused = await client.SendAsync(() => new HttpRequestMessage(HttpMethod.Get, outside), CancellationToken.None);
+            Assert.False(refused.TryGetValue(out _, out var failure));
+            Assert.Equal(SecureHttpClient.AddressRefusedCode, failure!.Code);
+        }
+        Assert.False(SignInRequest.Create(new Uri("https://example.org/oauth/authorize"), Platform, "addin", server.Address).TryGetValue(out _, out _));
 
         // A remembered upload on another origin is dropped, logged, and a fresh one created on the collection's.
+        var keys = await SignedIn();
         var uploads = new Uri(server.Address, StandInServer.UploadsRoute);
-        var stale = new UploadTicket(new Uri(foreign, StandInServer.UploadsRoute + "elsewhere"), Package().Length);
+        var stale = new UploadTicket(new Uri(new UriBuilder(server.Address) { Host = "localhost" }.Uri, StandInServer.UploadsRoute + "elsewhere"), Package().Length);
         var log = new Log("upload", sink);
         var ticket = (await new TusUploader(Authorized(keys), securityLog: log).UploadAsync(uploads, new MemoryStream(Package()),
             new Dictionary<string, string>(), stale, _ => { }, null, CancellationToken.None)).ValueOrThrow();

@@ -70,7 +70,7 @@ public sealed class Report
         {
             var row = new PyDict();
             row.Set(Resources.StringTable.xY(), PyValue.Str(finding.RuleId));
-            row.Set(Resources.StringTable.xW(), PyValue.Str(auditByRuleId.TryGetValue(finding.RuleId, out var audit) ? audit : Resources.StringTable.ip()));
+            row.Set(Resources.StringTable.xW(), PyValue.Str(auditByRuleId.TryGetValue(finding.RuleId, out var audit) ? audit : Resources.StringTable.Question()));
             row.Set(Resources.StringTable.xy(), PyValue.Str(OutcomeCodes.Code(finding.Outcome)));
             row.Set(Resources.StringTable.nN(), PyValue.Str(finding.Title));
             row.Set(Resources.StringTable.xZ(), PyValue.Str(finding.Message));

@@ -7,6 +7,7 @@ namespace Resources
         public static string ResourceString897() => "application/x-protobuf";
         public static string ResourceString911() => "inventory";
         public static string ResourceString914() => "consent_version";
+        public static string ResourceString915() => "model";
         public static string ResourceString916() => "withheld";
         public static string ResourceString917() => "^[a-z][a-z0-9-]*/[a-z0-9-]+(/[a-z0-9-]+)*$";
         public static string ResourceString918() => "\"code\"\\s*:\\s*\"([^\"]{1,64})\"";

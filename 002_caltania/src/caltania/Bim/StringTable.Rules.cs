@@ -553,7 +553,6 @@ namespace Resources
         public static string ResourceString912() => "schema";
         public static string iO() => ResourceString912();
         public static string ResourceString913() => "sha256";
-        public static string ip() => "?";
         public static string ResourceString930() => "";
         public static string iX() => ResourceString930();
         public static string ix() => "unit";
