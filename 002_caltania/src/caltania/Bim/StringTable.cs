@@ -150,20 +150,20 @@ namespace Resources
             null, // 4188
             null, // 4189
             null, // 4190
-            null, // 4191
-            null, // 4192
-            null, // 4193
-            null, // 4194
-            null, // 4195
-            null, // 4196
-            null, // 4197
-            null, // 4198
-            null, // 4199
-            null, // 4200
-            null, // 4201
-            null, // 4202
-            null, // 4203
-            null, // 4204
+            "absent", // 4191
+            "declined", // 4192
+            "no pack", // 4193
+            "checked against the local pack", // 4194
+            "expiresAt", // 4195
+            "candidate refused", // 4196
+            "local norms check failed", // 4197
+            "the verify key is forgotten: its last grant outlived the term", // 4198
+            "days", // 4199
+            "unpaid", // 4200
+            "the server refused renewal as unpaid; the held pack and key are out", // 4201
+            "the server could not be reached or refused the request; the pack is kept", // 4202
+            "the renewed pack did not open with the held keys; kept it", // 4203
+            "held pack renewed", // 4204
             null, // 4205
             null, // 4206
             null, // 4207

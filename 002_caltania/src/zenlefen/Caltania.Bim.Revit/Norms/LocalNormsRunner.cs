@@ -501,6 +501,29 @@ public sealed class LocalNormsRunner : ILocalNormsCheck, INormsPackPreview
 		return LocalNormsOutcome.Failed(refusal);
 	}
 
+	/// <summary>
+	/// The pack a check would run on now, without running it: the newest held
+	/// pack that opens, else the open set, else null.
+	/// </summary>
+	public NormsPackLabel? Preview()
+	{
+		foreach (PackCandidate candidate in store.Candidates(Market).OrderByDescending(c => c.CachedAt))
+		{
+			try
+			{
+				PackHeader header = RulePacks.Open(candidate.Pack, trustedKeys, Expectations(), Now(), Keys(),
+					LicencePackCipher.Instance, Lifecycle).Header;
+				return new NormsPackLabel(header.Market, header.DataVersion, header.IssuedAt, header.ExpiresAt,
+					header.KeyId, candidate.Origin, false, PackTrust.IsDevelopmentKey(header.KeyId));
+			}
+			catch (RulePackException)
+			{
+			}
+		}
+		return openSet is null ? null : new NormsPackLabel(openSet.Market, openSet.Ruleset.Version,
+			DateTimeOffset.MinValue, DateTimeOffset.MaxValue, string.Empty, StringTable.ResourceString2443(), true, false);
+	}
+
 	public enum RefreshOutcome
 	{
 		NotAsked,
