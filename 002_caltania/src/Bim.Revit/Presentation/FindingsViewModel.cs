@@ -304,7 +304,7 @@ public sealed class FindingsViewModel : ObservableObject
             counters.RemoveAll(k => k.Count == 0 && k.Outcome is Outcome.NoData or Outcome.NotChecked);
         }
 
-        var rules = _selectedAudit != null ? _report.Rules.Where(k => k.Audit == _selectedAudit).ToList() : _report.Rules;
+        IList<RuleSummary> rules = _selectedAudit != null ? _report.Rules.Where(k => k.Audit == _selectedAudit).ToList() : _report.Rules;
         var (normed, other) = LocalReportDocument.PassedSplit(rules);
         if (rules.Any(k => k.Norm.Length > 0) && other > 0)
         {
@@ -319,7 +319,7 @@ public sealed class FindingsViewModel : ObservableObject
         }
 
         Counters = counters;
-        var checkedRules = _selectedAudit != null ? _report.Rules.Where(k => k.Audit == _selectedAudit).ToList() : _report.Rules;
+        IList<RuleSummary> checkedRules = _selectedAudit != null ? _report.Rules.Where(k => k.Audit == _selectedAudit).ToList() : _report.Rules;
         var checkedCount = _selectedAudit == null ? _report.Summary.RulesChecked : checkedRules.Count(IsRuleChecked);
         var key = _selectedAudit != null && IdsFindings.IsIdsAudit(_selectedAudit) ? UiKeys.LocalReportRulesVerifiedIds : UiKeys.LocalReportRulesVerified;
         CheckedText = _strings.Format(key, checkedCount, _selectedAudit == null ? _report.Summary.RulesTotal : checkedRules.Count);

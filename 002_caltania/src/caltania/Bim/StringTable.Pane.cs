@@ -7,6 +7,7 @@ namespace Resources
         public static string NormsModeKey() => "norms-mode";
         public static string CabinetModeValue() => "cabinet";
         public static string LocalModeValue() => "local";
+        public static string ResourceString85() => "⁄";
         public static string ResourceString1096() => "ReviewPane";
         public static string ResourceString1912() => "Rule violated";
         public static string ResourceString1913() => "Needs review";
@@ -34,6 +35,10 @@ namespace Resources
         public static string ResourceString3807() => "norms checked locally";
         public static string ResourceString3808() => "norms pack refused";
         public static string ResourceString3809() => "norms pack lifecycle";
+        public static string ResourceString1417() => ng();
+        public static string ResourceString1917() => " (";
+        public static string ResourceString1918() => " mm)";
+        public static string ResourceString1919() => "0.##";
         public static string ResourceString1950() => "Caltania.Bim.Revit.Resources.Skin.xaml";
         public static string ResourceString1951() => "FindingsView";
         public static string ResourceString1952() => "ConsentView";
