@@ -9,7 +9,6 @@ using Caltania.Bim.Ids;
 using Caltania.Bim.Ids.Cad;
 using Caltania.Bim.Ids.V1;
 using Caltania.Bim.Presentation.Ids;
-using Caltania.Bim.Presentation.Shell;
 using Caltania.Bim.Tep;
 using Caltania.Diagnostics;
 using IdsAuditSupport;

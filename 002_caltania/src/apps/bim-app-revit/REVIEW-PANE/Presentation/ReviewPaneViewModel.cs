@@ -1033,7 +1033,7 @@ public sealed class ReviewPaneViewModel : ObservableObject, IDisposable
 
 		var account = backend;
 		var progress = new ActionProgress<CheckStage>(stage => dispatch(() =>
-			Status = Strings[stage == CheckStage.Running ? UiKeys.PluginUploading : UiKeys.PluginGenerating]));
+			Status = Strings[stage == CheckStage.Uploading ? UiKeys.PluginUploading : UiKeys.PluginGenerating]));
 
 		Task.Run(() => UploadAndShow(account, id, progress));
 	}
