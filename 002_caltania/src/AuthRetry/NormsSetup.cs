@@ -81,7 +81,7 @@ namespace AuthRetry {
             IReadOnlyList<string> markets = NormsMarkets.For(market.Platform);
             var bundled = new Dictionary<string, RulePack>(StringComparer.Ordinal);
             foreach (string country in markets) {
-                RulePack? pack = OpenSetFiles.Embedded(typeof(NormsSetup).Assembly, country);
+                RulePack? pack = OpenSetFiles.Embedded(typeof(NormsSetup).Assembly, country.ToUpperInvariant());
                 if (pack != null) {
                     bundled[country] = pack;
                 }

@@ -63,12 +63,12 @@ namespace Resources
         public static string ResourceString1182() => "section failed";
         public static string LT() => ResourceString1182();
         public static string ResourceString1401() => "length";
-        public static string ResourceString3720() => "duct_size";
-        public static string ResourceString3721() => "pipe_size";
-        public static string ResourceString3722() => "air_flow";
+        public static string ResourceString3720() => "duct-size";
+        public static string ResourceString3721() => "pipe-size";
+        public static string ResourceString3722() => "air-flow";
         public static string ResourceString3723() => "flow";
-        public static string ResourceString3724() => "hvac_temperature";
-        public static string ResourceString3725() => "piping_temperature";
+        public static string ResourceString3724() => "hvac-temperature";
+        public static string ResourceString3725() => "piping-temperature";
         public static string ResourceString3726() => "project_unit.unit";
         public static string ResourceString3727() => "project_unit.spec";
         public static string ResourceString3728() => "export/busy";
