@@ -3,7 +3,7 @@
 // pane's actions named on its command line on the pane's view model, entering just behind the WPF view and its file
 // dialogs (which Mono can't run) with the paths a dialog would return. Between actions it runs Revit's idle loop
 // (the external events raised) and the pane's UI-thread queue, and prints what comes back.
-//   Host MODEL [consent] [collect] [ids=FILE] [tep=FILE] [show] [save=FOLDER] [withdraw]
+//   Host MODEL [consent] [collect] [ids=FILE] [mapping=FILE] [tep=FILE] [show] [save=FOLDER] [withdraw]
 using System.Collections.Concurrent;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
@@ -36,11 +36,11 @@ Console.WriteLine($"button: {pressed} {message} (the WPF view needs Presentation
 
 // The view model as PaneFactory builds it, with the UI thread's queue and the dialogs' answers in place.
 var queue = new ConcurrentQueue<Action>();
-string? idsPath = null, tepPath = null;
+string? idsPath = null, tepPath = null, mappingPath = null;
 var saver = PaneFactory.GetFormatter();
 var runner = new IdsRunner(IdsModelProvider.GetInstance(),
     () => new IdsFile(Path.GetFileName(idsPath!), IdsFilePicker.ReadFileBytes(idsPath!, IdsLimits.Default.MaxFileBytes + 1), IdsSource.Local),
-    new IdsAuditorProxy(), new IdsExportMappingStore(HostRuntime.Settings), () => null!, () => tepPath!);
+    new IdsAuditorProxy(), new IdsExportMappingStore(HostRuntime.Settings), () => new[] { Path.GetFullPath(mappingPath!) }, () => tepPath!);
 var vm = new ReviewPaneViewModel(HostRuntime.Market, HostRuntime.Strings, InventoryExporter.Instance, HostRuntime.Preference,
     HostRuntime.Version, queue.Enqueue, ModelNavigator.Instance, null, HostRuntime.Consent, HostRuntime.Backend, runner,
     HostRuntime.LocalNorms, HostRuntime.NormsMode, saver);
@@ -56,6 +56,7 @@ foreach (var action in args.Skip(1))
         case "withdraw": vm.WithdrawCommand.Execute(null); Console.WriteLine($"consent needed: {vm.NeedsConsent}"); break;
         case "collect": vm.CollectCommand.Execute(null); Idle(() => vm.CollectCommand.CanExecute(null)); Print(); break;
         case "ids": idsPath = value; vm.CheckIdsCommand.Execute(null); Idle(() => vm.CheckIdsCommand.CanExecute(null)); Print(); break;
+        case "mapping": mappingPath = value; vm.PickIdsMappingCommand.Execute(null); Console.WriteLine(vm.IdsMappingText); break;
         case "tep": tepPath = value; vm.FillTepCommand.Execute(null); Idle(() => vm.FillTepCommand.CanExecute(null)); Console.WriteLine(vm.Status); break;
         case "show":
             var row = vm.Findings?.Groups.SelectMany(g => g.Rows).FirstOrDefault(r => r.Finding.Elements.Count > 0);
@@ -68,7 +69,7 @@ foreach (var action in args.Skip(1))
         case "save":
             saver.ExportFolder = value;
             vm.Findings?.SaveReportCommand.Execute(null);
-            Console.WriteLine(vm.Findings?.SavedText + vm.Status);
+            Console.WriteLine(vm.Findings?.SavedText is { Length: > 0 } saved ? saved : vm.Status);
             foreach (var file in Directory.GetFiles(value)) Console.WriteLine($"  {Path.GetFileName(file)} {new FileInfo(file).Length} bytes");
             break;
     }

@@ -30,6 +30,12 @@ internal sealed class ReportSaver : IReportSaver
             return first;
         }
 
+        return SaveAs(suggestedName, contentFor, offered);
+    }
+
+    // The dialog apart, so that the export folder's path runs where WPF can't (Mono).
+    private string? SaveAs(string suggestedName, Func<string, byte[]> contentFor, IReadOnlyList<string> offered)
+    {
         var dialog = new SaveFileDialog
         {
             FileName     = suggestedName,

@@ -314,7 +314,7 @@ namespace Caltania.Bim.Host.Ids
             var filled = result.Items.Count(item => item.State == Strings.TepState_Filled);
             var kept = result.Items.Count(item => item.State != Strings.TepState_Filled && item.Value.Length > 0);
             var empty = result.Items.Count - filled - kept;
-            var audit = result.Items.Where(item => item.State == Strings.TepState_Filled || item.State == Strings.TepState_Empty)
+            var audit = result.Items.Where(item => item.State == Strings.TepState_Empty)
                 .Select(item => item.Xml).ToList();
             HostRuntime.Log.Info(IdsRunner.TepFilled, "Tender Estimate Parameters written.",
                 ("filled", filled), ("kept", kept), ("empty", empty),
