@@ -1,0 +1,154 @@
+using System.Collections.Concurrent;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.UI;
+using Caltania.Bim.Findings.V2;
+using Caltania.Bim.Host;
+using Caltania.Bim.Host.Ids;
+using Caltania.Bim.Host.UI;
+using Caltania.Bim.Ids;
+using Caltania.Bim.Ids.V1;
+using Caltania.Bim.Presentation;
+using Caltania.Bim.Presentation.Ids;
+using Export;
+using IdsAuditSupport;
+using Navigation;
+
+namespace Caltania.Bim.Revit.Tests;
+
+// The add-in started on Revit's stand-in and its review pane driven as the example host drives it (README, "Pane"):
+// the view model as PaneFactory builds it, with a UI-thread queue and the answers its file dialogs would give.
+[Collection("Revit idle loop")]
+public class PaneTests
+{
+    private static readonly string Root = Repository();
+    private static readonly UIApplication Ui = new(new Application());
+    private static readonly UIControlledApplication Controlled = new(Ui);
+    private static readonly Result Started = Start();
+
+    private readonly ConcurrentQueue<Action> queue = new();
+    private readonly string output = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pane-" + Guid.NewGuid().ToString("N"))).FullName;
+    private string? tepTarget;
+    private readonly ReviewPaneViewModel pane;
+
+    public PaneTests()
+    {
+        var runner = new IdsRunner(IdsModelProvider.GetInstance(),
+            () => new IdsFile("walls-and-doors.ids", File.ReadAllBytes(Path.Combine(Root, "tests/Caltania.Bim.Revit.Tests/Data/Ids/walls-and-doors.ids")), IdsSource.Local),
+            new IdsAuditorProxy(), new IdsExportMappingStore(HostRuntime.Settings),
+            () => new[] { Path.Combine(Root, "examples/Host/tep-psets.xml") }, () => tepTarget!);
+        PaneFactory.GetFormatter().ExportFolder = output;
+        pane = new ReviewPaneViewModel(HostRuntime.Market, HostRuntime.Strings, InventoryExporter.Instance, HostRuntime.Preference,
+            HostRuntime.Version, queue.Enqueue, ModelNavigator.Instance, null, HostRuntime.Consent, HostRuntime.Backend, runner,
+            HostRuntime.LocalNorms, HostRuntime.NormsMode, PaneFactory.GetFormatter());
+    }
+
+    private static string Repository()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!Directory.Exists(Path.Combine(dir.FullName, "examples"))) dir = dir.Parent!;
+        return dir.FullName;
+    }
+
+    private static Result Start()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "pane-settings-" + Guid.NewGuid().ToString("N")));
+        Ui.OpenAndActivateDocument(Path.Combine(Root, "examples/Host/office.xml"));
+        return new App().OnStartup(Controlled);
+    }
+
+    // Revit's idle loop and the pane's UI thread, until the pane is done.
+    private void Idle(Func<bool> done)
+    {
+        var until = DateTime.UtcNow.AddMinutes(1);
+        do
+        {
+            Thread.Sleep(20);
+            Ui.Idle();
+            while (queue.TryDequeue(out var next)) next();
+        } while ((!done() || !queue.IsEmpty) && DateTime.UtcNow < until);
+    }
+
+    // Consent given (it starts the collection) or, once given, the collection; then the local norms check.
+    private FindingsViewModel Collected()
+    {
+        (pane.NeedsConsent ? pane.AgreeCommand : pane.CollectCommand).Execute(null);
+        Idle(() => pane.CollectCommand.CanExecute(null));
+        return pane.Findings;
+    }
+
+    [Fact]
+    public void StartingAddsTheRibbonButtonAndRegistersThePaneWhoseSkinHoldsEveryRequiredKey()
+    {
+        Assert.Equal(Result.Succeeded, Started);
+        var button = (PushButton)Assert.Single(Assert.Single(Controlled.GetRibbonPanels(HostRuntime.Market.Platform.ProductName)).GetItems());
+        Assert.Equal((typeof(ShowPaneCommand).FullName, typeof(AlwaysAvailable).FullName), (button.ClassName, button.AvailabilityClassName));
+        Assert.Equal(HostRuntime.Market.Platform.ProductName, Ui.GetDockablePane(new DockablePaneId(PaneIds.GetPaneId())).GetTitle());
+        Assert.Empty(Caltania.Presentation.Wpf.Skin.Load(HostRuntime.AssemblyName, SkinContract.ResourcePath).MissingKeys(SkinContract.RequiredKeys));
+    }
+
+    [Fact]
+    public void ConsentCollectsAndChecksLocallyAndWithdrawingForgetsTheFindings()
+    {
+        var findings = Collected();
+
+        Assert.True(HostRuntime.Consent.IsGiven);
+        Assert.Equal(new[] { "exit_door_width", "stair_riser_height" }, findings.Groups.Select(g => g.RuleId));
+        Assert.Equal(2, findings.Counters.Single(c => c.Outcome == Outcome.Violated).Count);
+        Assert.Equal("Single Flush Door: 700 x 2100 (31)", findings.Groups[0].Rows[0].Elements.Single());
+        Assert.Contains("RU", findings.PackText);
+
+        pane.WithdrawCommand.Execute(null);
+        Assert.True(pane.NeedsConsent);
+        Assert.False(HostRuntime.Consent.IsGiven);
+        Assert.Null(pane.Findings);
+    }
+
+    [Fact]
+    public void CheckingAnIdsFileAddsItsTabBesideTheNorms()
+    {
+        Collected();
+        pane.CheckIdsCommand.Execute(null);
+        Idle(() => pane.CheckIdsCommand.CanExecute(null));
+
+        var tab = pane.Findings.Tabs.Last();
+        Assert.Contains("walls-and-doors.ids", tab.Title);
+        tab.SelectCommand.Execute(null);
+        Assert.Equal(7, pane.Findings.Counters.Single(c => c.Outcome == Outcome.Violated).Count);
+    }
+
+    [Fact]
+    public void FillingTheTepWritesTheRoomsZonesThroughThePickedExportMapping()
+    {
+        Collected();
+        tepTarget = Path.Combine(output, "office.tep");
+        pane.PickIdsMappingCommand.Execute(null);
+        pane.FillTepCommand.Execute(null);
+        Idle(() => pane.FillTepCommand.CanExecute(null));
+
+        var tep = File.ReadAllText(tepTarget);
+        Assert.Contains("<TotalArea>27.7</TotalArea>", tep);
+        Assert.Contains("<ApartmentArea>18.5</ApartmentArea>", tep);
+        Assert.Contains("4 filled", pane.Status);
+        Assert.DoesNotContain("TotalArea", pane.Status);
+    }
+
+    [Fact]
+    public void ShowingAFindingSelectsItsElementsInTheModel()
+    {
+        var row = Collected().Groups[1].Rows[0];
+        row.ShowCommand.Execute(null);
+        Idle(() => queue.IsEmpty);
+
+        Assert.Equal(new[] { "61" }, Ui.ActiveUIDocument!.Selection.GetElementIds().Select(id => id.ToString()));
+        Assert.Contains("Level 1", pane.Status);
+    }
+
+    [Fact]
+    public void SavingTheReportWritesEachFormat()
+    {
+        Collected().SaveReportCommand.Execute(null);
+
+        Assert.Equal(new[] { ".bcf", ".json", ".pdf", ".xlsx" }, Directory.GetFiles(output).Select(Path.GetExtension).OrderBy(e => e));
+        Assert.NotEmpty(pane.Findings.SavedText);
+    }
+}
