@@ -42,7 +42,7 @@ var runner = new IdsRunner(IdsModelProvider.GetInstance(),
     () => new IdsFile(Path.GetFileName(idsPath!), IdsFilePicker.ReadFileBytes(idsPath!, IdsLimits.Default.MaxFileBytes + 1), IdsSource.Local),
     new IdsAuditorProxy(), new IdsExportMappingStore(HostRuntime.Settings), () => new[] { Path.GetFullPath(mappingPath!) }, () => tepPath!);
 var vm = new ReviewPaneViewModel(HostRuntime.Market, HostRuntime.Strings, InventoryExporter.Instance, HostRuntime.Preference,
-    HostRuntime.Version, queue.Enqueue, ModelNavigator.Instance, null, HostRuntime.Consent, HostRuntime.Backend, runner,
+    HostRuntime.Version, queue.Enqueue, ModelNavigator.Instance, new Caltania.Bim.Account.SystemBrowser(), HostRuntime.Consent, HostRuntime.Backend, runner,
     HostRuntime.LocalNorms, HostRuntime.NormsMode, saver);
 Console.WriteLine($"pane: {vm.Header}, {vm.VersionText}; consent needed: {vm.NeedsConsent}");
 

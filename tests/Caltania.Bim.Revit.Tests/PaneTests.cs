@@ -38,7 +38,7 @@ public class PaneTests
             () => new[] { Path.Combine(Root, "examples/Host/tep-psets.xml") }, () => tepTarget!);
         PaneFactory.GetFormatter().ExportFolder = output;
         pane = new ReviewPaneViewModel(HostRuntime.Market, HostRuntime.Strings, InventoryExporter.Instance, HostRuntime.Preference,
-            HostRuntime.Version, queue.Enqueue, ModelNavigator.Instance, null, HostRuntime.Consent, HostRuntime.Backend, runner,
+            HostRuntime.Version, queue.Enqueue, ModelNavigator.Instance, new Caltania.Bim.Account.SystemBrowser(), HostRuntime.Consent, HostRuntime.Backend, runner,
             HostRuntime.LocalNorms, HostRuntime.NormsMode, PaneFactory.GetFormatter());
     }
 

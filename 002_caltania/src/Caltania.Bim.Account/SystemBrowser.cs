@@ -5,8 +5,10 @@ using System.ComponentModel;
 using System.Diagnostics;
 
 /// <summary>Opens an address in the user's default browser: the shell on Windows, xdg-open elsewhere.</summary>
-public sealed class SystemBrowser : ISystemBrowser
+public sealed class SystemBrowser : ISystemBrowser, Caltania.Bim.Findings.IWebLauncher
 {
+    void Caltania.Bim.Findings.IWebLauncher.Open(Uri address) => Open(address);
+
     public bool Open(Uri address)
     {
         if (!address.IsAbsoluteUri || address.Scheme != Uri.UriSchemeHttps && address.Scheme != Uri.UriSchemeHttp)

@@ -39,7 +39,7 @@ namespace Caltania.Bim.Host.UI
         public static System.Windows.FrameworkElement Create(Caltania.Bim.Inventory.IModelExporter exporter, Caltania.Bim.Findings.IModelNavigator navigator, IIdsRunner? ids = null)
         {
             System.Windows.Threading.Dispatcher dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
-            ReviewPaneViewModel reviewPaneViewModel = new ReviewPaneViewModel(HostRuntime.Market, HostRuntime.Strings, exporter, HostRuntime.Preference, HostRuntime.Version, action => dispatcher.Invoke(action), navigator, null, HostRuntime.Consent, HostRuntime.Backend, ids, HostRuntime.LocalNorms, HostRuntime.NormsMode, GetFormatter());
+            ReviewPaneViewModel reviewPaneViewModel = new ReviewPaneViewModel(HostRuntime.Market, HostRuntime.Strings, exporter, HostRuntime.Preference, HostRuntime.Version, action => dispatcher.Invoke(action), navigator, new Caltania.Bim.Account.SystemBrowser(), HostRuntime.Consent, HostRuntime.Backend, ids, HostRuntime.LocalNorms, HostRuntime.NormsMode, GetFormatter());
             LastViewModel = reviewPaneViewModel;
             Skin skin = Skin.Load(HostRuntime.AssemblyName, SkinContract.ResourcePath);
             System.Collections.Generic.IReadOnlyList<string> values = skin.MissingKeys(SkinContract.RequiredKeys);
