@@ -57,7 +57,7 @@ foreach (var action in args.Skip(1))
         case "collect": vm.CollectCommand.Execute(null); Idle(() => vm.CollectCommand.CanExecute(null)); Print(); break;
         case "ids": idsPath = value; vm.CheckIdsCommand.Execute(null); Idle(() => vm.CheckIdsCommand.CanExecute(null)); Print(); break;
         case "mapping": mappingPath = value; vm.PickIdsMappingCommand.Execute(null); Console.WriteLine(vm.IdsMappingText); break;
-        case "tep": tepPath = value; vm.FillTepCommand.Execute(null); Idle(() => vm.FillTepCommand.CanExecute(null)); Console.WriteLine(vm.Status); break;
+        case "tep": tepPath = value; Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(value))); vm.FillTepCommand.Execute(null); Idle(() => vm.FillTepCommand.CanExecute(null)); Console.WriteLine(vm.Status); break;
         case "show":
             var row = vm.Findings?.Groups.SelectMany(g => g.Rows).FirstOrDefault(r => r.Finding.Elements.Count > 0);
             if (row is null) { Console.WriteLine("no finding with elements"); break; }
