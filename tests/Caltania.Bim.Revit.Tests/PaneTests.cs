@@ -96,6 +96,7 @@ public class PaneTests
         Assert.Equal(2, findings.Counters.Single(c => c.Outcome == Outcome.Violated).Count);
         Assert.Equal("Single Flush Door: 700 x 2100 (31)", findings.Groups[0].Rows[0].Elements.Single());
         Assert.Contains("RU", findings.PackText);
+        Assert.Equal("Open norm set RU, data 2025.1", pane.PackPreviewText);
 
         pane.WithdrawCommand.Execute(null);
         Assert.True(pane.NeedsConsent);
@@ -141,6 +142,15 @@ public class PaneTests
 
         Assert.Equal(new[] { "61" }, Ui.ActiveUIDocument!.Selection.GetElementIds().Select(id => id.ToString()));
         Assert.Contains("Level 1", pane.Status);
+    }
+
+    [Fact]
+    public void FailureCodesWithoutTextOfTheirOwnReadAsTheirFamilysText()
+    {
+        Assert.Equal(HostRuntime.Strings["Error_net_unreachable"], pane.TranslateError("net/timeout"));
+        Assert.Equal(HostRuntime.Strings["Error_local_pack_refused"], pane.TranslateError("local/pack-gone"));
+        Assert.Equal(HostRuntime.Strings["Error_local_failed"], pane.TranslateError("local/other"));
+        Assert.Equal(HostRuntime.Strings["Error_technical"], pane.TranslateError("odd"));
     }
 
     [Fact]
