@@ -105,6 +105,37 @@ public class PaneTests
     }
 
     [Fact]
+    public void ChoosingALanguageSavesItForTheNextStartAndSaysSo()
+    {
+        pane.SelectedLanguage = pane.Languages.Single(l => l.Code.Value == "ru");
+        try
+        {
+            Assert.Equal("ru", HostRuntime.Preference.Read()!.Value.Value);
+            Assert.Equal(HostRuntime.Strings["LanguageRestartHint"], pane.LanguageHint);
+        }
+        finally
+        {
+            pane.SelectedLanguage = pane.Languages.Single(l => l.Code == HostRuntime.Strings.Language);
+        }
+    }
+
+    [Fact]
+    public void CheckingOnTheServerIsRememberedAndTurnsTheLocalCheckOff()
+    {
+        pane.UseCabinet = true;
+        try
+        {
+            Assert.True(HostRuntime.NormsMode.UseCabinet);
+            Assert.False(pane.ChecksLocally);
+            Assert.Empty(pane.PackPreviewText);
+        }
+        finally
+        {
+            pane.UseCabinet = false;
+        }
+    }
+
+    [Fact]
     public void CheckingAnIdsFileAddsItsTabBesideTheNorms()
     {
         Collected();
