@@ -165,6 +165,22 @@ public class PaneTests
     }
 
     [Fact]
+    public void TheChosenIfcExportVersionIsRememberedAndOffered()
+    {
+        var first = pane.SelectedIdsExportVersion;
+        pane.SelectedIdsExportVersion = pane.IdsExportVersions.Last();
+        try
+        {
+            Assert.Equal(pane.IdsExportVersions.Last().Id, new IdsExportMappingStore(HostRuntime.Settings).Version);
+            Assert.NotEqual(first, pane.SelectedIdsExportVersion);
+        }
+        finally
+        {
+            pane.SelectedIdsExportVersion = first;
+        }
+    }
+
+    [Fact]
     public void ShowingAFindingSelectsItsElementsInTheModel()
     {
         var row = Collected().Groups[1].Rows[0];
