@@ -1,19 +1,23 @@
-using Annotations;
 using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Caltania.Bim.Host.Inventory;
-using Caltania.Bim.Ids.Cad;
+using Caltania.Bim.Findings;
+using Caltania.Bim.Findings.V2;
+using Caltania.Bim.Host.Ids;
 using Caltania.Bim.Inventory;
 using Caltania.Bim.Inventory.V2;
-using Caltania.Bim.Markets;
-using Caltania.Bim.Privacy;
+using Export;
+using Navigation;
 
 namespace Caltania.Bim.Revit.Tests;
 
+// The three external-event handlers, as Revit runs them when idle. The stand-in's external-event queue is process-wide:
+// the tests that run it run one after another.
+[Collection("Revit idle loop")]
 public class RevitTests
 {
     // The stand-in's sample model (README, "Revit stand-in"), opened and made active as Revit does.
-    internal static UIApplication Open()
+    private static UIApplication Open()
     {
         var dir = new DirectoryInfo(AppContext.BaseDirectory);
         while (!Directory.Exists(Path.Combine(dir.FullName, "stubs"))) dir = dir.Parent!;
@@ -23,24 +27,22 @@ public class RevitTests
     }
 
     [Fact]
-    public void TheCollectorsGiveEachSectionWithThePeoplesNamesLeftOutOrMasked()
+    public void CollectingWritesEachSectionWithThePeoplesNamesLeftOutOrMasked()
     {
         var ui = Open();
-        var market = BimMarkets.Current;
-        Assert.True(BimPack.Embedded.Bind(pack => InventoryPrivacy.Create(pack, market)).TryGetValue(out var privacy, out _));
-        var source = new ProjectInventorySource(ui.ActiveUIDocument!.Document, ui.Application);
-        Assert.True(ModelIdentity.FromProjectInfoUniqueId(source.ProjectUniqueId).TryGetValue(out var modelId, out _));
-        var context = source.CreateContext(new InventoryContext(market, modelId, privacy!.ForRun(new byte[32], false), new ExportOptions()));
-        var package = new InventoryPackage
-        {
-            Host = source.DescribeHost(context),
-            ProjectInfo = source.ProjectInfo.Collect(context).Section,
-            Elements = source.Elements.Collect(context).Section,
-            Schedules = source.Schedules.Collect(context).Section,
-            SheetsAndAnnotations = source.SheetsAndAnnotations.Collect(context).Section,
-        };
+        InventoryExporter.Instance.CreateExternalEvent();
+        ExportSummary? summary = null;
+        InventoryExporter.Instance.Request(s => summary = s);
+        ui.Idle();
 
-        Assert.Empty(privacy.CheckPackage(package, false));
+        Assert.Null(summary!.ErrorCode);
+        Assert.Equal("Sample House", summary.ModelName);
+        Assert.Equal(new[] { "project_info", "elements", "schedules", "sheets_and_annotations" }, summary.Sections.Select(s => s.Section));
+        Assert.All(summary.Sections, s => Assert.True(s.Collected, s.Section + ": " + s.Reason));
+        var folder = WorkFolder.Current.Resolve(summary.RunId!)!;
+        var package = InventoryPackage.Parser.ParseFrom(File.ReadAllBytes(Path.Combine(folder, InventoryFiles.Package)));
+        WorkFolder.Current.Delete(summary.RunId!);
+
         var elements = package.Elements;
         Assert.Equal(new[] { 3, 1, 2, 1, 1, 1 }, new[] { elements.Walls.Count, elements.Doors.Count, elements.Rooms.Count, elements.Stairs.Count, elements.Ducts.Count, elements.MepSystems.Count });
         Assert.Equal("REI 90", elements.Walls[0].FireRating);
@@ -50,19 +52,50 @@ public class RevitTests
         var text = package.ToString();
         foreach (var personal in new[] { "Petrov", "Smirnova", "2024-017", "Office", "Door Schedule" })
             Assert.DoesNotContain(personal, text);
-        Assert.Equal("101 Office", context.Names[elements.Rooms[0].UniqueId]);
+        Assert.Equal("101 Office", summary.Names![elements.Rooms[0].UniqueId]);
     }
 
     [Fact]
-    public void TheModelViewHoldsTheElementsWithTheirIfcClassesAndProperties()
+    public void ReadingTheModelGivesItsElementsWithTheirIfcClassesAndPropertiesOncePerDocumentState()
     {
-        var document = Open().ActiveUIDocument!.Document;
-        var view = CadMappingBuilder.BuildModelView(document, CadMappingBuilder.CreateMapping(null), IfcExportVersion.Default, null);
+        var ui = Open();
+        var provider = IdsModelProvider.GetInstance();
+        provider.RegisterEvents(new UIControlledApplication(ui).ControlledApplication);
+        IdsModelRead Read()
+        {
+            IdsModelRead? read = null;
+            provider.Request(null, r => read = r);
+            ui.Idle();
+            return read!;
+        }
 
-        var byId = view.Elements.Where(e => e.LocalId.Length > 0).ToDictionary(e => e.LocalId);
+        var first = Read();
+        Assert.Null(first.ErrorCode);
+        var byId = first.View!.Elements.Where(e => e.LocalId.Length > 0).ToDictionary(e => e.LocalId);
         Assert.Equal(new[] { "IFCWALLSTANDARDCASE", "IFCDOOR", "IFCSPACE", "IFCSTAIR", "IFCFLOWSEGMENT", "IFCSYSTEM", "IFCWALLTYPE" },
             new[] { "20", "31", "50", "61", "74", "71", "10" }.Select(id => byId[id].IfcClass));
         var fireRating = byId["10"].PropertySets.Single(p => p.Name == "Pset_WallCommon").Properties.Single(p => p.Name == "FireRating");
         Assert.Equal("REI 90", fireRating.Values[0].Text);
+
+        Assert.Same(first, Read());
+        ui.ActiveUIDocument!.Document.NotifyChanged();
+        Assert.NotSame(first, Read());
+    }
+
+    [Fact]
+    public void ShowingAFindingSelectsItsElementsAndZoomsToThem()
+    {
+        var ui = Open();
+        ModelNavigator.Instance.RegisterEvent();
+        NavigationResult? shown = null;
+        ModelNavigator.Instance.Shown += r => shown = r;
+        var document = ui.ActiveUIDocument!.Document;
+        var door = document.GetElement(new ElementId(31L));
+        ModelNavigator.Instance.Show(new[] { new ElementReference { UniqueId = door.UniqueId }, new ElementReference { UniqueId = "gone" } });
+        ui.Idle();
+
+        Assert.Equal(new[] { 31L }, ui.ActiveUIDocument.Selection.GetElementIds().Select(id => id.Value));
+        Assert.Equal((2, 1), (shown!.Requested, shown.Found));
+        Assert.NotEmpty(ui.ActiveUIDocument.GetOpenUIViews().SelectMany(v => v.Zooms));
     }
 }
