@@ -132,4 +132,18 @@ public sealed class StartupTests : IDisposable
         Assert.Equal("se", NormsMarkets.Default(markets, market => market == "nb", "CH", "de"));
         Assert.Equal("kz", NormsMarkets.Default(NormsMarkets.For(BimMarkets.Russia.Platform), _ => true, null, "kk"));
     }
+
+    [Fact]
+    public void TheLocalNormsSetUpIsOfferedForTheMarketOfTheOpenSetPack()
+    {
+        var offline = new Dictionary<string, string> { ["CALTANIA_RULE_PACK_OFFLINE"] = "1" };
+        var russia = Assert.IsType<Caltania.Bim.Host.Norms.NormsMarketSwitch>(NormsSetup.Create(BimMarkets.Russia, settings.Folder,
+            settings.Folder, Log.Null, name => offline.TryGetValue(name, out var value) ? value : null, "ru"));
+        Assert.Equal(["ru", "kz"], russia.Markets);
+        Assert.Equal("ru", russia.Market);
+        Assert.True(russia.Preview()!.IsOpenSet);
+
+        Assert.Null(NormsSetup.Create(BimMarkets.Sweden, settings.Folder, settings.Folder, Log.Null,
+            name => offline.TryGetValue(name, out var value) ? value : null, "sv"));   // no open set for its markets
+    }
 }
