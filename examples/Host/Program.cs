@@ -3,7 +3,7 @@
 // pane's actions named on its command line on the pane's view model, entering just behind the WPF view and its file
 // dialogs (which Mono can't run) with the paths a dialog would return. Between actions it runs Revit's idle loop
 // (the external events raised) and the pane's UI-thread queue, and prints what comes back.
-//   Host MODEL [consent] [collect] [ids=FILE] [mapping=FILE] [tep=FILE] [show] [save=FOLDER] [withdraw]
+//   Host MODEL [consent] [collect] [server[=ADDRESS]] [ids=FILE] [mapping=FILE] [tep=FILE] [show] [save=FOLDER] [withdraw]
 using System.Collections.Concurrent;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
@@ -38,11 +38,18 @@ Console.WriteLine($"button: {pressed} {message} (the WPF view needs Presentation
 var queue = new ConcurrentQueue<Action>();
 string? idsPath = null, tepPath = null, mappingPath = null;
 var saver = PaneFactory.GetFormatter();
+// The server route: the stand-in server started here (or the one at the address given) with CALTANIA_SERVER pointing
+// at it, and a browser that follows the sign-in page's redirect as the user's would.
+var serverArg = args.FirstOrDefault(a => a.Split('=')[0] == "server");
+using var standIn = serverArg == "server" ? Caltania.Stubs.StandInServer.Start() : null;
+var backend = serverArg is null ? HostRuntime.Backend : BackendFactory.Create(HostRuntime.Market, Path.Combine(Path.GetTempPath(), "caltania-host-" + Guid.NewGuid().ToString("N")),
+    HostRuntime.Log, HostRuntime.Strings, "revit-host", name => name == BackendFactory.ServerSetting ? standIn?.Address.AbsoluteUri ?? serverArg.Substring(7) : null,
+    new RedirectBrowser());
 var runner = new IdsRunner(IdsModelProvider.GetInstance(),
     () => new IdsFile(Path.GetFileName(idsPath!), IdsFilePicker.ReadFileBytes(idsPath!, IdsLimits.Default.MaxFileBytes + 1), IdsSource.Local),
     new IdsAuditorProxy(), new IdsExportMappingStore(HostRuntime.Settings), () => new[] { Path.GetFullPath(mappingPath!) }, () => tepPath!);
 var vm = new ReviewPaneViewModel(HostRuntime.Market, HostRuntime.Strings, InventoryExporter.Instance, HostRuntime.Preference,
-    HostRuntime.Version, queue.Enqueue, ModelNavigator.Instance, new Caltania.Bim.Account.SystemBrowser(), HostRuntime.Consent, HostRuntime.Backend, runner,
+    HostRuntime.Version, queue.Enqueue, ModelNavigator.Instance, new Caltania.Bim.Account.SystemBrowser(), HostRuntime.Consent, backend, runner,
     HostRuntime.LocalNorms, HostRuntime.NormsMode, saver);
 Console.WriteLine($"pane: {vm.Header}, {vm.VersionText}; consent needed: {vm.NeedsConsent}");
 
@@ -53,6 +60,16 @@ foreach (var action in args.Skip(1))
     switch (name)
     {
         case "consent": vm.AgreeCommand.Execute(null); Idle(() => vm.CollectCommand.CanExecute(null)); Print(); break;
+        case "server":
+            vm.UseCabinet = true;
+            vm.CollectCommand.Execute(null);
+            Idle(() => vm.NeedsSignIn);
+            Console.WriteLine(vm.Status);
+            vm.SignInCommand.Execute(null);
+            Idle(() => vm.Findings is not null && vm.CollectCommand.CanExecute(null));
+            Print();
+            vm.UseCabinet = false;
+            break;
         case "withdraw": vm.WithdrawCommand.Execute(null); Console.WriteLine($"consent needed: {vm.NeedsConsent}"); break;
         case "collect": vm.CollectCommand.Execute(null); Idle(() => vm.CollectCommand.CanExecute(null)); Print(); break;
         case "ids": idsPath = value; vm.CheckIdsCommand.Execute(null); Idle(() => vm.CheckIdsCommand.CanExecute(null)); Print(); break;
@@ -103,4 +120,14 @@ void Print()
             Console.WriteLine($"  {row.OutcomeLabel}: {row.Title}: {row.Message} {row.NormText} [{string.Join("; ", row.Elements)}]");
     }
     findings.Tabs.FirstOrDefault()?.SelectCommand.Execute(null);
+}
+
+// The user's browser on the sign-in page: it follows the redirect to the add-in's loopback listener.
+sealed class RedirectBrowser : Caltania.Bim.Account.ISystemBrowser
+{
+    public bool Open(Uri address)
+    {
+        Task.Run(async () => { using var http = new System.Net.Http.HttpClient(); (await http.GetAsync(address)).Dispose(); });
+        return true;
+    }
 }

@@ -29,16 +29,30 @@ public class PaneTests
     private readonly string output = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pane-" + Guid.NewGuid().ToString("N"))).FullName;
     private string? tepTarget;
     private readonly ReviewPaneViewModel pane;
+    private readonly List<Uri> opened = new();
 
-    public PaneTests()
+    // The pane's web launcher and the user's browser: the web app's address recorded, the sign-in page's redirect followed.
+    private sealed class Browser(List<Uri> opened) : Caltania.Bim.Account.ISystemBrowser, Caltania.Bim.Findings.IWebLauncher
+    {
+        void Caltania.Bim.Findings.IWebLauncher.Open(Uri address) => opened.Add(address);
+        public bool Open(Uri address)
+        {
+            Task.Run(async () => { using var http = new System.Net.Http.HttpClient(); (await http.GetAsync(address)).Dispose(); });
+            return true;
+        }
+    }
+
+    public PaneTests() => pane = Pane(HostRuntime.Backend);
+
+    private ReviewPaneViewModel Pane(Caltania.Bim.Account.ICheckBackend? backend)
     {
         var runner = new IdsRunner(IdsModelProvider.GetInstance(),
             () => new IdsFile("walls-and-doors.ids", File.ReadAllBytes(Path.Combine(Root, "tests/Caltania.Bim.Revit.Tests/Data/Ids/walls-and-doors.ids")), IdsSource.Local),
             new IdsAuditorProxy(), new IdsExportMappingStore(HostRuntime.Settings),
             () => new[] { Path.Combine(Root, "examples/Host/tep-psets.xml") }, () => tepTarget!);
         PaneFactory.GetFormatter().ExportFolder = output;
-        pane = new ReviewPaneViewModel(HostRuntime.Market, HostRuntime.Strings, InventoryExporter.Instance, HostRuntime.Preference,
-            HostRuntime.Version, queue.Enqueue, ModelNavigator.Instance, new Caltania.Bim.Account.SystemBrowser(), HostRuntime.Consent, HostRuntime.Backend, runner,
+        return new ReviewPaneViewModel(HostRuntime.Market, HostRuntime.Strings, InventoryExporter.Instance, HostRuntime.Preference,
+            HostRuntime.Version, queue.Enqueue, ModelNavigator.Instance, new Browser(opened), HostRuntime.Consent, backend, runner,
             HostRuntime.LocalNorms, HostRuntime.NormsMode, PaneFactory.GetFormatter());
     }
 
@@ -178,6 +192,37 @@ public class PaneTests
         {
             pane.SelectedIdsExportVersion = first;
         }
+    }
+
+    [Fact]
+    public void OnTheServerRouteSigningInChecksTheModelThereAndShowsItsFindings()
+    {
+        using var server = Caltania.Stubs.StandInServer.Start();
+        var cabinet = Pane(BackendFactory.Create(HostRuntime.Market, output, Caltania.Diagnostics.Log.Null, HostRuntime.Strings, "revit-test",
+            name => name == BackendFactory.ServerSetting ? server.Address.AbsoluteUri : null, new Browser(opened)));
+        cabinet.UseCabinet = true;
+        try
+        {
+            (cabinet.NeedsConsent ? cabinet.AgreeCommand : cabinet.CollectCommand).Execute(null);
+            Idle(() => cabinet.NeedsSignIn);
+            cabinet.SignInCommand.Execute(null);
+            Idle(() => cabinet.Findings is not null && cabinet.CollectCommand.CanExecute(null));
+
+            Assert.Equal(new[] { "exit_door_width", "stair_riser_height" }, cabinet.Findings!.Groups.Select(g => g.RuleId));
+            Assert.Equal(2, cabinet.Findings.Counters.Single(c => c.Outcome == Outcome.Violated).Count);
+        }
+        finally
+        {
+            cabinet.UseCabinet = false;
+        }
+    }
+
+    [Fact]
+    public void TheWebAppOpensAtTheMarketsAddress()
+    {
+        Collected().Groups[0].Rows[0].OpenWebCommand.Execute(null);
+
+        Assert.Equal(HostRuntime.Market.Platform.AppUrl, Assert.Single(opened));
     }
 
     [Fact]

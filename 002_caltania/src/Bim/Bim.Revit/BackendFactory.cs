@@ -23,7 +23,7 @@ namespace Caltania.Bim.Host
         public const string ServerSetting = "CALTANIA_SERVER";
 
         public static ICheckBackend Create(BimMarket market, string folder, Log log, UiStrings strings, string deviceLabel,
-            Func<string, string?>? read = null)
+            Func<string, string?>? read = null, ISystemBrowser? browser = null)
         {
             read ??= Environment.GetEnvironmentVariable;
             PlatformProfile platform = market.Platform;
@@ -35,7 +35,7 @@ namespace Caltania.Bim.Host
             var keys = new TokenFileStore(folder, platform.Id.Value + RevitStrings.NormsMarket_TokenStoreSuffix, log);
             SendRequest authorized = (make, time) => AuthRetryHandler.SendWithAuthRetry(client.SendAsync, keys, make, time);
             var signIn = new SignInFlow(platform, new SignInEndpoints(new Uri(app, "oauth/authorize"), new Uri(app, "oauth/token")),
-                client.SendAsync, new SystemBrowser(), keys, () => deviceLabel, () => WebUtility.HtmlEncode(strings[UiKeys.SignInDone]));
+                client.SendAsync, browser ?? new SystemBrowser(), keys, () => deviceLabel, () => WebUtility.HtmlEncode(strings[UiKeys.SignInDone]));
             return new ServerCheckBackend(signIn, new RemoteCheck(app, authorized, WorkFolder.Current, ConsentStore.CurrentVersion, log: log));
         }
 
