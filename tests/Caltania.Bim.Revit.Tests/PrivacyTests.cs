@@ -182,4 +182,14 @@ public class PrivacyTests
         Assert.Throws<ArgumentException>(() => new Depersonalizer(["none"]));
     }
 #pragma warning restore CS0618
+
+    [Fact]
+    public void LexiconMasksNamePhoneAndEmailAndLeavesTheRest()
+    {
+        var lexicon = Caltania.Privacy.Engine.Lexicon.Build(Caltania.Privacy.Engine.EnginePack.From(Pack), "ru");
+        var mode = new Caltania.Privacy.Engine.DepersonalizationMode(lexicon.Modes["all"], false, "RU");
+        var result = Caltania.Privacy.Engine.DepersonalizationEngine.Run(lexicon, Text, mode);
+        Assert.Equal("Исполнитель: [NAME], тел. [PHONE], почта [EMAIL]; стена 200 мм.", result.Text);
+        Assert.Equal(new[] { "Иванов И.И.", "+7 912 345-67-89", "ivanov.ii@example.ru" }, result.Findings.Select(f => f.Original));
+    }
 }

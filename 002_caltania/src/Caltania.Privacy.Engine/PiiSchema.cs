@@ -4,5 +4,5 @@ namespace Caltania.Privacy.Engine;
 public static class PiiSchema
 {
     /// <summary>The schema of a scope's rule document, <c>pii/rules/&lt;scope&gt;.json</c>.</summary>
-    public const string Rules = "caltania-pii-rules/1";
+    public const string Rules = "caltania-depersonalization/1";
 }

@@ -157,7 +157,7 @@ return!words.Any(word=>SpanSearch.IsFullPatternMatch(lexicon,word)||SpanSearch.C
 }
 private static bool AreAllUnionTerms(Caltania.Privacy.Engine.Lexicon lexicon,string phrase)
 {var matches=lexicon.MinorPattern().FindAll(phrase);
-return matches.Count>0&&matches.All(match=>lexicon.UnionTerms().Contains(Caltania.Privacy.Engine.Lexicon.A(TextHelpers.ToLower(match),lexicon.LabelPairs)));
+return matches.Count>0&&matches.All(match=>lexicon.UnionTerms().Contains(Caltania.Privacy.Engine.Lexicon.ReplaceAll(TextHelpers.ToLower(match),lexicon.LabelPairs)));
 }
 private static bool IsRegionalPhrase(Caltania.Privacy.Engine.Lexicon lexicon,string phrase)
 {var matches=lexicon.RegionalPattern().FindAll(phrase);var remaining=matches.Where(match=>!lexicon.PersonTerms().Contains(TextHelpers.ToLower(match))).ToList();

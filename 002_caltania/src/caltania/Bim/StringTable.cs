@@ -64,8 +64,8 @@ namespace Resources
             null, // 4102
             null, // 4103
             null, // 4104
-            null, // 4105
-            null, // 4106
+            "category ", // 4105
+            " not declared in rules/", // 4106
             null, // 4107
             "endswith", // 4108
             null, // 4109

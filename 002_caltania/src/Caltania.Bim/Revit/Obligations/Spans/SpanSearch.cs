@@ -126,7 +126,7 @@ namespace Obligations.Spans
 
         static bool IsKnownRegionalTerm(Caltania.Privacy.Engine.Lexicon aa, string ab)
         {
-            string ac = Caltania.Privacy.Engine.Lexicon.ApplyReplacements(TextHelpers.ToLower(ab), aa.ReplacementPairs);
+            string ac = Caltania.Privacy.Engine.Lexicon.ReplaceAll(TextHelpers.ToLower(ab), aa.ReplacementPairs);
             if (aa.RegionalTerms().Contains(ac)) return true;
             return ac.Length >= aa.RegionalMinLength() && aa.RegionalTerms().Any(a => a.Length > ac.Length && TextHelpers.StartsWithOrdinal(a, ac));
         }
@@ -147,7 +147,7 @@ namespace Obligations.Spans
             aa.LocalePattern().IsFullMatch(TextHelpers.IsAllUpper(ab) ? TextHelpers.ToTitleCase(ab) : ab);
 
         public static bool IsInExclusionList(Caltania.Privacy.Engine.Lexicon aa, string ab) =>
-            aa.RuleDocument().Terms().Contains(TextHelpers.IsAllUpper(ab) ? TextHelpers.ToTitleCase(ab) : ab);
+            aa.RuleDocument().GetExclusions().Contains(TextHelpers.IsAllUpper(ab) ? TextHelpers.ToTitleCase(ab) : ab);
 
         public static bool MatchesCodePattern(Caltania.Privacy.Engine.Lexicon aa, string ab) => aa.LocaleThirdPattern().IsFullMatch(TextHelpers.ToLower(ab));
 
@@ -188,7 +188,7 @@ namespace Obligations.Spans
         public static List<(int, int)> FindRefinedSpans(Caltania.Privacy.Engine.Lexicon aa, string ab)
         {
             var ac = new List<(int, int)>();
-            foreach (var (ad, ae) in aa.RuleDocument().FindSpans(ab))
+            foreach (var (ad, ae) in aa.RuleDocument().FindMatchSpans(ab))
                 ac.Add((ExtendBackward(aa, ab, ad) ?? ad, ExtendForward(aa, ab, ae) ?? ae));
             return ac;
         }
