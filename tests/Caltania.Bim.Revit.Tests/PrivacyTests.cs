@@ -5,6 +5,7 @@ using Caltania.Bim.Privacy;
 using Caltania.Foundation;
 using Caltania.Privacy;
 using Caltania.Privacy.Fields;
+using Caltania.Privacy.Engine;
 using Caltania.Privacy.Packs;
 
 namespace Caltania.Bim.Revit.Tests;
@@ -186,10 +187,53 @@ public class PrivacyTests
     [Fact]
     public void LexiconMasksNamePhoneAndEmailAndLeavesTheRest()
     {
-        var lexicon = Caltania.Privacy.Engine.Lexicon.Build(Caltania.Privacy.Engine.EnginePack.From(Pack), "ru");
-        var mode = new Caltania.Privacy.Engine.DepersonalizationMode(lexicon.Modes["all"], false, "RU");
-        var result = Caltania.Privacy.Engine.DepersonalizationEngine.Run(lexicon, Text, mode);
+        var lexicon = Lexicon.Build(EnginePack.From(Pack), "ru");
+        var mode = new DepersonalizationMode(lexicon.Modes["all"], false, "RU");
+        var result = DepersonalizationEngine.Run(lexicon, Text, mode);
         Assert.Equal("Исполнитель: [NAME], тел. [PHONE], почта [EMAIL]; стена 200 мм.", result.Text);
         Assert.Equal(new[] { "Иванов И.И.", "+7 912 345-67-89", "ivanov.ii@example.ru" }, result.Findings.Select(f => f.Original));
+
+        const string numbers = "СНИЛС 112-233-445 95, не 112-233-445 96";
+        Assert.Equal("СНИЛС [ID], не 112-233-445 96", DepersonalizationEngine.Run(lexicon, numbers, mode).Text);
+        Assert.Equal(numbers, DepersonalizationEngine.Run(lexicon, numbers, new DepersonalizationMode(lexicon.Modes["all"], false, null)).Text);
+    }
+
+    /// <summary>The test's own NER model: the spans it is told to find, a proper noun a token unless marked otherwise.</summary>
+    private static Func<string, IReadOnlyList<NerSpan>> Model(params (string Text, string Label, string Tag)[] spans) => text =>
+        spans.Select(s => (Start: text.IndexOf(s.Text, StringComparison.Ordinal), s)).Select(p => new NerSpan(p.Start, p.Start + p.s.Text.Length, p.s.Label,
+            [.. s_words.Matches(p.s.Text).Cast<System.Text.RegularExpressions.Match>().Select(m => new ModelToken(p.Start + m.Index, p.Start + m.Index + m.Length, p.s.Tag))])).ToList();
+
+    private static readonly System.Text.RegularExpressions.Regex s_words = new(@"\w+");
+
+    [Fact]
+    public void SecondLayerMasksTheNamesTheModelFindsBeyondTheRules()
+    {
+        const string text = "Исполнитель: Иванов И.И., тел. +7 912 345-67-89; проверил Пётр Сидоров, Москва.";
+        var lexicon = Lexicon.Build(EnginePack.From(Pack), "ru");
+        var mode = new DepersonalizationMode(lexicon.Modes["all"], true, "RU");
+        var model = Model(("Иванов И.И.", "PER", "PROPN"), ("Пётр Сидоров", "PER", "PROPN"), ("Москва", "LOC", "PROPN"), ("Исполнитель", "PER", "NOUN"));
+
+        var result = DepersonalizationEngine.Run(lexicon, text, mode, model);
+
+        Assert.Equal("Исполнитель: [NAME], тел. [PHONE]; проверил [NAME], Москва.", result.Text);
+        Assert.Equal(new[] { "Иванов И.И.", "+7 912 345-67-89", "Пётр Сидоров" }, result.Findings.Select(f => f.Original));
+        Assert.Equal(0, result.ResidueAfterModel);
+        Assert.Throws<NoSecondLayerException>(() => DepersonalizationEngine.Run(lexicon, text, mode));
+    }
+
+    [Fact]
+    public void ResidueTheRulesLeaveIsCountedAndRefusedAfterTheSecondLayer()
+    {
+        var files = Resealed("pii/shared/sets.json", text => text.Replace("\"server\": [\n      \"ru_contact\"", "\"server\": [\"ru_rules\"")
+            .Replace("\"sets\": {", "\"sets\": {\"ru_rules\": {\"patterns\": [\"ru.name\", \"ru.phone\"]},"));
+        var lexicon = Lexicon.Build(EnginePack.From(PackLoader.Load(files).ValueOrThrow()), "ru");
+
+        var result = DepersonalizationEngine.Run(lexicon, Text, new DepersonalizationMode(lexicon.Modes["all"], false, "RU"));
+        Assert.Equal("Исполнитель: [NAME], тел. [PHONE], почта ivanov.ii@example.ru; стена 200 мм.", result.Text);
+        Assert.Equal(1, result.ResidueAfterModel);
+
+        var refused = Assert.Throws<ResidueNotClosedException>(() => DepersonalizationEngine.Run(lexicon, Text, new DepersonalizationMode(lexicon.Modes["all"], true, "RU"), Model()));
+        Assert.Equal(1, refused.Count);
+        Assert.Equal(new[] { "ru.email" }, refused.Checks);
     }
 }

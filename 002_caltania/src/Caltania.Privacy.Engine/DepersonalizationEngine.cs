@@ -1,24 +1,23 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Obligations.Spans;
 
 namespace Caltania.Privacy.Engine;
 
 /// <summary>
 /// The engine's entry point: masks, in a text, what the lexicon's rules find for the mode's
-/// categories, each span by its category's label. The second layer (a NER model) is not shipped:
-/// a mode that asks for it is refused.
+/// categories, and the numbers of the mode's country that pass their check, each span by its category's label. A mode that asks for the second layer also masks
+/// what the caller's NER model finds beyond the rules (its labels mapped to categories by the pack,
+/// each span refined by <see cref="ObligationSpanFinder"/>), and then every residue check of the
+/// pack must come back clean. No NER model ships with the add-in: without one such a mode is refused.
 /// </summary>
 public static class DepersonalizationEngine
 {
-    public static DepersonalizationResult Run(Lexicon lexicon, string text, DepersonalizationMode mode)
+    public static DepersonalizationResult Run(Lexicon lexicon, string text, DepersonalizationMode mode, Func<string, IReadOnlyList<NerSpan>>? model = null)
     {
-        if (mode.Ner)
-        {
-            throw new NoSecondLayerException("no NER model is shipped: run the mode without the second layer");
-        }
-
-        var hits = new List<(int Start, int End, CompiledRule Rule)>();
+        var hits = new List<(int Start, int End, string Category, string Label)>();
         foreach (var rule in lexicon.Rules.Where(r => mode.Categories.Contains(r.Category)))
         {
             for (var i = 0; i < rule.Patterns.Count; i++)
@@ -28,8 +27,35 @@ public static class DepersonalizationEngine
                     var (start, end) = match.Span(rule.Groups[i]);
                     if (start >= 0 && end > start)
                     {
-                        hits.Add((start, end, rule));
+                        hits.Add((start, end, rule.Category, rule.Label));
                     }
+                }
+            }
+        }
+
+        foreach (var name in lexicon.CompileRules(mode.Country ?? ""))
+        {
+            var category = lexicon.Pack.SetPatterns(name)[0].Record["category"].AsString() ?? "";
+            if (mode.Categories.Contains(category))
+            {
+                hits.AddRange(SpanSearch.EnumerateMatchSpans(lexicon, text, [name]).Select(s => (s.Item1, s.Item2, category, lexicon.Categories[category].Item1)));
+            }
+        }
+
+        if (mode.Ner)
+        {
+            if (model == null)
+            {
+                throw new NoSecondLayerException("no NER model was handed in: run the mode without the second layer");
+            }
+            var normative = hits.Select(h => (h.Start, h.End)).ToList();
+            var excluded = ObligationSpanFinder.CollectMatchTexts(lexicon, text);
+            foreach (var span in model(text))
+            {
+                if (lexicon.NerCategories.TryGetValue(span.Label, out var category) && mode.Categories.Contains(category)
+                    && ObligationSpanFinder.FindObligationSpan(lexicon, text, span.Start, span.End, category, true, normative, excluded, span.Tokens) is { } found)
+                {
+                    hits.Add((found.Start, found.End, category, lexicon.Categories[category].Item1));
                 }
             }
         }
@@ -45,12 +71,19 @@ public static class DepersonalizationEngine
                 continue;
             }
             var original = text.Substring(hit.Start, hit.End - hit.Start);
-            output.Append(text, position, hit.Start - position).Append(hit.Rule.Label);
-            findings.Add(new Finding(hit.Rule.Category, hit.Rule.Label, original, hit.Rule.Label));
-            labels.Add(new KeyValuePair<string, string>(hit.Rule.Label, original));
+            output.Append(text, position, hit.Start - position).Append(hit.Label);
+            findings.Add(new Finding(hit.Category, hit.Label, original, hit.Label));
+            labels.Add(new KeyValuePair<string, string>(hit.Label, original));
             position = hit.End;
         }
         output.Append(text, position, text.Length - position);
-        return new DepersonalizationResult(output.ToString(), findings, labels, 0);
+
+        var masked = output.ToString();
+        var residue = SpanSearch.FindRuleMatches(lexicon, masked, mode.Categories.ToArray(), SpanSearch.FindSpansTertiary(lexicon, masked));
+        if (mode.Ner && residue.Count > 0)
+        {
+            throw new ResidueNotClosedException(residue.Count + " hit(s) of the residue checks remain after the second layer", residue.Count, residue.Select(r => r.Item4).Distinct().ToList());
+        }
+        return new DepersonalizationResult(masked, findings, labels, residue.Count);
     }
 }

@@ -68,8 +68,8 @@ namespace Resources
             " not declared in rules/", // 4106
             null, // 4107
             "endswith", // 4108
-            null, // 4109
-            null, // 4110
+            "X", // 4109
+            "PROPN", // 4110
             null, // 4111
             null, // 4112
             null, // 4113
