@@ -14,7 +14,7 @@ namespace Caltania.Bim.Host.Ids
                 DefaultExt = "tep",
                 AddExtension = true,
                 OverwritePrompt = false,
-                Title = HostRuntime.Strings["ids.tep.dialog_title"],
+                Title = HostRuntime.Strings[Caltania.Bim.Presentation.UiKeys.TepFillDialogTitle],
             };
 
             return dialog.ShowDialog() == true ? dialog.FileName : null;
