@@ -8,16 +8,17 @@ namespace Caltania.Privacy.Engine;
 
 /// <summary>
 /// The engine's entry point: masks, in a text, what the lexicon's rules find for the mode's
-/// categories, and the numbers of the mode's country that pass their check, each span by its category's label. A mode that asks for the second layer also masks
-/// what the caller's NER model finds beyond the rules (its labels mapped to categories by the pack,
-/// each span refined by <see cref="ObligationSpanFinder"/>), and then every residue check of the
-/// pack must come back clean. No NER model ships with the add-in: without one such a mode is refused.
+/// categories, and the numbers of the mode's country that pass their check, each span by its
+/// category's label. A mode that asks for the second layer also masks what the caller's NER model
+/// finds beyond the rules (its labels mapped to categories by the pack, each span refined by
+/// <see cref="ObligationSpanFinder"/>), and then every residue check of the pack must come back
+/// clean. No NER model ships with the add-in: without one such a mode is refused.
 /// </summary>
 public static class DepersonalizationEngine
 {
     public static DepersonalizationResult Run(Lexicon lexicon, string text, DepersonalizationMode mode, Func<string, IReadOnlyList<NerSpan>>? model = null)
     {
-        var hits = new List<(int Start, int End, string Category, string Label)>();
+        var hits = new List<(int Start, int End, string Category)>();
         foreach (var rule in lexicon.Rules.Where(r => mode.Categories.Contains(r.Category)))
         {
             for (var i = 0; i < rule.Patterns.Count; i++)
@@ -27,7 +28,7 @@ public static class DepersonalizationEngine
                     var (start, end) = match.Span(rule.Groups[i]);
                     if (start >= 0 && end > start)
                     {
-                        hits.Add((start, end, rule.Category, rule.Label));
+                        hits.Add((start, end, rule.Category));
                     }
                 }
             }
@@ -38,7 +39,7 @@ public static class DepersonalizationEngine
             var category = lexicon.Pack.SetPatterns(name)[0].Record["category"].AsString() ?? "";
             if (mode.Categories.Contains(category))
             {
-                hits.AddRange(SpanSearch.EnumerateMatchSpans(lexicon, text, [name]).Select(s => (s.Item1, s.Item2, category, lexicon.Categories[category].Item1)));
+                hits.AddRange(SpanSearch.EnumerateMatchSpans(lexicon, text, [name]).Select(s => (s.Item1, s.Item2, category)));
             }
         }
 
@@ -55,7 +56,7 @@ public static class DepersonalizationEngine
                 if (lexicon.NerCategories.TryGetValue(span.Label, out var category) && mode.Categories.Contains(category)
                     && ObligationSpanFinder.FindObligationSpan(lexicon, text, span.Start, span.End, category, true, normative, excluded, span.Tokens) is { } found)
                 {
-                    hits.Add((found.Start, found.End, category, lexicon.Categories[category].Item1));
+                    hits.Add((found.Start, found.End, category));
                 }
             }
         }
@@ -71,9 +72,10 @@ public static class DepersonalizationEngine
                 continue;
             }
             var original = text.Substring(hit.Start, hit.End - hit.Start);
-            output.Append(text, position, hit.Start - position).Append(hit.Label);
-            findings.Add(new Finding(hit.Category, hit.Label, original, hit.Label));
-            labels.Add(new KeyValuePair<string, string>(hit.Label, original));
+            var label = lexicon.Categories[hit.Category].Item1;
+            output.Append(text, position, hit.Start - position).Append(label);
+            findings.Add(new Finding(hit.Category, label, original, label));
+            labels.Add(new KeyValuePair<string, string>(label, original));
             position = hit.End;
         }
         output.Append(text, position, text.Length - position);
