@@ -44,7 +44,7 @@ public partial class ReportsTests
     }
 
     // The IDS check of walls and doors, the elements labelled with their Revit ids and IFC GlobalIds.
-    internal static List<IdsFileCheck> IdsChecks()
+    internal static List<IdsFileCheck> IdsChecks(string? wallsSpecification = null)
     {
         static PropertySetView Set(string name, string property, ValueView value) =>
             new() { Name = name, Properties = { new PropertyView { Name = property, Kind = PropertyKind.SingleValue, Values = { value } } } };
@@ -54,6 +54,8 @@ public partial class ReportsTests
             model.Elements.Add(new ElementView { Key = key, IfcClass = "IFCWALL", PropertySets = { Set("Pset_WallCommon", "FireRating", new ValueView { DataType = "IFCLABEL", Text = rating }),
                 Set("Qto_WallBaseQuantities", "Width", new ValueView { DataType = "IFCLENGTHMEASURE", Real = width }) } });
         var bytes = File.ReadAllBytes(Data("Ids", "walls-and-doors.ids"));
+        if (wallsSpecification is not null)
+            bytes = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(bytes).Replace("Walls are fire rated and thick enough", new XText(wallsSpecification).ToString()));
         var load = IdsEngine.Load(bytes, new IdsAuditorProxy());
         var found = new IdsFoundValues();
         var results = IdsEngine.Check(load.Document, model, found: found);
@@ -61,10 +63,12 @@ public partial class ReportsTests
         return [new IdsFileCheck(new IdsFile("walls-and-doors.ids", bytes, IdsSource.Local), results, load.Document, labels, null, found)];
     }
 
+    // Every entry of the archive read as XML; the topics' markups.
     private static List<XElement> Topics(byte[] bcf)
     {
         using var zip = new ZipArchive(new MemoryStream(bcf));
-        return zip.Entries.Where(e => e.FullName.EndsWith("/markup.bcf", StringComparison.Ordinal)).Select(e => { using var s = e.Open(); return XDocument.Load(s).Root!; }).ToList();
+        var entries = zip.Entries.Select(e => { using var s = e.Open(); return (e.FullName, XDocument.Load(s).Root!); }).ToList();
+        return entries.Where(e => e.FullName.EndsWith("/markup.bcf", StringComparison.Ordinal)).Select(e => e.Item2).ToList();
     }
 
     [Fact]
@@ -100,9 +104,10 @@ public partial class ReportsTests
         Assert.StartsWith("IDS file;Specification;", csv[0]);
         Assert.Contains(csv, l => l.StartsWith("walls-and-doors.ids;Walls are fire rated and thick enough;1002;wall-2;", StringComparison.Ordinal) && l.EndsWith(";Fail", StringComparison.Ordinal));
 
-        var bcf = IdsExports.Bcf(checks, English, "Caltania BIM", "Tower.rvt", When);
-        var titles = Topics(bcf).Select(t => t.Element("Topic")!.Element("Title")!.Value).ToList();
-        Assert.Equal(3, titles.Count(t => t.StartsWith("Walls are fire rated and thick enough", StringComparison.Ordinal)));
+        var bcf = IdsExports.Bcf(IdsChecks("Walls & <slabs> rated"), English, "Caltania BIM", "Tower & <West>", When);
+        var topics = Topics(bcf);
+        Assert.Equal(3, topics.Count(t => t.Element("Topic")!.Element("Title")!.Value.StartsWith("Walls & <slabs> rated", StringComparison.Ordinal)));
+        Assert.All(topics, t => Assert.Equal("Tower & <West>", t.Element("Header")!.Element("File")!.Element("Filename")!.Value));
 
         var workbook = XlsxCells(IdsWorkbook.Write(checks, English, new ReportHeader("Tower.rvt", When, "1.0")));
         Assert.Equal(["walls-and-doors.ids", "Walls are fire rated and thick enough", "3", "2", "Fail"], workbook.Values.First()[2]);
