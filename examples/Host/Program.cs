@@ -94,16 +94,17 @@ foreach (var action in args.Skip(1))
 
 Console.WriteLine($"OnShutdown: {app.OnShutdown(controlled)}");
 
-// Revit's idle loop and the pane's UI thread, until the pane is done or a minute has passed.
+// Revit's idle loop and the pane's UI thread, until the pane is done and no event is left to run, or a minute has passed.
 void Idle(Func<bool> done)
 {
     var until = DateTime.UtcNow.AddMinutes(1);
+    int ran;
     do
     {
         Thread.Sleep(50);
-        ui.Idle();
+        ran = ui.Idle();
         while (queue.TryDequeue(out var next)) next();
-    } while ((!done() || !queue.IsEmpty) && DateTime.UtcNow < until);
+    } while ((!done() || !queue.IsEmpty || ran > 0) && DateTime.UtcNow < until);
 }
 
 // What the pane shows: its status line, then the findings by audit and by outcome.

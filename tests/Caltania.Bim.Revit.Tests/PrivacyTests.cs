@@ -196,6 +196,7 @@ public class PrivacyTests
         const string numbers = "СНИЛС 112-233-445 95, не 112-233-445 96";
         Assert.Equal("СНИЛС [ID], не 112-233-445 96", DepersonalizationEngine.Run(lexicon, numbers, mode).Text);
         Assert.Equal(numbers, DepersonalizationEngine.Run(lexicon, numbers, new DepersonalizationMode(lexicon.Modes["all"], false, null)).Text);
+        Assert.Equal("no digit check for the digit set kz_iin", Assert.Throws<PackException>(() => Obligations.Spans.SpanSearch.EnumerateMatchSpans(lexicon, numbers, ["kz_iin"]).ToList()).Message);
     }
 
     /// <summary>The test's own NER model: the spans it is told to find, a proper noun a token unless marked otherwise.</summary>

@@ -97,5 +97,16 @@ public class RevitTests
         Assert.Equal(new[] { 31L }, ui.ActiveUIDocument.Selection.GetElementIds().Select(id => id.Value));
         Assert.Equal((2, 1), (shown!.Requested, shown.Found));
         Assert.NotEmpty(ui.ActiveUIDocument.GetOpenUIViews().SelectMany(v => v.Zooms));
+
+        // From a schedule, walls are shown in the 3D view named as Revit names its own, opened first.
+        ui.ActiveUIDocument.ActiveView = (View)document.GetElement(new ElementId(90L));
+        shown = null;
+        ModelNavigator.Instance.Show(new[] { 20L, 21L }.Select(id => new ElementReference { UniqueId = document.GetElement(new ElementId(id)).UniqueId }).ToList());
+        ui.Idle();
+        ui.Idle();
+
+        Assert.Equal(new[] { 20L, 21L }, ui.ActiveUIDocument.Selection.GetElementIds().Select(id => id.Value));
+        Assert.Equal(("{3D}", 2), (shown!.ViewName, shown.Found));
+        Assert.NotEmpty(ui.ActiveUIDocument.GetOpenUIViews().Single(v => v.ViewId.Value == 80L).Zooms);
     }
 }

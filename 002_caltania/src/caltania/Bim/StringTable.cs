@@ -66,7 +66,7 @@ namespace Resources
             null, // 4104
             "category ", // 4105
             " not declared in rules/", // 4106
-            null, // 4107
+            "no digit check for the digit set ", // 4107
             "endswith", // 4108
             "X", // 4109
             "PROPN", // 4110
@@ -149,7 +149,7 @@ namespace Resources
             null, // 4187
             null, // 4188
             null, // 4189
-            null, // 4190
+            "{3D}", // 4190
             "absent", // 4191
             "declined", // 4192
             "no pack", // 4193
