@@ -110,6 +110,7 @@ public class PaneTests
         Assert.Equal(2, findings.Counters.Single(c => c.Outcome == Outcome.Violated).Count);
         Assert.Equal("Single Flush Door: 700 x 2100 (31)", findings.Groups[0].Rows[0].Elements.Single());
         Assert.Contains("RU", findings.PackText);
+        Assert.EndsWith("Russia (Россия)", findings.Header);
         Assert.Equal("Open norm set RU, data 2025.1", pane.PackPreviewText);
 
         pane.WithdrawCommand.Execute(null);

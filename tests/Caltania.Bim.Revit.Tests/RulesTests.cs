@@ -1,4 +1,6 @@
 using Caltania.Bim.Host.Norms;
+using Caltania.Bim.Inventory;
+using Caltania.Bim.Markets;
 using Caltania.Bim.Inventory.V2;
 using Caltania.Diagnostics;
 using Caltania.Bim.Rules;
@@ -73,6 +75,28 @@ public class RulesTests
         Assert.Equal(("RU", "2025.1", "test-key", false), (result.Pack.Market, result.Pack.DataVersion, result.Pack.KeyId, result.Pack.IsOpenSet));
         // the full pack also holds the accessibility audit, whose 900 mm the 700 mm door misses
         Assert.Equal(1, Assert.Single(result.Report.Rules, r => r.Id == "accessible_door_width").Violated);
+
+        // held in the pack store and run by the add-in's runner for its market, as NormsSetup names it (lower case)
+        var root = Path.Combine(Path.GetTempPath(), "caltania-" + Guid.NewGuid().ToString("N"));
+        var store = new LocalPackStore(Path.Combine(root, "packs"), Array.Empty<string>(), "test", Log.Null);
+        var market = Assert.Single(NormsMarkets.For(BimMarkets.Russia.Platform), m => m == "ru");
+        store.Save(market, signed, Now);
+        var work = new WorkFolder(root);
+        // the sections the collection writes beside the elements, and the door type names fingerprinted as it leaves them
+        var collected = OwnInventory();
+        collected.MergeFrom(JsonParser.Default.Parse<InventoryPackage>("""
+            {"host": {"kind": "HOST_KIND_REVIT", "version": "2024", "build": "test", "language": "ru"},
+             "projectInfo": {"state": {"status": "SECTION_STATUS_COLLECTED"}}, "schedules": {"state": {"status": "SECTION_STATUS_COLLECTED"}},
+             "sheetsAndAnnotations": {"state": {"status": "SECTION_STATUS_COLLECTED"}}}
+            """));
+        foreach (var door in collected.Elements.Doors) door.TypeName = "3f11da64b8caee5732a020c5be2f1333";
+        File.WriteAllBytes(Path.Combine(work.Create(out var runId), "inventory.binpb"), collected.ToByteArray());
+        var runner = new LocalNormsRunner(market, work, NoRulePackServer.Instance, store, Trusted, Log.Null, () => Now,
+            OpenSetFiles.Embedded(typeof(RulePacks).Assembly, "RU"), deleteLicencedFiles: false);
+        var outcome = runner.CheckAsync(runId, CancellationToken.None).Result;
+        Assert.Equal(("RU", "test-key"), (outcome.Pack!.Market, outcome.Pack.KeyId));
+        Assert.Contains(outcome.Report!.Rules, r => r.Id == "accessible_door_width");
+        Directory.Delete(root, true);
     }
 
     [Fact]

@@ -249,7 +249,7 @@ public sealed class LocalNormsRunner : ILocalNormsCheck, INormsPackPreview
 	private PackExpectations Expectations() =>
 		new()
 		{
-			Market = Market,
+			Market = Market.ToUpperInvariant(),
 			LicenseFingerprint = licence?.Current?.Fingerprint ?? StringTable.ResourceString930(),
 		};
 

@@ -660,7 +660,7 @@ public static class UiKeys
 
     /// <summary>The key of one market token's label.</summary>
     /// <param name="market">A token from <see cref="Countries"/>.</param>
-    public static string ForCountry(string market) => StringTable.ResourceString1923() + market;
+    public static string ForCountry(string market) => StringTable.ResourceString1923() + market.ToLowerInvariant();
 
     /// <summary>The key of a rule section's label.</summary>
     /// <param name="section">A section from <see cref="Sections"/>.</param>
