@@ -175,7 +175,8 @@ public class PaneTests
         var tep = File.ReadAllText(tepTarget);
         Assert.Contains("<TotalArea>27.7</TotalArea>", tep);
         Assert.Contains("<ApartmentArea>18.5</ApartmentArea>", tep);
-        Assert.Contains("4 filled", pane.Status);
+        Assert.Contains("<FloorsAboveGround>1</FloorsAboveGround>", tep);
+        Assert.Contains("5 filled", pane.Status);
         Assert.DoesNotContain("TotalArea", pane.Status);
     }
 

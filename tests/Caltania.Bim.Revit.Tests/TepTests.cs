@@ -1,5 +1,6 @@
 using System.Text;
 using System.Xml.Linq;
+using Caltania.Bim.Ids.Cad;
 using Caltania.Bim.Ids.V1;
 using Caltania.Bim.Tep;
 
@@ -67,6 +68,38 @@ public class TepTests
         Assert.Equal("filled", states["total_area"]);
         Assert.Equal("empty", states["building_height"]);
         Assert.Contains("\"valid\":true", result.Describe());
+    }
+
+    // A view as the add-in builds it (CadModelViewBuilder over the rooms that the export classifies): the levels are
+    // storeys, one of them below ground, the rooms are contained in them, and the rooms' space type is a type object.
+    [Fact]
+    public void AViewBuiltAsTheAddInBuildsItGivesTheFloorsAboveGroundAndTheSpaceTypesIndicators()
+    {
+        using var stream = typeof(CadMapping).Assembly.GetManifestResourceStream("Caltania.Bim.Revit.Ids.ids-revit-map.txt")!;
+        var mapping = CadMapping.Parse(new StreamReader(stream).ReadToEnd()).With(UserDefinedPropertySets.Parse("""
+            <PropertySets>
+              <PropertySet Name="TEP" Classes="IfcSpace"><Property Name="TEP_Zone" DataType="Label" /><Property Name="TEP_Area" DataType="Area" /></PropertySet>
+              <PropertySet Name="TEP" Type="T" Classes="IfcSpaceType"><Property Name="TEP_Purpose" DataType="Label" /><Property Name="TEP_Amount" DataType="Integer" /></PropertySet>
+            </PropertySets>
+            """));
+        var export = IfcExportClassifier.Classify(new ExportClassFacts { Category = "OST_Rooms", Template = new ExportCategoryInfo(true, "IfcSpace", "") }, IfcExportVersion.Default);
+        var type = new CadElement("room-type", "9", "OST_Rooms") { IsType = true, Export = export };
+        type.Parameters.Add(new CadParameter("", "TEP_Purpose", "", CadValue.OfText("Жильё; Торговля")));
+        type.Parameters.Add(new CadParameter("", "TEP_Amount", "", CadValue.OfInteger(12)));
+        CadElement Room(string key, string level, string zone)
+        {
+            var room = new CadElement(key, key, "OST_Rooms") { TypeKey = "room-type", LevelKey = level, Export = export };
+            room.Parameters.Add(new CadParameter("", "TEP_Zone", "", CadValue.OfText(zone)));
+            room.Parameters.Add(new CadParameter("", "TEP_Area", "", CadValue.OfReal(50, "IFCAREAMEASURE")));
+            return room;
+        }
+        var spatial = new CadSpatial("project", "House") { Levels = { new CadLevel("level-0", "1", "Basement", -3), new CadLevel("level-1", "2", "Level 1", 0), new CadLevel("level-2", "3", "Level 2", 3) } };
+        var view = CadModelViewBuilder.Build([type, Room("kv-1", "level-1", "Квартиры"), Room("kv-2", "level-2", "Квартиры"), Room("store", "level-0", "Нежилые помещения")], mapping, spatial);
+
+        var result = TepFill.Write(TepDefinition.Moscow, new[] { TepModel.Read(view, "house.ifc", TepDefinition.Moscow) }, null);
+
+        Assert.Equal(("2", "12", "2"), (Value(result.Xml, "FloorsAboveGround"), Value(result.Xml, "ParkingPlaces"), Value(result.Xml, "RoomCount")));
+        Assert.Equal(2, XDocument.Parse(Encoding.UTF8.GetString(result.Xml)).Root!.Element("Purposes")!.Elements("Purpose").Count());
     }
 
     [Fact]

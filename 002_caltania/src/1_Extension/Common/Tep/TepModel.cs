@@ -58,7 +58,7 @@ namespace Caltania.Bim.Tep
 
             foreach (ElementView element in view.Elements)
             {
-                if (element.IfcClass == "IFCZONE")
+                if (element.IfcClass == "IFCZONE" || element.IfcClass == "IFCBUILDINGSTOREY")
                 {
                     _ = zoneKeys.Add(element.Key);
                 }
@@ -66,7 +66,7 @@ namespace Caltania.Bim.Tep
 
             foreach (ElementView element in view.Elements)
             {
-                if (element.IsTypeObject)
+                if (element.IsTypeObject && element.IfcClass != "IFCSPACETYPE")
                 {
                     continue;
                 }
@@ -79,6 +79,15 @@ namespace Caltania.Bim.Tep
                         Name = element.Key,
                         Code = Text(element, "Name"),
                         Weight = Number(element, "GrossArea", units),
+                    });
+
+                    continue;
+                case "IFCBUILDINGSTOREY":
+                    model.Storeys.Add(new TepSimpleRecord
+                    {
+                        Name = element.Key,
+                        Code = Text(element, "Name"),
+                        Weight = Number(element, "Elevation", units),
                     });
 
                     continue;
