@@ -65,9 +65,11 @@ foreach (var action in args.Skip(1))
             vm.CollectCommand.Execute(null);
             Idle(() => vm.NeedsSignIn);
             Console.WriteLine(vm.Status);
+            // the server's answer: once the sign-in is through, its report (the findings shown anew) or the pane's error
+            var local = vm.Findings;
             vm.SignInCommand.Execute(null);
-            Idle(() => vm.Findings is not null && vm.CollectCommand.CanExecute(null));
-            Print();
+            Idle(() => vm.NeedsSignIn || vm.CollectCommand.CanExecute(null) && vm.Status != HostRuntime.Strings[UiKeys.PluginSignInBrowser]);
+            if (vm.Findings != local) Print(); else Console.WriteLine(vm.Status);
             vm.UseCabinet = false;
             break;
         case "withdraw": vm.WithdrawCommand.Execute(null); Console.WriteLine($"consent needed: {vm.NeedsConsent}"); break;
@@ -112,7 +114,7 @@ void Print()
 {
     if (vm.Status.Length > 0) Console.WriteLine(vm.Status);
     if (vm.Findings is not { } findings) return;
-    Console.WriteLine($"{findings.Header} · {findings.PackText}");
+    Console.WriteLine(findings.PackText is { Length: > 0 } pack ? $"{findings.Header} · {pack}" : findings.Header);
     foreach (var tab in findings.Tabs.DefaultIfEmpty())
     {
         tab?.SelectCommand.Execute(null);
@@ -123,12 +125,14 @@ void Print()
     findings.Tabs.FirstOrDefault()?.SelectCommand.Execute(null);
 }
 
-// The user's browser on the sign-in page: it follows the redirect to the add-in's loopback listener.
+// The user's browser on the sign-in page: it follows the redirect to the add-in's loopback listener, and fails to open
+// a page it can't reach.
 sealed class RedirectBrowser : Caltania.Bim.Account.ISystemBrowser
 {
     public bool Open(Uri address)
     {
-        Task.Run(async () => { using var http = new System.Net.Http.HttpClient(); (await http.GetAsync(address)).Dispose(); });
-        return true;
+        using var http = new System.Net.Http.HttpClient();
+        try { http.GetAsync(address).GetAwaiter().GetResult().Dispose(); return true; }
+        catch (System.Net.Http.HttpRequestException) { return false; }
     }
 }
