@@ -7,6 +7,7 @@ using Caltania.Bim.Host.Ids;
 using Caltania.Bim.Host.UI;
 using Caltania.Bim.Ids;
 using Caltania.Bim.Ids.V1;
+using Caltania.Bim.Inventory;
 using Caltania.Bim.Presentation;
 using Caltania.Bim.Presentation.Ids;
 using Export;
@@ -103,14 +104,19 @@ public class PaneTests
     [Fact]
     public void ConsentCollectsAndChecksLocallyAndWithdrawingForgetsTheFindings()
     {
+        ExportSummary? collected = null;
+        pane.Collected += summary => collected = summary;
         var findings = Collected();
 
         Assert.True(HostRuntime.Consent.IsGiven);
+        var status = pane.DescribeExport(collected!);
+        foreach (var line in new[] { "Project: 1", "Sheets and annotations: 1", "The model has no unsaved changes." })
+            Assert.Contains(line, status);
         Assert.Equal(new[] { "exit_door_width", "stair_riser_height" }, findings.Groups.Select(g => g.RuleId));
         Assert.Equal(2, findings.Counters.Single(c => c.Outcome == Outcome.Violated).Count);
         Assert.Equal("Single Flush Door: 700 x 2100 (31)", findings.Groups[0].Rows[0].Elements.Single());
         Assert.Contains("RU", findings.PackText);
-        Assert.EndsWith("Russia (Россия)", findings.Header);
+        Assert.Equal("Checked against: Russia (Россия)", findings.Header);
         Assert.Equal("Open norm set RU, data 2025.1", pane.PackPreviewText);
 
         pane.WithdrawCommand.Execute(null);
@@ -161,6 +167,9 @@ public class PaneTests
         Assert.Contains("walls-and-doors.ids", tab.Title);
         tab.SelectCommand.Execute(null);
         Assert.Equal(7, pane.Findings.Counters.Single(c => c.Outcome == Outcome.Violated).Count);
+        var messages = pane.Findings.Groups.SelectMany(g => g.Rows).Select(r => r.Message).ToList();
+        Assert.Contains(messages, m => m.Contains("Revit: Fire Rating on the type is written to Pset_WallCommon.FireRating"));
+        Assert.Contains(messages, m => m.Contains("Revit: Name is taken from $Name on the element"));
     }
 
     [Fact]
@@ -245,6 +254,9 @@ public class PaneTests
         Assert.Equal(HostRuntime.Strings["Error_local_pack_refused"], pane.TranslateError("local/pack-gone"));
         Assert.Equal(HostRuntime.Strings["Error_local_failed"], pane.TranslateError("local/other"));
         Assert.Equal(HostRuntime.Strings["Error_technical"], pane.TranslateError("odd"));
+        // each code that a collection can end in has its own text
+        foreach (var code in new[] { ModelIdentity.NoProjectInfo, Host.Inventory.InventoryRun.PrivacyDamaged, Host.Inventory.InventoryRun.FormRefusedCode, "export/failed", "export/busy", "export/no-document" })
+            Assert.DoesNotContain("Error_", pane.DescribeExport(ExportSummary.Failed(code)));
     }
 
     [Fact]
