@@ -19,10 +19,10 @@ public class CadTests
         """;
 
     // The default Revit mapping that ships with the add-in, with the user's property sets added, as the add-in joins them.
-    private static CadMapping Mapping()
+    internal static CadMapping Mapping(string userPropertySets = UserPropertySets)
     {
         using var stream = typeof(CadMapping).Assembly.GetManifestResourceStream("Caltania.Bim.Revit.Ids.ids-revit-map.txt")!;
-        return CadMapping.Parse(new StreamReader(stream).ReadToEnd()).With(UserDefinedPropertySets.Parse(UserPropertySets));
+        return CadMapping.Parse(new StreamReader(stream).ReadToEnd()).With(UserDefinedPropertySets.Parse(userPropertySets));
     }
 
     private static CadElement Element(string key, string category, bool isType = false, string typeKey = "", string host = "",

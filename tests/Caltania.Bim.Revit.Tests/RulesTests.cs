@@ -90,7 +90,7 @@ public class RulesTests
              "sheetsAndAnnotations": {"state": {"status": "SECTION_STATUS_COLLECTED"}}}
             """));
         foreach (var door in collected.Elements.Doors) door.TypeName = "3f11da64b8caee5732a020c5be2f1333";
-        File.WriteAllBytes(Path.Combine(work.Create(out var runId), "inventory.binpb"), collected.ToByteArray());
+        File.WriteAllBytes(Path.Combine(work.Create(out var runId), InventoryFiles.Package), collected.ToByteArray());
         var runner = new LocalNormsRunner(market, work, NoRulePackServer.Instance, store, Trusted, Log.Null, () => Now,
             OpenSetFiles.Embedded(typeof(RulePacks).Assembly, "RU"), deleteLicencedFiles: false);
         var outcome = runner.CheckAsync(runId, CancellationToken.None).Result;

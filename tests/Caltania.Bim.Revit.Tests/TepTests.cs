@@ -75,13 +75,12 @@ public class TepTests
     [Fact]
     public void AViewBuiltAsTheAddInBuildsItGivesTheFloorsAboveGroundAndTheSpaceTypesIndicators()
     {
-        using var stream = typeof(CadMapping).Assembly.GetManifestResourceStream("Caltania.Bim.Revit.Ids.ids-revit-map.txt")!;
-        var mapping = CadMapping.Parse(new StreamReader(stream).ReadToEnd()).With(UserDefinedPropertySets.Parse("""
+        var mapping = CadTests.Mapping("""
             <PropertySets>
               <PropertySet Name="TEP" Classes="IfcSpace"><Property Name="TEP_Zone" DataType="Label" /><Property Name="TEP_Area" DataType="Area" /></PropertySet>
               <PropertySet Name="TEP" Type="T" Classes="IfcSpaceType"><Property Name="TEP_Purpose" DataType="Label" /><Property Name="TEP_Amount" DataType="Integer" /></PropertySet>
             </PropertySets>
-            """));
+            """);
         var export = IfcExportClassifier.Classify(new ExportClassFacts { Category = "OST_Rooms", Template = new ExportCategoryInfo(true, "IfcSpace", "") }, IfcExportVersion.Default);
         var type = new CadElement("room-type", "9", "OST_Rooms") { IsType = true, Export = export };
         type.Parameters.Add(new CadParameter("", "TEP_Purpose", "", CadValue.OfText("Жильё; Торговля")));
