@@ -360,7 +360,7 @@ public sealed class PdfDocument
 
     static string Map(IReadOnlyDictionary<int, int> codes)
     {
-        var text = new StringBuilder("/CIDInit /ProcSet findresource begin\ncodespace <0000> <FFFF> endcodespace\n");
+        var text = new StringBuilder("/CIDInit /ProcSet findresource begin\n12 dict begin\nbegincmap\n/CIDSystemInfo << /Registry (Adobe) /Ordering (UCS) /Supplement 0 >> def\n/CMapName /Adobe-Identity-UCS def\n/CMapType 2 def\n1 begincodespacerange\n<0000> <FFFF>\nendcodespacerange\n");
         var rows = codes.Where(k => k.Key > 0).OrderBy(k => k.Key).ToList();
         for (var start = 0; start < rows.Count; start += 100)
         {
