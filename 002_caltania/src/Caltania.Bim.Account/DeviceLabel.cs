@@ -77,7 +77,7 @@ public static class DeviceLabel
     {
         return label is not null&&
             label.Length==host.Length+5&&
-            label.StartsWith(host+StringTable.LabelSeparator(),StringComparison.Ordinal)&&
+            label.StartsWith(host+StringTable.LabelSeparator(),StringComparison.OrdinalIgnoreCase)&&
             Regex.IsMatch(label.Substring(host.Length+1),StringTable.SuffixPattern(),
                 RegexOptions.CultureInvariant);
     }
