@@ -20,7 +20,7 @@ public sealed class SystemBrowser : ISystemBrowser, Caltania.Bim.Findings.IWebLa
         try
         {
             using Process? started = Process.Start(start);
-            return started is not null;
+            return started is not null || start.UseShellExecute;
         }
         catch (Win32Exception)
         {
