@@ -112,7 +112,7 @@ namespace Caltania.Bim.Host.Ids
         {
             CacheEntry? owned;
             lock (_gate) owned = _owned;
-            LastMiss =
+            var miss =
                 owned is null ? Strings.Cache_Empty :
                 owned.Generation != Generation ? Strings.Cache_Stale :
                 !Equals(owned.Document, document) ? Strings.Cache_DocumentDiffers :
@@ -124,7 +124,8 @@ namespace Caltania.Bim.Host.Ids
                     && (scope is null || asked.Any(pair => !pair.Value && scope(pair.Key.ClassName, pair.Key.PropertyKey)))
                     ? Strings.Cache_ScopeDiffers
                     : Strings.Cache_Hit;
-            return LastMiss != Strings.Cache_Hit ? null : owned!.Read;
+            LastMiss = miss;
+            return miss != Strings.Cache_Hit ? null : owned!.Read;
         }
 
         private sealed record CacheEntry(
