@@ -221,7 +221,7 @@ internal static class RuleSet
         Int32 num3 = 0;
         for (Int32 index = 0; index < 11; ++index)
         {
-          Int32 num4 = (index + 2) % 11;
+          Int32 num4 = (index + 3) % 11;
           num3 += (num4 == 0 ? 11 : num4) * int32List[index];
         }
         num2 = num3 % 11;
