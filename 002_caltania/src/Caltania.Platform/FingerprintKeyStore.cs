@@ -64,12 +64,19 @@ public sealed class FingerprintKeyStore : IFingerprintKeys
                     var tab = line.LastIndexOf('\t');
                     if (tab >= 0)
                     {
-                        loaded[line.Substring(0, tab)] = Convert.FromBase64String(line.Substring(tab + 1));
+                        try
+                        {
+                            loaded[line.Substring(0, tab)] = Convert.FromBase64String(line.Substring(tab + 1));
+                        }
+                        catch (FormatException)
+                        {
+                            // a damaged line is skipped; the lines after it still load
+                        }
                     }
                 }
             }
         }
-        catch (Exception error) when (error is IOException or UnauthorizedAccessException or FormatException)
+        catch (Exception error) when (error is IOException or UnauthorizedAccessException)
         {
             log.Warn(KeysUnsaved, "the saved fingerprint keys could not be read", ("error", error.GetType().Name));
         }
