@@ -427,8 +427,7 @@ public sealed class DigitCheck
             if (!string.IsNullOrEmpty(prefix)
                 && value.StartsWith(prefix, StringComparison.Ordinal))
             {
-                input = input.Length > prefix!.Length
-                    ? input.Substring(prefix.Length) : "";
+                input = ExtractDigits(value.Substring(prefix!.Length));
             }
 
             if (!input.StartsWith(suffix, StringComparison.Ordinal))
