@@ -187,6 +187,7 @@ internal sealed class TermMatcher
         {
             case "exact":
             case "suffix":
+            case "prefix":
                 return term;
             case "domain":
             case "host":
