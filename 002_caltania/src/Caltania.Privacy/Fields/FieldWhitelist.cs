@@ -382,7 +382,12 @@ namespace Caltania.Privacy.Fields
                     {
                         return Result.Fail<FieldWhitelist>("not_a_whitelist", path);
                     }
-                    entries[match.Groups[1].Value] = loaded["entries"].Properties;
+                    string dictionaryName = match.Groups["dictionary"].Value;
+                    foreach (Capture variantCapture in match.Groups["variant"].Captures)
+                    {
+                        dictionaryName += "." + variantCapture.Value;
+                    }
+                    entries[dictionaryName] = loaded["entries"].Properties;
                 }
             }
             System.Collections.Generic.IReadOnlyDictionary<string, JsonNode> fields = fieldsDocument["fields"].Properties;
