@@ -104,7 +104,7 @@ public sealed class PyPattern
     }
 
     public string Sub(string replacement, string text) =>
-        _search.Replace(text, replacement.Replace("\\", "$$"));
+        _search.Replace(text, replacement.Replace("\\", "$"));
 
     /// <summary>Prefix of <paramref name="text"/> strictly before the first match (whole text when none).</summary>
     public string Head(string text)
@@ -148,13 +148,13 @@ public sealed class PyPattern
                         output.Append(inClass ? Word : WordUnit);
                         break;
                     case 'W':
-                        output.Append(inClass ? @"\P{L}\P{N}&&[^_]" : @"[^\p{L}\p{N}_]");
+                        output.Append(inClass ? @"\p{M}\p{Z}\p{C}\p{S}\p{Pd}\p{Ps}\p{Pe}\p{Pi}\p{Pf}\p{Po}\u203F\u2040\u2054\uFE33\uFE34\uFE4D-\uFE4F\uFF3F" : @"[^\p{L}\p{N}_]");
                         break;
                     case 's':
                         output.Append(inClass ? @"\p{Z}\t\n\v\f\r" : @"[\s]");
                         break;
                     case 'S':
-                        output.Append(inClass ? @"[^\p{Z}\t\n\v\f\r]" : @"\S");
+                        output.Append(@"\S");
                         break;
                     case 'b':
                         output.Append(inClass ? "\x08" : Boundary);
