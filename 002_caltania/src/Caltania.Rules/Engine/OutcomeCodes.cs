@@ -25,6 +25,7 @@ public static class OutcomeCodes
     /// <summary>The outcome with the given YAML string code.</summary>
     internal static Outcome ParseOutcome(string code) => code switch
     {
+        "ok" => Outcome.Ok,
         "violated" => Outcome.Violated,
         "review" => Outcome.Review,
         "nodata" => Outcome.NoData,
