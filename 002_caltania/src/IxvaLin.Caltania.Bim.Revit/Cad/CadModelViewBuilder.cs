@@ -368,7 +368,7 @@ public static class CadModelViewBuilder
             case CadValueKind.Text:
                 return new ValueView { DataType = declaredType, Text = value.Text };
             case CadValueKind.Real when IsTextType(declaredType):
-                return new ValueView { DataType = declaredType, Text = value.Real.ToString("0.#", CultureInfo.InvariantCulture) };
+                return new ValueView { DataType = declaredType, Text = value.Real.ToString("G15", CultureInfo.InvariantCulture) };
             case CadValueKind.Real:
                 return new ValueView { DataType = declaredType, Real = value.Real };
             case CadValueKind.Integer when IsTextType(declaredType):
