@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Caltania.Ranges;
+using System.Diagnostics.CodeAnalysis;
 
 namespace Caltania.Foundation;
 
@@ -32,7 +32,7 @@ this.failure = failure;
 public bool IsSuccess => failure is null;
 public Failure? FailureOrNull => failure;
 public static implicit operator Result<T>(Failure failure) => Result.Fail<T>(failure);
-public bool TryGetValue([MaybeNullWhen(false)] out T value, [MaybeNull(false)] out Failure? failure) { value = this.value; failure = this.failure; return this.failure is null; }
+public bool TryGetValue([MaybeNullWhen(false)] out T value, [MaybeNullWhen(true)] out Failure? failure) { value = this.value; failure = this.failure; return this.failure is null; }
 public TOut Match<TOut>(Func<T, TOut> onSuccess, Func<Failure, TOut> onFailure) => failure is null ? onSuccess(value) : onFailure(failure);
 public Result<TOut> Map<TOut>(Func<T, TOut> map) => failure is null ? Result.Ok(map(value)) : Result.Fail<TOut>(failure);
 public Result<TOut> Bind<TOut>(Func<T, Result<TOut>> next) => failure is null ? next(value) : Result.Fail<TOut>(failure);
