@@ -113,6 +113,14 @@ public static class PackLoader
             contents[file.Key] = file.Value;
         }
 
+        foreach (var path in listed.Keys)
+        {
+            if (!contents.ContainsKey(path))
+            {
+                return Result.Fail<PiiPack>(StringTable.MissingFileMessage(), path);
+            }
+        }
+
         contents[StringTable.ManifestPath()] = manifestBytes;
         return Result.Ok(new PiiPack(version, digest, listed, contents));
     }
