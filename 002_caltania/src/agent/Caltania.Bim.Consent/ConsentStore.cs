@@ -63,10 +63,11 @@ public sealed class ConsentStore
     }
 
     /// <summary>Writes the value to the owning store.</summary>
-    public void Withdraw()
+    /// <returns>True if successful; otherwise false.</returns>
+    public Boolean Withdraw()
     {
         // Recorded, not deleted, so that support can tell "told no" apart
         // from "never asked".
-        store.Write(StringTable.ConsentKeyText(),StringTable.WithdrawnText());
+        return store.Write(StringTable.ConsentKeyText(),StringTable.WithdrawnText()).IsSuccess;
     }
 }

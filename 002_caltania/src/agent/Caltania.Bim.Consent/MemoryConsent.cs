@@ -33,8 +33,10 @@ public sealed class MemoryConsent
     }
 
     /// <summary>Writes the value to the owning store.</summary>
-    public void Withdraw()
+    /// <returns>True if successful; otherwise false.</returns>
+    public Boolean Withdraw()
     {
         IsGiven=false;
+        return true;
     }
 }

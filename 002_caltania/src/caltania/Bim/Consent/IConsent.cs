@@ -18,5 +18,5 @@ public interface IConsent
 	/// <summary>
 	///   <para>撤销许可。</para>
 	/// </summary>
-	void Withdraw();
+	bool Withdraw();
 }

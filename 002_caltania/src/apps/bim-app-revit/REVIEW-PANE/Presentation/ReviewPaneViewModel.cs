@@ -781,7 +781,13 @@ public sealed class ReviewPaneViewModel : ObservableObject, IDisposable
 	/// <summary>Withdraw consent, forget this session's results and return to the prompt.</summary>
 	private void Withdraw()
 	{
-		consent.Withdraw();
+		if (!consent.Withdraw())
+		{
+			Status = ConsentSaveFailedText;
+
+			return;
+		}
+
 		lastReport = null;
 		lastPack = null;
 		sessionIds = [];
