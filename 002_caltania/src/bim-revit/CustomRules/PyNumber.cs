@@ -88,7 +88,7 @@ public static class PyNumber
             return 0.0;
         if (exponent > 400)
             return double.PositiveInfinity;
-        if (exponent < -800)
+        if (exponent + digits.ToString(System.Globalization.CultureInfo.InvariantCulture).Length < -800)
             return 0.0;
         //max 15 digits | p10 >= -22
         //double has the true value and IEEE multiply/divide rounds the true product. Anything
