@@ -52,7 +52,7 @@ public enum IdsCompatibility
 {
 	None = 0,
 	ClassNameCase = 1,
-	Product = 1
+	Product = 2
 }
 
 /// <summary>
