@@ -41,7 +41,7 @@ namespace Caltania.Bim.Inventory
                           .ToString("00", CultureInfo.InvariantCulture);
 
             var iso = YearMonth.Match(text);
-            return iso.Success ? iso.Value : null;
+            return iso.Success ? iso.Value.Substring(0, 4) + "-" + iso.Value.Substring(5, 2) : null;
         }
 
     }
