@@ -114,7 +114,7 @@ public sealed class EnginePack
     public IReadOnlyDictionary<string, JsonNode> Fragments(string scope)
     {
         var block = new Dictionary<string, JsonNode>(StringComparer.Ordinal);
-        if (scope != SharedScope && Has("pii/shared/patterns.json"))
+        if (scope != SharedScope && Has($"pii/rules/{SharedScope}.json"))
         {
             foreach (var fragment in Rules(SharedScope)["fragments"].Properties)
             {
@@ -453,7 +453,9 @@ public sealed class EnginePack
                 if (c == '(' && string.CompareOrdinal(source, index, "(?", 0, 2) == 0)
                 {
                     var rest = source.Substring(index + 2);
-                    if (rest.StartsWith("<", StringComparison.Ordinal))
+                    if (rest.StartsWith("<", StringComparison.Ordinal) &&
+                        !rest.StartsWith("<=", StringComparison.Ordinal) &&
+                        !rest.StartsWith("<!", StringComparison.Ordinal))
                     {
                         found.Add("named-group:angle");
                     }
@@ -465,7 +467,7 @@ public sealed class EnginePack
                              !rest.StartsWith("=~", StringComparison.Ordinal) &&
                              !rest.StartsWith("=<", StringComparison.Ordinal))
                     {
-                        found.Add("named-group:angle");
+                        // a lookahead group carries no listed construct
                     }
                     else if (rest.StartsWith("P=", StringComparison.Ordinal))
                     {
