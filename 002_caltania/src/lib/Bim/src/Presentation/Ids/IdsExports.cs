@@ -310,7 +310,7 @@ public static class IdsExports
     private static string Trunc(string s, int n) => s.Length > n ? s[..n] : s;
 
     private static string Esc(string text) => PascalSplit.Replace(text, string.Empty)
-        .Replace("&", "&amp;").Replace("<", "&lt;").Replace("%", "%25").Replace(".", "%2E").Replace("|", "%7C").Replace("\"", Names.EscapedQuote);
+        .Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", Names.EscapedQuote);
 
     private static string Expansion(RequirementRow t, string? shared) => t.GetDescription()
         + " ⚯ " + t.GetLabel() + Names.BcfIdentifierSeparator + t.GetIdentifier() + Resources.StringTable.ResourceString111()
