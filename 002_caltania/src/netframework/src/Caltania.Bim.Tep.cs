@@ -401,7 +401,7 @@ namespace Caltania.Bim.Tep
                 TepReport.AppendProperty(stringBuilder, "value", tepFillItem.Value).Append(',');
                 TepReport.AppendProperty(stringBuilder, "previous", tepFillItem.Previous).Append('}');
             }
-            stringBuilder.Append("],\"xml\":");
+            stringBuilder.Append("],");
             TepReport.AppendProperty(stringBuilder, "xml", Encoding.UTF8.GetString(Xml));
             return stringBuilder.Append('}').ToString();
         }
