@@ -59,7 +59,10 @@ internal static class TextHelpers
 
     public static string NormalizeLower(string value)
     {
-      return value.ToLowerInvariant().Replace(" .,;#&()[]{}|\\/+*-_?!\"-'=", "                                ");
+      StringBuilder stringBuilder = new StringBuilder(value.ToLowerInvariant());
+      foreach (char ch in " .,;#&()[]{}|\\/+*-_?!\"-'=")
+        stringBuilder.Replace(ch, ' ');
+      return stringBuilder.ToString();
     }
 
     public static string ToTitleCase(string value) => value.Length != 0 ? char.ToUpperInvariant(value[0]).ToString() + value.Substring(1).ToLowerInvariant() : value;
