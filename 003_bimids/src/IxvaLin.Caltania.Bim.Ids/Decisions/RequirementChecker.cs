@@ -366,7 +366,7 @@ namespace App.Validation
                     };
                     foreach (var g in groups)
                     {
-                        if (g.Count == 0 || f.DataType.Length == 0 || !DataTypeMatches(f, g[0].DataType))
+                        if (g.Count == 0 || !DataTypeMatches(f, g[0].DataType))
                         {
                             continue;
                         }
