@@ -5,5 +5,5 @@ public enum IdsCompatibility
 {
     None = 0,
     Product = 1 << 0,
-    ClassNameCase = 1 << 0,
+    ClassNameCase = 1 << 1,
 }
