@@ -246,7 +246,7 @@ internal sealed class IdsValidator {
                 single = false;
                 Google.Protobuf.Collections.RepeatedField<Caltania.Bim.Ids.V1.ValueView>[] columns = { property.DefiningValues, property.DefinedValues };
                 foreach (Google.Protobuf.Collections.RepeatedField<Caltania.Bim.Ids.V1.ValueView> column in columns) {
-                    if (column.Count == 0 || facet.DataType.Length == 0 || !DataTypeMatches(facet, column[0].DataType))
+                    if (column.Count == 0 || !DataTypeMatches(facet, column[0].DataType))
                         continue;
                     if (why != null) (reported ??= new System.Collections.Generic.List<Caltania.Bim.Ids.V1.ValueView>()).AddRange(column);
                     foreach (Caltania.Bim.Ids.V1.ValueView cell in column) {
