@@ -11,6 +11,7 @@ public class CadTests
         <PropertySets>
           <PropertySet Name="Acme_WallData" Type="I" Classes="IfcWall">
             <Property Name="Finish" DataType="Label" Parameter="Acme Finish" />
+            <Property Name="Thickness" DataType="Label" Parameter="Acme Thickness" />
           </PropertySet>
           <PropertySet Name="Acme_SpaceData" Type="I" Classes="IfcSpace">
             <Property Name="Occupancy" DataType="Count" Parameter="builtin:SPACE_PEOPLE" />
@@ -61,7 +62,8 @@ public class CadTests
             [("$TypeName", "", CadValue.OfText("Generic 200")), ("HEAT_TRANSFER_COEFFICIENT", "", CadValue.OfReal(0.35))]);
         var wall = Element("wall", "OST_Walls", typeKey: "wall-type", parameters:
             [("$Name", "", CadValue.OfText("Basic Wall:Generic 200:1001")), ("FIRE_RATING", "", CadValue.OfText("REI60")),
-             ("", "Acme Finish", CadValue.OfText("Plaster")), ("WALL_STRUCTURAL", "", CadValue.OfBoolean(true))]);
+             ("", "Acme Finish", CadValue.OfText("Plaster")), ("WALL_STRUCTURAL", "", CadValue.OfBoolean(true)),
+             ("", "Acme Thickness", CadValue.OfReal(0.25))]);
         var doorType = Element("door-type", "OST_Doors", isType: true);
         var door = Element("door", "OST_Doors", typeKey: "door-type", host: "wall-type", parameters:
             [("WIDTH", "", CadValue.OfReal(0.8, "IFCLENGTHMEASURE")), ("FIRE_RATING", "", CadValue.OfText("EI30"))]);
@@ -83,6 +85,7 @@ public class CadTests
         Assert.Equal(("IFCSPACE", "INTERNAL", "101"), (byKey["space"].IfcClass, Attribute(byKey["space"], "PredefinedType"), Attribute(byKey["space"], "Name")));
         Assert.Equal(0.35, byKey["wall-type"].PropertySets.Single(s => s.Name == "Pset_WallCommon").Properties.Single().Values[0].Real);
         Assert.True(byKey["wall"].PropertySets.Single(s => s.Name == "Pset_WallCommon").Properties.Single(p => p.Name == "LoadBearing").Values[0].Boolean);
+        Assert.Equal("0.25", byKey["wall"].PropertySets.Single(s => s.Name == "Acme_WallData").Properties.Single(p => p.Name == "Thickness").Values[0].Text);
         Assert.Equal(RelationKind.Fills, byKey["door"].Relations.Single(r => r.TargetKey == "door-opening").Kind);
 
         var load = IdsEngine.Load(System.IO.File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Data", "Cad", "cad-model.ids")), new IdsAuditorProxy());

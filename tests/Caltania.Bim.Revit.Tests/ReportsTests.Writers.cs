@@ -104,10 +104,10 @@ public partial class ReportsTests
         Assert.StartsWith("IDS file;Specification;", csv[0]);
         Assert.Contains(csv, l => l.StartsWith("walls-and-doors.ids;Walls are fire rated and thick enough;1002;wall-2;", StringComparison.Ordinal) && l.EndsWith(";Fail", StringComparison.Ordinal));
 
-        var bcf = IdsExports.Bcf(IdsChecks("Walls & <slabs> rated"), English, "Caltania BIM", "Tower & <West>", When);
+        var bcf = IdsExports.Bcf(IdsChecks("Walls & <slabs> rated"), English, "Caltania BIM", "Tower & <West>.rvt", When);
         var topics = Topics(bcf);
         Assert.Equal(3, topics.Count(t => t.Element("Topic")!.Element("Title")!.Value.StartsWith("Walls & <slabs> rated", StringComparison.Ordinal)));
-        Assert.All(topics, t => Assert.Equal("Tower & <West>", t.Element("Header")!.Element("File")!.Element("Filename")!.Value));
+        Assert.All(topics, t => Assert.Equal("Tower & <West>.rvt", t.Element("Header")!.Element("File")!.Element("Filename")!.Value));
 
         var workbook = XlsxCells(IdsWorkbook.Write(checks, English, new ReportHeader("Tower.rvt", When, "1.0")));
         Assert.Equal(["walls-and-doors.ids", "Walls are fire rated and thick enough", "3", "2", "Fail"], workbook.Values.First()[2]);

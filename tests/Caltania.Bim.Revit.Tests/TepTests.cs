@@ -68,6 +68,7 @@ public class TepTests
         Assert.Equal("filled", states["total_area"]);
         Assert.Equal("empty", states["building_height"]);
         Assert.Contains("\"valid\":true", result.Describe());
+        Assert.True(Caltania.Foundation.JsonReader.Parse(result.Describe()).IsSuccess);
     }
 
     // A view as the add-in builds it (CadModelViewBuilder over the rooms that the export classifies): the levels are
