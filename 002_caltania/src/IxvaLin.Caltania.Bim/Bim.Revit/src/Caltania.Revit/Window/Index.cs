@@ -84,7 +84,7 @@ namespace Caltania.Ranges
             return offset;
         }
 
-        public override bool Equals([global::f.NotNullWhen(true)] object? value)
+        public override bool Equals([System.Diagnostics.CodeAnalysis.NotNullWhen(true)] object? value)
         {
             return value is IndexValue index && _value == index._value;
         }
@@ -121,7 +121,7 @@ namespace Caltania.Ranges
 
         private static class IndexThrowHelper
         {
-            [global::f.StackTraceHidden]
+            [System.Diagnostics.StackTraceHidden]
             public static void ThrowOutOfRange()
             {
                 throw new ArgumentOutOfRangeException("value", "value must be non-negative");

@@ -17,7 +17,7 @@ namespace Caltania.Ranges
             End = end;
         }
 
-        public override bool Equals([global::f.NotNullWhen(true)] object? value)
+        public override bool Equals([System.Diagnostics.CodeAnalysis.NotNullWhen(true)] object? value)
         {
             if (value is IndexRange range && range.Start.Equals(Start))
             {
@@ -102,7 +102,7 @@ namespace Caltania.Ranges
 
         private static class RangeThrowHelper
         {
-            [global::f.StackTraceHidden]
+            [System.Diagnostics.StackTraceHidden]
             public static void ThrowInvalidRange()
             {
                 throw new ArgumentOutOfRangeException("length");
