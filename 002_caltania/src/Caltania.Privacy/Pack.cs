@@ -148,7 +148,7 @@ internal sealed class RegexPack
 				return Array.Empty<string>();
 			}
 
-			return new global::G.MessageList<string>(first);
+			return [first];
 		}
 
 		string resolved = Resolve(redactor, text);
@@ -159,7 +159,7 @@ internal sealed class RegexPack
 				Match match = rule.Find(resolved).FirstOrDefault();
 				if (match != null)
 				{
-					return new global::G.MessageList<string>(Render(rule, match));
+					return [Render(rule, match)];
 				}
 			}
 
@@ -269,6 +269,6 @@ internal sealed class PatternRule(Regex finder, Regex probe, string matching, IR
 			return Array.Empty<Match>();
 		}
 
-		return new global::G.MessageList<Match>(match);
+		return [match];
 	}
 }

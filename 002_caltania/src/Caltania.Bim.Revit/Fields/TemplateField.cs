@@ -169,7 +169,7 @@ internal sealed class TemplateField
                     IReadOnlyList<Match> readOnlyList = rule.FindMatches(text2);
                     if (readOnlyList.Count > 0)
                     {
-                        return new SingleItemList<string>(this.Expand(rule, readOnlyList[0]));
+                        return [this.Expand(rule, readOnlyList[0])];
                     }
                 }
 

@@ -582,15 +582,15 @@ namespace Caltania.Privacy.Fields
             JsonNode entry;
             if ((field is null) || !this.fields.TryGetValue(field, out entry))
             {
-                return new MessageList<string>((field ?? "") + ": не из перечня");
+                return [(field ?? "") + ": не из перечня"];
             }
             if (parts is null)
             {
-                return new MessageList<string>((field ?? "") + ": нет разобранного варианта");
+                return [(field ?? "") + ": нет разобранного варианта"];
             }
             if (parts.Failure is not null)
             {
-                return new MessageList<string>(((field + ": не удалось разобрать ") + (parts.Failure.Code ?? "")) + ".");
+                return [((field + ": не удалось разобрать ") + (parts.Failure.Code ?? "")) + "."];
             }
             System.Collections.Generic.HashSet<string> allowed = FieldWhitelist.AllowedParts(entry);
             System.Collections.Generic.List<string> problems = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(System.Linq.Enumerable.OrderBy(parts.Names, p => p, System.StringComparer.Ordinal), p => !allowed.Contains(p)), p => (field + ": поле «") + p + "» вне допустимого перечня"));
