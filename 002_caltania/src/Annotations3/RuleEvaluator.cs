@@ -183,11 +183,11 @@ static class RuleEvaluator
 		}
 	}
 
-	public static bool? EvaluateCondition(Condition condition, PyValue item, B run)
+	public static bool? EvaluateCondition(Condition condition, PyValue item, RuleRun run)
 	{
 		if (condition.Fact != null)
 		{
-			return EvaluateOperator(condition.Op ?? StringTable.iX(), run.A(condition.Fact), condition.Value);
+			return EvaluateOperator(condition.Op ?? StringTable.iX(), run.Fact(condition.Fact), condition.Value);
 		}
 		if (condition.Field != null)
 		{
@@ -205,12 +205,12 @@ static class RuleEvaluator
 		return value.AsDouble;
 	}
 
-	public static double? MeasureValue(MeasureDef measure, PyValue item, B run)
+	public static double? MeasureValue(MeasureDef measure, PyValue item, RuleRun run)
 	{
 		if (measure.Named != null)
 		{
-			NamedMeasure namedMeasure = run.A().Schema.NamedMeasures[measure.Named];
-			var (levels, origin) = run.A(namedMeasure);
+			NamedMeasure namedMeasure = run.Market().Schema.NamedMeasures[measure.Named];
+			var (levels, origin) = run.Levels(namedMeasure);
 			PyValue link = Lookup(item, namedMeasure.Link);
 			if (link.Kind != PyKind.Str || !levels.TryGetValue(link.AsStr, out var level) || !origin.HasValue)
 			{
@@ -307,7 +307,7 @@ static class RuleEvaluator
 		return variants.OrderBy((Variant variant) => (!(variant.Compare == StringTable.JW())) ? VariantValue(variant) : (0.0 - VariantValue(variant))).ToList();
 	}
 
-	public static Verdict Judge(Param param, double measured, string bound, B run)
+	public static Verdict Judge(Param param, double measured, string bound, RuleRun run)
 	{
 		List<Variant> applicable = new List<Variant>();
 		List<string> undecidedFacts = new List<string>();
@@ -352,7 +352,7 @@ static class RuleEvaluator
 		return new Verdict(StringTable.afd(), null, applicable, missingFacts);
 	}
 
-	public static (bool ok, IReadOnlyList<string> missing) EvaluateConditions(IReadOnlyList<Condition> conditions, PyValue item, B run)
+	public static (bool ok, IReadOnlyList<string> missing) EvaluateConditions(IReadOnlyList<Condition> conditions, PyValue item, RuleRun run)
 	{
 		List<string> missing = new List<string>();
 		foreach (Condition condition in conditions)
@@ -365,7 +365,7 @@ static class RuleEvaluator
 					missing.AddRange(condition.Missing);
 					continue;
 				}
-				string label = Judge(run.A().Params[condition.Param ?? StringTable.iX()], measured.Value, condition.Measure.Bound, run).GetLabel();
+				string label = Judge(run.Market().Params[condition.Param ?? StringTable.iX()], measured.Value, condition.Measure.Bound, run).GetLabel();
 				if (label == StringTable.Nn() || label == StringTable.afD())
 				{
 					return (ok: false, missing: Array.Empty<string>());
@@ -379,7 +379,7 @@ static class RuleEvaluator
 		return (ok: true, missing: missing);
 	}
 
-	private static List<string> ScopeRefs(Rule rule, B run)
+	private static List<string> ScopeRefs(Rule rule, RuleRun run)
 	{
 		List<string> refs = new List<string>();
 		if (rule.Scope != null)
@@ -388,7 +388,7 @@ static class RuleEvaluator
 			{
 				if (condition.Param != null)
 				{
-					refs.AddRange(run.A().Params[condition.Param].Variants.Select((Variant variant) => variant.Ref));
+					refs.AddRange(run.Market().Params[condition.Param].Variants.Select((Variant variant) => variant.Ref));
 				}
 			}
 		}
@@ -405,9 +405,9 @@ static class RuleEvaluator
 		return dictionary;
 	}
 
-	public static string RenderLabel(Rule rule, PyValue item, B run)
+	public static string RenderLabel(Rule rule, PyValue item, RuleRun run)
 	{
-		Texts texts = run.C();
+		Texts texts = run.Texts();
 		if (rule.Label == null)
 		{
 			return StringTable.iX();
@@ -424,11 +424,11 @@ static class RuleEvaluator
 		}, StringComparer.Ordinal));
 	}
 
-	public static IReadOnlyList<ElementRef> BuildElements(Rule rule, IReadOnlyList<PyValue> items, B run)
+	public static IReadOnlyList<ElementRef> BuildElements(Rule rule, IReadOnlyList<PyValue> items, RuleRun run)
 	{
-		InventorySchema.IdentityDef identity = run.A().Schema.Identity;
+		InventorySchema.IdentityDef identity = run.Market().Schema.Identity;
 		List<ElementRef> elements = new List<ElementRef>();
-		foreach (PyValue item in items.Take(run.b()))
+		foreach (PyValue item in items.Take(run.MaxElements()))
 		{
 			PyValue key = Lookup(item, identity.Key);
 			if (!key.IsNone)
@@ -440,37 +440,37 @@ static class RuleEvaluator
 		return elements;
 	}
 
-	private static NormRef MakeNorm(B run, string reference)
+	private static NormRef MakeNorm(RuleRun run, string reference)
 	{
 		if (reference == null)
 		{
 			return null;
 		}
-		var (code, label) = run.A().RequirementLabel(reference);
+		var (code, label) = run.Market().RequirementLabel(reference);
 		return new NormRef(code, label);
 	}
 
-	private static IReadOnlyList<string> RenderMissing(B run, IEnumerable<string> facts)
+	private static IReadOnlyList<string> RenderMissing(RuleRun run, IEnumerable<string> facts)
 	{
 		List<string> rendered = new List<string>();
 		foreach (string fact in facts)
 		{
-			string label = (run.A().Facts.TryGetValue(fact, out var factDef) ? factDef.Label : fact);
-			rendered.Add(run.C().Render(label));
+			string label = (run.Market().Facts.TryGetValue(fact, out var factDef) ? factDef.Label : fact);
+			rendered.Add(run.Texts().Render(label));
 		}
 		return rendered.Distinct(StringComparer.Ordinal).ToList();
 	}
 
-	private static string FormatQuantity(Param param, int digits, B run, double? value, bool withCompanion = false)
+	private static string FormatQuantity(Param param, int digits, RuleRun run, double? value, bool withCompanion = false)
 	{
 		if (!value.HasValue)
 		{
 			return StringTable.iX();
 		}
-		return run.C().Quantity(value.Value, param.DisplayUnit, digits, withCompanion);
+		return run.Texts().Quantity(value.Value, param.DisplayUnit, digits, withCompanion);
 	}
 
-	private static string FormatMeasured(Param param, B run, double? measured, double? required)
+	private static string FormatMeasured(Param param, RuleRun run, double? measured, double? required)
 	{
 		if (!measured.HasValue)
 		{
@@ -514,9 +514,9 @@ static class RuleEvaluator
 		return PyNumber.Round(converted.Value, digits + 1);
 	}
 
-	private static string DescribeVariants(Param param, IReadOnlyList<Variant> variants, B run)
+	private static string DescribeVariants(Param param, IReadOnlyList<Variant> variants, RuleRun run)
 	{
-		Texts texts = run.C();
+		Texts texts = run.Texts();
 		List<string> parts = new List<string>();
 		foreach (Variant variant in variants)
 		{
@@ -542,10 +542,10 @@ static class RuleEvaluator
 		return outcome;
 	}
 
-	public static RuleOutput EvaluateRule(Rule rule, IReadOnlyList<PyValue> items, B run)
+	public static RuleOutput EvaluateRule(Rule rule, IReadOnlyList<PyValue> items, RuleRun run)
 	{
 		ThresholdSpec threshold = rule.Threshold;
-		MarketPack marketPack = run.A();
+		MarketPack marketPack = run.Market();
 		Param param = marketPack.Params[threshold.Param];
 		Dictionary<string, PendingFinding> findingsByKey = new Dictionary<string, PendingFinding>(StringComparer.Ordinal);
 		List<PendingFinding> hits = new List<PendingFinding>();
@@ -686,9 +686,9 @@ static class RuleEvaluator
 		}
 	}
 
-	private static Finding BuildThresholdFinding(Rule rule, Param param, PendingFinding pending, B run)
+	private static Finding BuildThresholdFinding(Rule rule, Param param, PendingFinding pending, RuleRun run)
 	{
-		Texts texts = run.C();
+		Texts texts = run.Texts();
 		Verdict judged = pending.Judged;
 		Variant deciding = judged?.Deciding;
 		string reference = deciding?.Ref;
@@ -731,7 +731,7 @@ static class RuleEvaluator
 		return finding;
 	}
 
-	private static string ScopeLimit(Rule rule, B run)
+	private static string ScopeLimit(Rule rule, RuleRun run)
 	{
 		if (rule.Scope == null)
 		{
@@ -741,16 +741,16 @@ static class RuleEvaluator
 		{
 			if (condition.Param != null)
 			{
-				Param param = run.A().Params[condition.Param];
+				Param param = run.Market().Params[condition.Param];
 				return FormatQuantity(param, param.Digits, run, VariantValue(SortVariants(param.Variants)[0]));
 			}
 		}
 		return StringTable.iX();
 	}
 
-	private static Finding MakeFinding(Rule rule, Outcome outcome, string textKey, B run, IReadOnlyList<PyValue> elements, int count, string missingCase, params (string key, string value)[] values)
+	private static Finding MakeFinding(Rule rule, Outcome outcome, string textKey, RuleRun run, IReadOnlyList<PyValue> elements, int count, string missingCase, params (string key, string value)[] values)
 	{
-		Texts texts = run.C();
+		Texts texts = run.Texts();
 		List<string> reasons = new List<string>();
 		if (rule.Status == StringTable.afe())
 		{
@@ -780,12 +780,12 @@ static class RuleEvaluator
 		};
 	}
 
-	private static List<PyValue> Filter(IReadOnlyList<Condition> conditions, IReadOnlyList<PyValue> items, B run)
+	private static List<PyValue> Filter(IReadOnlyList<Condition> conditions, IReadOnlyList<PyValue> items, RuleRun run)
 	{
 		return items.Where((PyValue item) => conditions.All((Condition condition) => EvaluateCondition(condition, item, run).GetValueOrDefault())).ToList();
 	}
 
-	public static RuleOutput EvaluatePresence(Rule rule, IReadOnlyList<PyValue> items, B run)
+	public static RuleOutput EvaluatePresence(Rule rule, IReadOnlyList<PyValue> items, RuleRun run)
 	{
 		PresenceSpec presence = rule.Presence;
 		List<PyValue> considered = Filter(presence.Consider, items, run);
@@ -836,11 +836,11 @@ static class RuleEvaluator
 		return (floatSum.HasValue ? PyNumber.Repr(floatSum.GetValueOrDefault()) : PyNumber.IntText(intSum));
 	}
 
-	private static string KeyText(PyValue value, B run)
+	private static string KeyText(PyValue value, RuleRun run)
 	{
 		if (value.Kind == PyKind.Float)
 		{
-			return run.C().Number(value.AsDouble, 0);
+			return run.Texts().Number(value.AsDouble, 0);
 		}
 		if (!value.IsNone)
 		{
@@ -849,14 +849,14 @@ static class RuleEvaluator
 		return StringTable.iX();
 	}
 
-	public static RuleOutput EvaluateUnique(Rule rule, IReadOnlyList<PyValue> items, B run)
+	public static RuleOutput EvaluateUnique(Rule rule, IReadOnlyList<PyValue> items, RuleRun run)
 	{
 		UniqueSpec unique = rule.Unique;
 		List<PyValue> considered = Filter(unique.Consider, items, run);
 		List<List<PyValue>> groups = new List<List<PyValue>>();
 		if (unique.ToleranceParam != null)
 		{
-			double tolerance = VariantValue(run.A().Params[unique.ToleranceParam].Variants[0]);
+			double tolerance = VariantValue(run.Market().Params[unique.ToleranceParam].Variants[0]);
 			List<PyValue> sorted = considered.Where((PyValue item) => Lookup(item, unique.Key[0]).IsNumber).OrderBy((PyValue item) => Lookup(item, unique.Key[0]), PyValueComparer.Instance).ToList();
 			List<PyValue> current = new List<PyValue>();
 			string keyUnit = unique.KeyUnit ?? StringTable.iX();
@@ -908,10 +908,10 @@ static class RuleEvaluator
 		};
 	}
 
-	public static RuleOutput EvaluateWarnings(Rule rule, IReadOnlyList<PyValue> items, B run, PyValue section)
+	public static RuleOutput EvaluateWarnings(Rule rule, IReadOnlyList<PyValue> items, RuleRun run, PyValue section)
 	{
 		WarningsSpec warnings = rule.Warnings;
-		Texts texts = run.C();
+		Texts texts = run.Texts();
 		Dictionary<string, (string warning, string detail, int occurrences)> tallies = new Dictionary<string, (string warning, string detail, int occurrences)>(StringComparer.Ordinal);
 		List<string> order = new List<string>();
 		foreach (PyValue item in items)
@@ -952,7 +952,7 @@ static class RuleEvaluator
 		};
 	}
 
-	public static RuleOutput EvaluateCount(Rule rule, IReadOnlyList<PyValue> items, B run)
+	public static RuleOutput EvaluateCount(Rule rule, IReadOnlyList<PyValue> items, RuleRun run)
 	{
 		CountSpec count = rule.Count;
 		if (items.Count > 0)
@@ -965,9 +965,9 @@ static class RuleEvaluator
 		};
 	}
 
-	public static (PyValue section, List<PyValue> items) SelectSection(Rule rule, B run)
+	public static (PyValue section, List<PyValue> items) SelectSection(Rule rule, RuleRun run)
 	{
-		PyValue section = run.a().Section(rule.Scope.Section);
+		PyValue section = run.Inventory().Section(rule.Scope.Section);
 		if (section == null)
 		{
 			return (section: null, items: null);
@@ -988,9 +988,9 @@ static class RuleEvaluator
 		return (section: section, items: items);
 	}
 
-	public static RuleOutput EvaluateByKind(Rule rule, B run)
+	public static RuleOutput EvaluateByKind(Rule rule, RuleRun run)
 	{
-		Texts texts = run.C();
+		Texts texts = run.Texts();
 		if (rule.Kind == StringTable.xb())
 		{
 			return new RuleOutput
@@ -1001,7 +1001,7 @@ static class RuleEvaluator
 		var (section, items) = SelectSection(rule, run);
 		if (items == null)
 		{
-			string file = run.A().Schema.SectionByKey(rule.Scope.Section).File;
+			string file = run.Market().Schema.SectionByKey(rule.Scope.Section).File;
 			return new RuleOutput
 			{
 				NotCheckedReason = texts.Render(StringTable.afO(), Map((StringTable.Lr(), file)))
@@ -1017,9 +1017,9 @@ static class RuleEvaluator
 		};
 	}
 
-	public static string DescribeNorm(Rule rule, B run)
+	public static string DescribeNorm(Rule rule, RuleRun run)
 	{
-		MarketPack marketPack = run.A();
+		MarketPack marketPack = run.Market();
 		List<string> refs = new List<string>();
 		if (rule.Threshold != null)
 		{
@@ -1031,13 +1031,13 @@ static class RuleEvaluator
 		if (refs.Count > 0)
 		{
 			var (code, label) = marketPack.RequirementLabel(refs[0]);
-			return run.C().Render(StringTable.afQ(), Map((StringTable.lb(), code), (StringTable.xz(), label)));
+			return run.Texts().Render(StringTable.afQ(), Map((StringTable.lb(), code), (StringTable.xz(), label)));
 		}
 		if (rule.Norm == null)
 		{
 			return StringTable.iX();
 		}
-		return run.C().Render(rule.Norm);
+		return run.Texts().Render(rule.Norm);
 	}
 
 	public static IReadOnlyList<string> CollectRefs(Rule rule, MarketPack marketPack)

@@ -36,10 +36,10 @@ public static class RulesEngine
         if (market.Engine != MarketEngine.Data || market.Texts == null)
             return CheckResult.Failure(NoEngine, market.Engine.ToString());
         var texts = market.Texts.Prefer(options.Languages);
-        var run = new B(market, texts, inventory, facts ?? new Dictionary<string, PyValue>(), options.MaxElementsPerFinding);
+        var run = new RuleRun(market, texts, inventory, facts ?? new Dictionary<string, PyValue>(), options.MaxElementsPerFinding);
         foreach (var gate in market.Manifest!.Gates)
         {
-            var value = run.A(gate.Fact);
+            var value = run.Fact(gate.Fact);
             if (value.Kind != PyKind.Str || !gate.Values.Contains(value.AsStr))
                 return CheckResult.Failure(Gated, texts.Render(gate.Reason));
         }

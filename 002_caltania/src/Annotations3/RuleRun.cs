@@ -9,7 +9,7 @@ namespace Annotations3;
 
 /// <summary>One run of the rules: the market, its texts in the chosen language, the inventory, the host's facts
 /// and the cap on elements per finding, as <see cref="RuleEvaluator"/> reads them.</summary>
-internal sealed class B
+internal sealed class RuleRun
 {
     private readonly MarketPack market;
     private readonly Texts texts;
@@ -18,7 +18,7 @@ internal sealed class B
     private readonly int maxElements;
     private readonly Dictionary<string, (IReadOnlyDictionary<string, double>, double?)> measures = new(StringComparer.Ordinal);
 
-    internal B(MarketPack market, Texts texts, ModelInventory inventory, IReadOnlyDictionary<string, PyValue> facts, int maxElements)
+    internal RuleRun(MarketPack market, Texts texts, ModelInventory inventory, IReadOnlyDictionary<string, PyValue> facts, int maxElements)
     {
         this.market = market;
         this.texts = texts;
@@ -27,19 +27,19 @@ internal sealed class B
         this.maxElements = maxElements;
     }
 
-    public MarketPack A() => market;
+    public MarketPack Market() => market;
 
-    public Texts C() => texts;
+    public Texts Texts() => texts;
 
-    public int b() => maxElements;
+    public int MaxElements() => maxElements;
 
-    public ModelInventory a() => inventory;
+    public ModelInventory Inventory() => inventory;
 
     /// <summary>The host's value of a fact; None when the host gave none.</summary>
-    public PyValue A(string fact) => fact != null && facts.TryGetValue(fact, out var value) ? value : PyValue.None;
+    public PyValue Fact(string fact) => fact != null && facts.TryGetValue(fact, out var value) ? value : PyValue.None;
 
     /// <summary>A named measure's levels by key and its origin (the lowest level), read once per run.</summary>
-    public (IReadOnlyDictionary<string, double> levels, double? origin) A(NamedMeasure measure)
+    public (IReadOnlyDictionary<string, double> levels, double? origin) Levels(NamedMeasure measure)
     {
         if (measures.TryGetValue(measure.Name, out var known))
             return known;
