@@ -82,18 +82,18 @@ namespace App.Xml
                     return false;
                 }
                 string text = value.Text;
-                if (!restriction.A().Any((CharDfa pattern) => pattern.Matches(text)))
+                if (!restriction.GetRules().Any((CharDfa pattern) => pattern.Matches(text)))
                 {
                     return false;
                 }
             }
-            if (restriction.E())
+            if (restriction.HasNumericFacets())
             {
                 if (!TryGetNumber(ref value, out var number))
                 {
                     return false;
                 }
-                System.Nullable<DecimalNumber> minInclusive = restriction.a();
+                System.Nullable<DecimalNumber> minInclusive = restriction.GetMinInclusiveBound();
                 if (minInclusive.HasValue)
                 {
                     DecimalNumber bound = minInclusive.GetValueOrDefault();
@@ -102,7 +102,7 @@ namespace App.Xml
                         return false;
                     }
                 }
-                System.Nullable<DecimalNumber> minExclusive = restriction.B();
+                System.Nullable<DecimalNumber> minExclusive = restriction.GetMinExclusiveBound();
                 if (minExclusive.HasValue)
                 {
                     DecimalNumber bound = minExclusive.GetValueOrDefault();
@@ -111,7 +111,7 @@ namespace App.Xml
                         return false;
                     }
                 }
-                System.Nullable<DecimalNumber> maxInclusive = restriction.b();
+                System.Nullable<DecimalNumber> maxInclusive = restriction.GetMaxInclusiveBound();
                 if (maxInclusive.HasValue)
                 {
                     DecimalNumber bound = maxInclusive.GetValueOrDefault();
@@ -120,7 +120,7 @@ namespace App.Xml
                         return false;
                     }
                 }
-                System.Nullable<DecimalNumber> maxExclusive = restriction.C();
+                System.Nullable<DecimalNumber> maxExclusive = restriction.GetMaxExclusiveBound();
                 if (maxExclusive.HasValue)
                 {
                     DecimalNumber bound = maxExclusive.GetValueOrDefault();
@@ -130,22 +130,22 @@ namespace App.Xml
                     }
                 }
             }
-            if (restriction.e())
+            if (restriction.HasLengthFacets())
             {
                 if (value.Kind != ScalarKind.Text)
                 {
                     return false;
                 }
                 int length = ValueParser.CountCodePoints(value.Text);
-                if (restriction.c() >= 0 && length != restriction.c())
+                if (restriction.GetLengthBound() >= 0 && length != restriction.GetLengthBound())
                 {
                     return false;
                 }
-                if (restriction.D() >= 0 && length < restriction.D())
+                if (restriction.GetMinLengthBound() >= 0 && length < restriction.GetMinLengthBound())
                 {
                     return false;
                 }
-                if (restriction.d() >= 0 && length > restriction.d())
+                if (restriction.GetMaxLengthBound() >= 0 && length > restriction.GetMaxLengthBound())
                 {
                     return false;
                 }

@@ -159,16 +159,9 @@ public sealed class IdsRestriction : IdsValue {
     internal void SetParsedMinLength(int value) => minLengthBound = value;
     internal void SetParsedMaxLength(int value) => maxLengthBound = value;
     internal void SetCompiledPatterns(List<DfaMatcher> value) => SetRules(value);
-    internal IReadOnlyList<DfaMatcher> A() => GetRules();
-    internal BigDecimal? a() => GetMinInclusiveBound();
-    internal BigDecimal? B() => GetMinExclusiveBound();
-    internal BigDecimal? b() => GetMaxInclusiveBound();
-    internal BigDecimal? C() => GetMaxExclusiveBound();
-    internal int c() => lengthBound;
-    internal int D() => minLengthBound;
-    internal int d() => maxLengthBound;
-    internal bool E() => HasNumericFacets();
-    internal bool e() => HasLengthFacets();
+    internal int GetLengthBound() => lengthBound;
+    internal int GetMinLengthBound() => minLengthBound;
+    internal int GetMaxLengthBound() => maxLengthBound;
 
     /// <summary>Whether any numeric bound is declared.</summary>
     internal bool HasNumericFacets() {
