@@ -67,10 +67,10 @@ namespace Caltania.Bim.Fields.Json
 
         internal static JsonValue CreateList(List<JsonValue> values) => new JsonValue(JsonKind.List, items: values);
 
-        internal static JsonValue CreateList(List<KeyValuePair<string, JsonValue>> members) =>
+        internal static JsonValue CreateMap(List<KeyValuePair<string, JsonValue>> members) =>
             new JsonValue(JsonKind.Map, members: members);
 
-        public static JsonValue Parse(string text) => new Annotations2.JsonParser2(text).A();
+        public static JsonValue Parse(string text) => new Annotations2.JsonParser2(text).Parse();
     }
 
     public sealed class JsonFormatException : FormatException

@@ -10,7 +10,7 @@ internal sealed class JsonParser2
 
     public JsonParser2(string text) => this.text = text;
 
-    public JsonValue A()
+    public JsonValue Parse()
     {
         var parsed = JsonReader.Parse(text);
         if (!parsed.TryGetValue(out var node, out var failure)) throw new JsonFormatException(failure!.ToString());
@@ -23,7 +23,7 @@ internal sealed class JsonParser2
         Caltania.Foundation.JsonKind.Number => JsonValue.CreateNumber(node.AsDouble()!.Value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)),
         Caltania.Foundation.JsonKind.Text => JsonValue.CreateText(node.AsString()!),
         Caltania.Foundation.JsonKind.List => JsonValue.CreateList(node.Items.Select(Convert).ToList()),
-        Caltania.Foundation.JsonKind.Map => JsonValue.CreateList(node.Properties.Select(p => new KeyValuePair<string, JsonValue>(p.Key, Convert(p.Value))).ToList()),
+        Caltania.Foundation.JsonKind.Map => JsonValue.CreateMap(node.Properties.Select(p => new KeyValuePair<string, JsonValue>(p.Key, Convert(p.Value))).ToList()),
         _ => JsonValue.CreateNull()
     };
 }
