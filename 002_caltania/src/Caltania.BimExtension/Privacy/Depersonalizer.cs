@@ -12,7 +12,7 @@ using Resources;
 namespace Caltania.Privacy
 {
 /// <summary>
-///     Обезличивание пользовательского текста (PRD 074 AC7 + Приложение C + U074.1):
+///     Обезличивание пользовательского текста:
 ///     каждый найденный ПД заменяется в выходном тексте плейсхолдером <c>[CAT]</c>,
 ///     НЕ удаляя остальное содержимое.
 ///     Детекторы — строгие валидаторы Приложения D; ложноположительный риск приемлем (AC7).
@@ -37,7 +37,7 @@ public sealed class Depersonalizer: object
     }
 
     /// <summary>
-    ///     Чистка + счётчик заменённых сущностей (U074.6 сырьё для диагностики SOLICITED — оригинал
+    ///     Чистка + счётчик заменённых сущностей (сырьё для диагностики SOLICITED — оригинал
     ///     не логируется, только число).
     /// </summary>
     public String? Clean(String? text, out Int32 replaced)
@@ -107,7 +107,7 @@ public sealed class Depersonalizer: object
 }
 
 /// <summary>
-///     Найденный в тексте ПД (U074.1 выход детектора поверх словаря Приложения D):
+///     Найденный в тексте ПД (выход детектора поверх словаря правил):
 ///     вырезка Start/Length/Category/Rule.
 /// </summary>
 /// <param name="Start">Начало.</param>
@@ -130,7 +130,7 @@ public readonly record struct PiiSpan(Int32 Start, Int32 Length, String Category
 namespace Caltania.Privacy.Rules
 {
 /// <summary>
-///     Пул строгих правил детекции ПД по Приложению D (U074.1): детерминированные валидаторы
+///     Пул строгих правил детекции ПД: детерминированные валидаторы
 ///     (чексумма/дата/Луна).
 /// </summary>
 [Obsolete("reference, PRD 074 T74.7")]
