@@ -70,7 +70,7 @@ namespace Caltania.Bim.Fields.Json
         internal static JsonValue CreateMap(List<KeyValuePair<string, JsonValue>> members) =>
             new JsonValue(JsonKind.Map, members: members);
 
-        public static JsonValue Parse(string text) => new Annotations2.JsonParser2(text).Parse();
+        public static JsonValue Parse(string text) => new Annotations2.JsonParser(text).Parse();
     }
 
     public sealed class JsonFormatException : FormatException

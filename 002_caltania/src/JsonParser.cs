@@ -4,11 +4,11 @@ using Caltania.Foundation;
 namespace Annotations2;
 
 /// <summary>The parser behind <see cref="JsonValue.Parse"/>: reads the text with <see cref="JsonReader"/>.</summary>
-internal sealed class JsonParser2
+internal sealed class JsonParser
 {
     private readonly string text;
 
-    public JsonParser2(string text) => this.text = text;
+    public JsonParser(string text) => this.text = text;
 
     public JsonValue Parse()
     {
