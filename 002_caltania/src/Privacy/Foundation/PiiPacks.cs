@@ -59,7 +59,7 @@ public sealed class PiiPack
         {
             return failure!;
         }
-        if (!JsonReader.Parse(text, 32 * 1024 * 1024, 64)
+        if (!JsonReader.Parse(text, JsonReader.DefaultMaxLength, JsonReader.DefaultMaxDepth)
                 .TryGetValue(out var node, out var parseFailure))
         {
             return Result.Fail<JsonNode>(StringTable.InvalidJsonMessage(), path + StringTable.ResourceString20() + parseFailure);
@@ -91,8 +91,8 @@ public sealed class PiiPack
             {
                 continue;
             }
-            if (!JsonReader.Parse(line, 32 * 1024 * 1024,
-                    64).TryGetValue(out var node, out var parseFailure))
+            if (!JsonReader.Parse(line, JsonReader.DefaultMaxLength,
+                    JsonReader.DefaultMaxDepth).TryGetValue(out var node, out var parseFailure))
             {
                 return Result.Fail<IReadOnlyList<JsonNode>>(StringTable.InvalidJsonMessage(),
                     path + StringTable.LineLabel() + number + StringTable.ResourceString20() + parseFailure);
