@@ -463,12 +463,6 @@ public sealed class EnginePack
                     {
                         found.Add("named-group:python");
                     }
-                    else if (rest.StartsWith("=", StringComparison.Ordinal) &&
-                             !rest.StartsWith("=~", StringComparison.Ordinal) &&
-                             !rest.StartsWith("=<", StringComparison.Ordinal))
-                    {
-                        // a lookahead group carries no listed construct
-                    }
                     else if (rest.StartsWith("P=", StringComparison.Ordinal))
                     {
                         found.Add("backreference");
